@@ -1,0 +1,11 @@
+using UnityEngine;
+using BudgeMarketing;
+
+public class PauseMenuMarketing : BaseMarketing 
+{
+    public PauseMenuMarketing()
+    {
+        m_MoreAppsLocation = "PauseMenu";
+        m_MoreAppsPath = "Prefabs/MoreApps/PauseMenu_MoreAppsAnchor";
+    }
+}

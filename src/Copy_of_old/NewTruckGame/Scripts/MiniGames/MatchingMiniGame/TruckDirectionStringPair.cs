@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[System.Serializable]
+public class TruckDirectionStringPair : Utilities.SerializableKeyValuePair<SubMapTruck.eDirection, string>
+{
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Implement this iterface on pausable dialogs.
+/// </summary>
+public interface IPausable
+{
+	void OnPause();
+	void OnResume();
+}

@@ -1,0 +1,10 @@
+public enum MoPubAdPosition
+{
+	TopLeft,
+	TopCenter,
+	TopRight,
+	Centered,
+	BottomLeft,
+	BottomCenter,
+	BottomRight
+}

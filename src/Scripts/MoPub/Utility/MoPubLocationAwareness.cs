@@ -1,0 +1,6 @@
+public enum MoPubLocationAwareness
+{
+	TRUNCATED = 0,
+	DISABLED,
+	NORMAL,
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+
+public enum eCameraAvailability
+{
+	NONE,
+	FRONT,
+	BACK,
+	BOTH,
+	UNSPECIFIED_LOCATION
+};

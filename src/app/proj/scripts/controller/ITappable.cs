@@ -1,0 +1,7 @@
+/// <summary>
+/// Interface for touch input.
+/// </summary>
+public interface ITappable
+{
+	bool OnTapped(TouchEvent evt);
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Observer pattern
+/// </summary>
+public interface IObserver
+{
+	void OnNotify(ISubject aSubject, object aArgs);
+}
