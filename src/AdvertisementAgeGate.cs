@@ -62,7 +62,7 @@ public class AdvertisementAgeGate : BirthYearAgeGateView
 		}
 	}
 
-	public override void OnNotify(TelraTia.Drawing.ISubject subject, object args)
+	public override void OnNotify(ISubject subject, object args)
 	{
 		base.OnNotify(subject, args);
 		if (subject as UIButton && (subject as UIButton).m_ActionKey == "CLOSE") 

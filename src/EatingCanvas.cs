@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using DG.Tweening;
 using TelraTia.Drawing;
 
 public class EatingCanvas : TouchableCanvas

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TelraTia;
 using TelraTia.Extensions;
-using TelraTia.Logging;
-using TelraTia.SimpleSerializer;
 using TelraTia.Utilities;
 using UnityEngine;
 

@@ -36,7 +36,7 @@ public abstract class VoiceoverEventHandler : MonoBehaviour
         else
         {
             SingletonComponent<VoiceoverManager>.Instance.Play(
-                voiceoverResource: voiceoverResource,
+                resource: voiceoverResource,
                 onStart: onStart,
                 onEnd: onEnd);
         }

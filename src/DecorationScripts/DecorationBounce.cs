@@ -28,7 +28,7 @@ public class DecorationBounce : DecorationNonAnimated
 
         Hashtable args = new Hashtable();
         args.Add("amount", m_ScalePunchAmount);
-        args.Add("time", 1.0f);
+        args.Add("time", m_Duration);
         args.Add("easetype", iTween.EaseType.linear);
 
         args.Add("oncomplete", "OnBounceFinished");

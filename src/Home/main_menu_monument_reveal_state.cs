@@ -9,7 +9,7 @@ public class MainMenuMonumentRevealState : MainMenuState
     const float GOD_RAY_REVEAL_TIME = 2.0f;
 
     [SerializeField]
-    protected List<AreaGroup> m_Locations;
+    protected List<WorldMapEvolutionPropGroup.AreaGroup> m_Locations;
 
     [SerializeField]
     protected AudioClip m_CompletionSFX;

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using Supplies;
 
 public class ChestLevelIcon : LevelIcon
 {

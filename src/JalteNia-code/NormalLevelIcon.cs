@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Code.UI.LevelMap;
-using CI.Progression;
 
 public class NormalLevelIcon : LevelIcon
 {

@@ -1,4 +1,3 @@
-using TelraTia.Animation;
 using System.Collections.Generic;
 using UnityEngine;
 

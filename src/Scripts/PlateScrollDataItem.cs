@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TelraTia.Utils;
 using UnityEngine;
 
 public class PlateScrollDataItem : ScrollDataItem

@@ -148,6 +148,7 @@ public class ScrollCameraController : Subject, ITouchable
         m_CameraStartPos = m_MovingCamera.transform.position;
         m_StartPosition = m_GUIcamera.ScreenToWorldPoint(new Vector3(evt.position.x, evt.position.y, 0));
         m_LastPosition = m_StartPosition;
+        m_PreviousPosition = m_StartPosition;
         m_ScrollStartTime = Time.time;
         m_PreviousTime = m_ScrollStartTime;
         NotifyObservers(this);
@@ -200,7 +201,7 @@ public class ScrollCameraController : Subject, ITouchable
         //get end position
         Vector3 endPos = m_GUIcamera.ScreenToWorldPoint(new Vector3(evt.position.x, evt.position.y, 0));
         float timeTakenToEnd = Time.time - m_ScrollStartTime;
-        float distanceToEnd = endPos.x - m_LastPosition.x;
+        float distanceToEnd = endPos.x - m_PreviousPosition.x;
         float speed = distanceToEnd / timeTakenToEnd;
         
         //if speed is under min, dont scroll with momentum

@@ -19,7 +19,8 @@ public class SubMapTruck : MonoBehaviour
   public enum eTruckType
   {
     BASE,
-    UPGRADED
+    UPGRADED,
+    EVOLVED = UPGRADED
   }
 
   private const string TRUCK_MOVE_SFX_TAG = "Truck_Move";

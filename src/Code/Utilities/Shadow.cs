@@ -47,7 +47,7 @@ public class Shadow : MonoBehaviour
 		// Scale needs to be bounded to prevent zero/negative values
 		// Scale is linear with initial scale amount
 		// Compared to target's max height over the total shadow offset
-		float scale = m_InitialScale - (Mathf.Max(0.0f, Mathf.Clamp(m_TargetObject.transform.position.y - m_InitialTargetHeight, m_InitialTargetHeight, m_InitialTargetHeight + m_MaxTargetHeightOffset) / m_MaxTargetHeightOffset));
+		float scale = m_InitialScale - (Mathf.Max(0.0f, Mathf.Clamp(m_TargetObject.transform.position.y - m_InitialTargetHeight, 0.0f, m_MaxTargetHeightOffset) / m_MaxTargetHeightOffset));
 
 		transform.localScale = new Vector3(scale, scale, 1);
 	}

@@ -1,4 +1,3 @@
-using BrameVo.AssemblyCSharp;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System.Collections;
 using TelraTia.Extensions;
-using TelraTia.Services.Achievements;
 using UnityEngine;
 
 public class MainMenuLevelIcon : LevelIcon

@@ -2,10 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using TelraTia.Timing;
-using Disney.MobileNetwork;
-using Engine;
-using Engine.UI;
 
 /// <summary>
 /// Main menu manager.
@@ -42,7 +38,7 @@ public class MainMenuManager : Observer
 
 	[Header("Progression")]
 	[SerializeField]
-	protected List<AreaGroup> m_AreaPropGroups;
+	protected List<WorldMapEvolutionPropGroup.AreaGroup> m_AreaPropGroups;
 	[SerializeField]
 	protected GameObject m_WorldMapEvolution;
 	protected List<WorldMapEvolutionPropGroup> m_WorldMapEvolutionGroups;
@@ -491,7 +487,7 @@ public class MainMenuManager : Observer
 		{
 			fadeRenderers.AddRange(m_MainMenuNode[i].GetCharacterRenderer());
 		}
-		GenericFunctions.FadeInRenderer(fadeRenderers, duration);
+		StartCoroutine(GenericFunctions.FadeInRenderer(fadeRenderers, duration));
 	}
 	
 	/// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using TelraTia.Services.Achievements;
 using UnityEngine;
 
 public class MainMenuNode : Subject
@@ -100,7 +99,7 @@ public class MainMenuNode : Subject
         {
             return m_Character;
         }
-        else if (SaveManager.Instance.GetLastPlayedTruck((eCharacterId)m_CharacterID) == eTruckType.STARTER)
+        else if (SaveManager.Instance.GetLastPlayedTruck((eCharacterId)m_CharacterID) == SubMapTruck.eTruckType.BASE)
         {
             return m_StarterTruck;
         }
@@ -146,7 +145,7 @@ public class MainMenuNode : Subject
         punchHash.Add("time", CHARACTER_PUNCH_TIME);
         punchHash.Add("oncomplete", "OnRevealed");
         punchHash.Add("oncompletetarget", gameObject);
-        iTween.ScaleTo(character, punchHash);
+        iTween.PunchScale(character, punchHash);
     }
 
     public void UpdateLock(bool showParticles = false, bool fade = false)

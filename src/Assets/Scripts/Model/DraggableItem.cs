@@ -475,7 +475,7 @@ public class DraggableItem : TouchableItem
 
         Hashtable resetPositionParams   = new Hashtable();
         resetPositionParams.Add("scale", m_InitialScale);
-        resetPositionParams.Add("speed", m_ScaleUpTime);
+        resetPositionParams.Add("time", m_ScaleUpTime);
         resetPositionParams.Add("easetype", iTween.EaseType.easeInOutQuad);
 		resetPositionParams.Add("islocal", true);
 
@@ -516,7 +516,7 @@ public class DraggableItem : TouchableItem
 
     protected void CheckForClosestHoveringZone()
     {
-        if (TieredOptimizationHelper.GetDeviceClass() != DeviceClass.Low)
+        if (TieredOptimizationHelper.GetDeviceClass() != TieredOptimizationHelper.eDeviceClass.LOW_END)
         {
             DropZone currentDropZone = GetClosestTouchingDropZone();
 

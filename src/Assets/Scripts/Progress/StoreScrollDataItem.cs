@@ -1,4 +1,3 @@
-using TelraTia.Treasure;
 using System.Collections.Generic;
 using UnityEngine;
 

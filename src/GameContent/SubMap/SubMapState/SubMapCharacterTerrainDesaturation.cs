@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using TelraTia.Extensions;
-using HudController;
 public class SubMapCharacterTerrainDesaturation : CharacterTerrainDesaturation
 {
     [SerializeField]

@@ -47,7 +47,7 @@ public class Dispenser : Observer
 
             if (lSubject != null)
             {
-                if (lStatus == TouchableItem.eTouchState.TOUCH_MOVE)
+                if (lStatus == TouchableItem.eTouchState.TOUCH_MOVED && lSubject == m_Clone)
                 {
                     RestockItem();
 

@@ -93,7 +93,7 @@ public class MilkshakeMilkSlotHandler : ApplianceSlotHandler
         base.OnContainerDragged(state, isContainerEmpty);
         if (!isContainerEmpty)
         {
-            m_MaskPosition.y = (state == TouchableItem.eTouchState.PRESSED) ? START_MASK_HEIGHT : TARGET_MASK_HEIGHT;
+            m_MaskPosition.y = (state == TouchableItem.eTouchState.TOUCH_BEGIN) ? START_MASK_HEIGHT : TARGET_MASK_HEIGHT;
             m_MilkMask.localPosition = m_MaskPosition;
         }
     }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using HudController;
 using TelraTia.Voiceovers.VoiceoverResources;
 using TelraTia.Voiceovers;
 

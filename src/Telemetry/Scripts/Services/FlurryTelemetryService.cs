@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using TelraTia.Telemetry;
-using TelraTia.Telemetry.ThirdParties;
 
 namespace TelraTia.Telemetry.Services
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using TelraTia.Telemetry;
 using TelraTia.Telemetry.TimedEvents;
-using TelraTia.Telemetry.Logger;
 
 namespace TelraTia.Telemetry.Services
 {

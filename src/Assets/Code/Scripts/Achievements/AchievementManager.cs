@@ -1231,7 +1231,7 @@ public class AchievementManager
         }
         else
         {
-            Hashtable starRankingDictionaries = savedHash[STAR_RANKING_KEY] as Hashtable;
+            Hashtable starRankingDictionaries = savedHash[PREV_STAR_RANKING_KEY] as Hashtable;
             if (starRankingDictionaries != null)
             {
                 string characterIDStr = string.Empty;

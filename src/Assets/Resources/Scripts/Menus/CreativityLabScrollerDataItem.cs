@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using TelraTia.Input;
 
 public class CreativityLabScrollerDataItem : MonoBehaviour, ITouchable
 {

@@ -15,7 +15,7 @@ public class WaitForNewRequestState : InGameFtuxState {
 
   public override void OnBegin() {
     base.OnBegin();
-    FtuxContext.EnableReminderAutoHints(isOn: true, isShowFirstHint: true);
+    FtuxContext.EnableReminderAutoHints(true);
   }
 
   public override void UpdateState() {
@@ -31,7 +31,7 @@ public class WaitForNewRequestState : InGameFtuxState {
 
   public override void OnEnd() {
     base.OnEnd();
-    FtuxContext.EnableReminderAutoHints(isOn: false, isShowFirstHint: false);
+    FtuxContext.EnableReminderAutoHints(false);
   }
   #endregion
 

@@ -138,7 +138,7 @@ public class SubMapIntroScrollState : SubMapState
 	private void ScrollToGarage()
 	{
 		float delay = TOTAL_SCROLL_TIME * ((m_EndNodePosition.x - m_GarageNodePosition.x) / (m_EndNodePosition.x - m_StartPosition.x));
-		m_SubMapContext.SubMap.Scroller.ScrollTo(m_StartPosition, delay, iTween.EaseType.easeInOutQuad, () => { UpdateGarage(); }, gameObject);
+		m_SubMapContext.SubMap.Scroller.ScrollTo(m_GarageNodePosition, delay, iTween.EaseType.easeInOutQuad, () => { UpdateGarage(); }, gameObject);
 	}
 
 	private void UpdateGarage()

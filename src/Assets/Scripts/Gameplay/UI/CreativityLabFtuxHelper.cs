@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using TelraTia.Voiceovers;
+using VoiceoverResources = TelraTia.Voiceovers.VoiceoverResources;
 using UnityEngine;
 
 public class CreativityLabFtuxHelper : MonoBehaviour

@@ -245,7 +245,7 @@ public class IntersectionMapNode : MapNode
 			visualsToReveal = m_RevealVisuals.FindAll(v => v.NeighborPosition != startPosition && !v.IsRevealed && (revealNodes.Count == 0 || revealNodes.Contains(m_Neighbors[(int)v.NeighborPosition])));
 			if (visualsToReveal != null && visualsToReveal.Count > 0)
 			{
-				bool isFullReveal = m_RevealVisuals.FindAll(v => visualsToReveal.Contains(v) || v.IsRevealed).Count == 0;
+				bool isFullReveal = m_RevealVisuals.FindAll(v => visualsToReveal.Contains(v) || v.IsRevealed).Count == m_RevealVisuals.Count;
 				visualsToReveal.ForEach(v => v.SetRevealMask(GetOppositePosition(v.NeighborPosition)));
 				yield return RevealParts(visualsToReveal, time, targetRatio, isFullReveal);
 			}

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TelraTia.Extensions.MonoBehaviours;
 using UnityEngine;
 
 [RequireComponent(typeof(Renderer))]

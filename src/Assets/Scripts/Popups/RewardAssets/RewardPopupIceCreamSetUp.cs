@@ -1,4 +1,3 @@
-using TelraTia.Extensions.MonoBehaviours;
 using UnityEngine;
 
 public class IceCreamContainerAssetSetUp : MonoBehaviour

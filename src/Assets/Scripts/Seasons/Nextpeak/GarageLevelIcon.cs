@@ -60,7 +60,7 @@ public class GarageLevelIcon : LevelIcon
 	public void SetEnabled(bool enable, bool lockActive)
 	{
 		gameObject.SetActive(enable);
-		m_Lock.ToggleLock(lockActive, showEffects: false, sound: false);
+		m_Lock.ToggleLock(lockActive, showParticles: false);
 		m_AlternateProps.ForEach(p => p.gameObject.SetActive(!enable));
 		m_IsActive = enable;
 	}    
@@ -78,7 +78,7 @@ public class GarageLevelIcon : LevelIcon
 
     public void Unlock(System.Action onDone=null)
 	{
-		m_Lock.ToggleLock(false, showEffects: true, sound: false);
+		m_Lock.ToggleLock(false, showParticles: true);
 
 		if (m_LevelState == LevelIcon.eLevelState.LOCKED)
 		{

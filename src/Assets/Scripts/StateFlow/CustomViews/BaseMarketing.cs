@@ -1,6 +1,4 @@
 using TelraTia.FlowState;
-using TelraTia.Services.ChartBoost;
-using TelraTia.Services.RateThisApp;
 
 public class BaseMarketing
 {

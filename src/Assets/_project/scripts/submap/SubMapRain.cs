@@ -1,5 +1,4 @@
 using UnityEngine;
-using TelraTia.Audio;
 using TelraTia.Extensions;
 
 public class SubMapRain : MonoBehaviour

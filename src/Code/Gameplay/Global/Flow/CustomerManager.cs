@@ -126,7 +126,7 @@ public class CustomerManager : MonoBehaviour
 
         m_WaveController.Initialize( customerWaves, QueueUpCustomer, OnAllWavesComplete );
 
-        if ( TieredOptimizationHelper.GetDeviceClass() != ePerformanceTier.LowEnd )
+        if ( TieredOptimizationHelper.GetDeviceClass() != TieredOptimizationHelper.eDeviceClass.LOW_END )
         {
             m_BackgroundCustomerPool.Initialize( m_BackgroundBaseCustomer, m_BackgroundCustomerPoolAnchor, OnCustomerAddedToPool );
             m_BackgroundController = Instantiate( Resources.Load<BackgroundCustomerController>( string.Format( BACKGROUND_CUSTOMER_CONTROLLER_FORMAT, characterId.ToString() ) ) );
@@ -332,7 +332,7 @@ public class CustomerManager : MonoBehaviour
         }
         yield return new WaitForSeconds( POOL_FILL_TIME );
 
-        if ( TieredOptimizationHelper.GetDeviceClass() != ePerformanceTier.LowEnd && m_BackgroundCustomerPool.ItemsInPool.Count < m_BackgroundCustomerPoolAmount )
+        if ( TieredOptimizationHelper.GetDeviceClass() != TieredOptimizationHelper.eDeviceClass.LOW_END && m_BackgroundCustomerPool.ItemsInPool.Count < m_BackgroundCustomerPoolAmount )
         { 
             m_BackgroundCustomerPool.PopulatePool( 1 );
             restartTimer = true;

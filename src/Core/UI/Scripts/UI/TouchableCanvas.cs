@@ -130,7 +130,7 @@ namespace TelraTia.Drawing
 
 				// Apply the touch offset to the world position.
 				worldPosition = new Vector3(worldPosition.x + m_TouchOffset.x, worldPosition.y + m_TouchOffset.y, worldPosition.z);
-				m_TexturePositions[fingerId] = WorldPositionToTexturePosition(worldPosition, camera, ref isInsideTexture);
+				m_TexturePositions[fingerId] = WorldPositionToTexturePosition(worldPosition, camera, out isInsideTexture);
 			}
 
 			return m_TexturePositions[fingerId];

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TelraTia.TMPro;
 using TMPro;
 
 /// <summary>

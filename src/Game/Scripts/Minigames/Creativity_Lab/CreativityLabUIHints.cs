@@ -1,6 +1,5 @@
 using UnityEngine;
 using TelraTia.Extensions;
-using TelraTia.TMPro;
 using TMPro;
 
 /// <summary>

@@ -20,7 +20,8 @@ public class MapNode : Subject
         NONE,
         NORMAL,
         CHEST,
-        GARAGE
+        GARAGE,
+        NO_LEVEL = NONE
     }
 
     public enum eNeighborPositions
@@ -36,7 +37,8 @@ public class MapNode : Subject
         LOCKED,
         PARTIAL,
         REVEALING,
-        REVEALED
+        REVEALED,
+        UNKNOWN = LOCKED
     }
 
     #endregion // Enums
@@ -384,7 +386,7 @@ public class MapNode : Subject
         UpdateLevelIcon(character, state, immediate, onDone);
     }
 
-    public virtual void ResetProgression(eCharacterId character, int targetIndex)
+    public virtual void ResetProgression(eCharacterId character, int targetIndex = -1)
     {
         SetSharedMaterial(m_LockedSharedMaterial);
         m_RevealState = eRevealState.LOCKED;

@@ -3,7 +3,6 @@ using System.Collections;
 using System;
 using TelraTia.Voiceovers;
 using TelraTia.Extensions;
-using TelraTia.StoreFront.Views;
 
 public class CreativityLabScrollController : MonoBehaviour, ITouchable
 {

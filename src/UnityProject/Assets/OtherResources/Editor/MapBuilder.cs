@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using TelraTia.JsonUtilities;
-using UnityEditor;
 using UnityEngine;
 
 public class MapBuilder : MonoBehaviour

@@ -122,7 +122,7 @@ public class ApplianceHandle : ApplianceButton
         {
             UpdateHandleAnimation();
 
-            m_AnimationRatio -= Time.deltaTime * m_DownAnimSpeed;
+            m_AnimationRatio -= Time.deltaTime * m_ReturnAnimSpeed;
             if (m_AnimationRatio < 0)
             {
                 m_AnimationRatio = 0;

@@ -9,7 +9,8 @@ public class TransformToRatio : MonoBehaviour
 	{
 		iPhone_16_9,
 		iPhone_3_2,
-		iPad_4_3
+		iPad_4_3,
+		iPhoneX_Landscape
 	}
 	
 	[SerializeField]
@@ -31,6 +32,8 @@ public class TransformToRatio : MonoBehaviour
 		// search the list for local scale and local position data
 		
 		int idxFound = m_RatioTransforms.FindIndex (x => GetClosestScreenRatio ((int)x.m_ScreenSize.x, (int)x.m_ScreenSize.y) == deviceRatio);
+		if( idxFound == -1 && deviceRatio == eScreenRatio.iPhoneX_Landscape )
+			idxFound = m_RatioTransforms.FindIndex (x => GetClosestScreenRatio ((int)x.m_ScreenSize.x, (int)x.m_ScreenSize.y) == eScreenRatio.iPhone_16_9);
 
 		if( idxFound != -1 )
 		{
@@ -49,7 +52,9 @@ public class TransformToRatio : MonoBehaviour
 	public static eScreenRatio GetClosestScreenRatio (int width, int height)
 	{
 		float w_h_aspect = (float)width / (float)height;
-		if (Mathf.Abs(w_h_aspect - 16.0f/9.0f) <= Mathf.Abs(w_h_aspect - 3.0f/2.0f))
+		if (Mathf.Abs(w_h_aspect - 19.5f/9.0f) < Mathf.Abs(w_h_aspect - 16.0f/9.0f))
+			return eScreenRatio.iPhoneX_Landscape;
+		else if (Mathf.Abs(w_h_aspect - 16.0f/9.0f) <= Mathf.Abs(w_h_aspect - 3.0f/2.0f))
 			return eScreenRatio.iPhone_16_9;
 		else if (Mathf.Abs(w_h_aspect - 3.0f/2.0f) <= Mathf.Abs(w_h_aspect - 4.0f/3.0f))
 			return eScreenRatio.iPhone_3_2;

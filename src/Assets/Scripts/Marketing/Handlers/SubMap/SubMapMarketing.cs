@@ -1,5 +1,4 @@
 using UnityEngine;
-using BudgeMarketing;
 
 public class SubMapMarketing : BaseMarketing {
     private const string HOME_VIEW_KEY = "PAUSE_POPUP";

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using TelraTia.Extensions;
-using TelraTia.Utilities;
 
 /// <summary>
 /// Handling for hints that have single path of movement. 

@@ -1,4 +1,3 @@
-using TelraTia.Time;
 using UnityEngine;
 
 public class SubMapContext : Context

@@ -1,4 +1,5 @@
 using UnityEngine;
+using TelraTia.Extensions;
 using System.Collections;
 using System.Collections.Generic;
 

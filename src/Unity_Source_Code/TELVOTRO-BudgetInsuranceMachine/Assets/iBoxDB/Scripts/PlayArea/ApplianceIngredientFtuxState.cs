@@ -1,5 +1,6 @@
 using UnityEngine;
 using TelraTia.Voiceovers;
+using VoiceoverResources = TelraTia.Voiceovers.VoiceoverResources;
 
 public class ApplianceIngredientFtuxState : ApplianceTreatBuildingFtuxState
 {

@@ -6,7 +6,7 @@ using System.Linq;
 
 public class SubMapProgression : MonoBehaviour
 {
-	public enum eProgressionState { INITIALIZE = 0, INTRO, REVEAL_FIRST, REVEAL_NEW, POST_REVEAL }
+	public enum eProgressionState { INITIALIZE = 0, INTRO, REVEAL_FIRST, REVEAL_NEW, POST_REVEAL, COMPLETE = INITIALIZE, HIDE_NEW = INITIALIZE }
 
 	public const float NODE_REVEAL_TIME 		= 1.0f;
 	private const string REWARD_PREFAB_PATH 	= "Prefabs/Payoffs/SubmapReward_{0}";

@@ -159,7 +159,7 @@ public class MultiPathHint : HandHint {
     }
     // Continue with the next path if possible
     else {
-      Hint(null);
+      Hint(OnHintStarted);
     }
   }
 

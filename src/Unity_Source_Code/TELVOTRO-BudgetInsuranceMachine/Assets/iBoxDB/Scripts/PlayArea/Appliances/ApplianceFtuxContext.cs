@@ -1,5 +1,4 @@
 using UnityEngine;
-using TelraTia.Game;
 using System.Collections.Generic;
 
 public class ApplianceFtuxContext : InGameFtuxContext

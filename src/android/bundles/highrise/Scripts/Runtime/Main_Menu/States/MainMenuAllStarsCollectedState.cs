@@ -47,7 +47,7 @@ public class MainMenuAllStarsCollectedState : MainMenuState
 		base.OnBegin();
 
 		// Only play this one time.
-		if(!SaveManager.Instance.Load(DIALOGUE_ID) && (AchievementManager.Instance.GetNumberOfStars() == (AchievementManager.Instance.GetNumberOfLevels()*3)))
+		if(!SaveManager.Instance.Load(DIALOGUE_ID, false) && (AchievementManager.Instance.GetNumberOfStars() == (AchievementManager.Instance.GetNumberOfLevels()*3)))
 		{
 			m_MainMenuContext.MainMenu.StopVOTimer();
 

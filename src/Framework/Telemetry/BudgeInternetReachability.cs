@@ -1,0 +1,2 @@
+// BudgeInternetReachability is the game's LandanoInternetReachability under its other name.
+global using BudgeInternetReachability = LandanoInternetReachability;

@@ -1,0 +1,143 @@
+// Stand-in for UnityEngine.Resources: data files from the Resources folder beside the build; missing art is a blank placeholder.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+
+namespace UnityEngine
+{
+    public class ResourceRequest : AsyncOperation
+    {
+        internal Object m_Asset;
+        public Object asset { get { return m_Asset; } }
+    }
+
+    public static class Resources
+    {
+        static readonly string[] TextExtensions = { ".xml", ".json", ".txt", ".bytes", ".csv", ".html", ".htm", ".yaml", ".yml", ".fnt", ".md" };
+        static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
+
+        static string Root { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
+
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (path == null) return null;
+            Type type = systemTypeInstance ?? typeof(Object);
+            path = path.Replace('\\', '/').Trim('/');
+            string key = type.FullName + "|" + path.ToLowerInvariant();
+            if (s_Cache.TryGetValue(key, out Object cached) && cached != null) return cached;
+            Object asset = LoadFile(FindFiles(path), path, type) ?? Placeholder(path, type);
+            if (asset != null) s_Cache[key] = asset;
+            return asset;
+        }
+
+        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
+        public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
+        public static Object[] LoadAll(string path, Type systemTypeInstance)
+        {
+            string dir = FindDirectory((path ?? "").Replace('\\', '/').Trim('/'));
+            List<Object> list = new List<Object>();
+            if (dir == null) return list.ToArray();
+            foreach (string file in Directory.GetFiles(dir, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))
+            {
+                string rel = Path.ChangeExtension(Path.GetRelativePath(Root, file), null).Replace('\\', '/');
+                Object o = LoadFile(new[] { file }, rel, systemTypeInstance);
+                if (o != null && systemTypeInstance.IsInstanceOfType(o)) list.Add(o);
+            }
+            return list.ToArray();
+        }
+
+        public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
+        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
+        public static ResourceRequest LoadAsync(string path, Type type)
+        {
+            ResourceRequest r = new ResourceRequest { m_Asset = Load(path, type) };
+            r.Complete();
+            return r;
+        }
+
+        public static void UnloadAsset(Object assetToUnload)
+        {
+            foreach (var pair in s_Cache.Where(p => ReferenceEquals(p.Value, assetToUnload)).ToList()) s_Cache.Remove(pair.Key);
+        }
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            AsyncOperation op = new AsyncOperation();
+            op.Complete();
+            return op;
+        }
+        internal static void Reset() { s_Cache.Clear(); }
+
+        // ---- files ----
+        static string FindDirectory(string path)
+        {
+            string dir = Root;
+            if (!Directory.Exists(dir)) return null;
+            foreach (string part in path.Split('/', StringSplitOptions.RemoveEmptyEntries))
+            {
+                string next = Directory.GetDirectories(dir).FirstOrDefault(d => string.Equals(Path.GetFileName(d), part, StringComparison.OrdinalIgnoreCase));
+                if (next == null) return null;
+                dir = next;
+            }
+            return dir;
+        }
+        static string[] FindFiles(string path)
+        {
+            int slash = path.LastIndexOf('/');
+            string dir = FindDirectory(slash < 0 ? "" : path.Substring(0, slash));
+            if (dir == null) return new string[0];
+            string file = path.Substring(slash + 1);
+            return Directory.GetFiles(dir).Where(f => string.Equals(Path.GetFileNameWithoutExtension(f), file, StringComparison.OrdinalIgnoreCase)
+                || string.Equals(Path.GetFileName(f), file, StringComparison.OrdinalIgnoreCase)).OrderBy(f => f, StringComparer.Ordinal).ToArray();
+        }
+
+        static Object LoadFile(string[] files, string path, Type type)
+        {
+            string name = Path.GetFileName(path);
+            foreach (string f in files)
+            {
+                string ext = Path.GetExtension(f).ToLowerInvariant();
+                if (ext == ".meta") continue;
+                bool text = TextExtensions.Contains(ext);
+                if (text && type.IsAssignableFrom(typeof(TextAsset))) return new TextAsset(name, File.ReadAllBytes(f));
+                if (ext == ".json" && typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
+                {
+                    string json = File.ReadAllText(f);
+                    return ScriptableObject.Create(type, so => { so.name = name; JsonUtility.FromJsonOverwrite(json, so); });
+                }
+            }
+            return null;
+        }
+
+        // A blank asset of the asked type: an empty prefab (GameObject, with the component when one is asked),
+        // a fresh ScriptableObject, or a blank engine asset (texture, sprite, clip, material ...). Data files stay null.
+        static Object Placeholder(string path, Type type)
+        {
+            string name = Path.GetFileName(path);
+            if (type == typeof(Object) || type == typeof(GameObject)) return new GameObject(name, true);
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                if (type.IsAbstract || typeof(Transform).IsAssignableFrom(type)) return null;
+                GameObject go = new GameObject(name, true);
+                return go.AddComponent(type);
+            }
+            if (typeof(ScriptableObject).IsAssignableFrom(type))
+                return type.IsAbstract ? null : ScriptableObject.Create(type, so => so.name = name);
+            if (type == typeof(TextAsset)) return null;
+            Type concrete = type;
+            if (concrete.IsAbstract)
+                concrete = typeof(Resources).Assembly.GetTypes().Where(t => type.IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null)
+                    .OrderBy(t => Depth(t)).ThenBy(t => t.Name, StringComparer.Ordinal).FirstOrDefault();
+            if (concrete == null) return null;
+            Object o;
+            try { o = (Object)Activator.CreateInstance(concrete, true); }
+            catch (MissingMethodException) { o = (Object)RuntimeHelpers.GetUninitializedObject(concrete); o.AssignNewId(); }
+            o.name = name;
+            return o;
+        }
+        static int Depth(Type t) { int d = 0; for (; t != null; t = t.BaseType) d++; return d; }
+    }
+}
