@@ -79,7 +79,7 @@ public class CustomerData {
 			}
 
 			if (hashtable.Contains("Treat Type") && hashtable.ContainsKey("Requests")) {
-				STRING requestValidationDetails = validationDetails + ", customerId=" + (STRING)m_CustomerID;
+				STRING requestValidationDetails = validationDetails + ", customerId=" + (m_CustomerID != null ? (STRING)m_CustomerID : null);
 				try {
 					eTreatType treatType = (eTreatType)hashtable["Treat Type"].ToString();
 					m_Request = new CustomerRequest(treatType, hashtable["Requests"], requestValidationDetails);

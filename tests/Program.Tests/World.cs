@@ -9,18 +9,30 @@ using Xunit;
 
 public abstract class World : IDisposable
 {
+    static readonly string SaveFolder = Path.Combine(Path.GetTempPath(), "ProgramTests", Guid.NewGuid().ToString("N"));
+
     protected World()
     {
         PlayerLoop.Reset();
         ResetGameSingletons();
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "ProgramTests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(Application.persistentDataPath);
+        // One save folder for the run (the game keeps paths it read once in statics), emptied before each test.
+        if (Directory.Exists(SaveFolder)) Directory.Delete(SaveFolder, true);
+        Directory.CreateDirectory(SaveFolder);
+        Application.persistentDataPath = SaveFolder;
         PlayerPrefs.DeleteAll();
         PlayerLoop.RethrowExceptions = true;
     }
 
     public void Dispose()
     {
+        PlayerLoop.Reset();
+        ResetGameSingletons();
+    }
+
+    /// <summary>Ends the app as a kill would and clears the world; the save folder stays for the next start.</summary>
+    protected static void Restart()
+    {
+        PlayerLoop.SendApplicationQuit();
         PlayerLoop.Reset();
         ResetGameSingletons();
     }
@@ -71,7 +83,11 @@ public abstract class World : IDisposable
             foreach (string name in new[] { "m_Instance", "s_Instance", "instance", "_instance", "m_instance" })
             {
                 FieldInfo f = t.GetField(name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null && f.FieldType == t && !f.IsInitOnly) f.SetValue(null, null);
+                if (f == null || f.FieldType != t || f.IsInitOnly) continue;
+                // Some of them null their static in a finalizer: keep the dropped one's from racing the next test's.
+                object old = f.GetValue(null);
+                if (old != null) GC.SuppressFinalize(old);
+                f.SetValue(null, null);
             }
         }
     }

@@ -269,6 +269,7 @@ public class EncryptedSaveFile
     m_Hashtable = JSONToHashtable(legacyJson);
 
     string hashtableJson = EncodeAsJSONString(m_Hashtable);
+    CreateDirectoriesIfNecessary();
     rSuccess &= WriteSaveData(hashtableJson);
     rSuccess &= Utils.CreateLocalFile(".BudgeGameFiles", "Data", hashtableJson);
     rSuccess &= SaveDataIsValid(ReadSaveData());

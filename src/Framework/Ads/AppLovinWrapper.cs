@@ -18,23 +18,6 @@ public class AppLovinWrapper : AdWrapper<AppLovinWrapper>
 	protected override void HandleAd( IOrderedEnumerable<AdConfig.AdEntry> sortedAds, Action<bool> callback )
 	{
 		base.HandleAd( sortedAds, callback );
-
-		AdConfig.AdEntry ad = sortedAds.FirstOrDefault();
-		if ( ad == null )
-		{
-			if ( callback != null )
-			{
-				callback( false );
-			}
-			return;
-		}
-
-		AppLovin.ShowInterstitial( ad.Location, ( placement, shown ) =>
-		{
-			if ( callback != null )
-			{
-				callback( shown );
-			}
-		} );
+		AdNetworkRequest.RequestFirst( sortedAds, callback, ( location, done ) => AppLovin.ShowInterstitial( location, ( placement, shown ) => done( shown ) ) );
 	}
 }

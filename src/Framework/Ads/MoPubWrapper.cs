@@ -18,23 +18,6 @@ public class MoPubWrapper : AdWrapper<MoPubWrapper>
 	protected override void HandleAd( IOrderedEnumerable<AdConfig.AdEntry> sortedAds, Action<bool> callback )
 	{
 		base.HandleAd( sortedAds, callback );
-
-		AdConfig.AdEntry ad = sortedAds.FirstOrDefault();
-		if ( ad == null )
-		{
-			if ( callback != null )
-			{
-				callback( false );
-			}
-			return;
-		}
-
-		MoPub.RequestInterstitialAd( ad.Location, ( adUnitId, loaded ) =>
-		{
-			if ( callback != null )
-			{
-				callback( loaded );
-			}
-		} );
+		AdNetworkRequest.RequestFirst( sortedAds, callback, ( location, done ) => MoPub.RequestInterstitialAd( location, ( adUnitId, loaded ) => done( loaded ) ) );
 	}
 }

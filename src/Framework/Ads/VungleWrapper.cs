@@ -18,23 +18,6 @@ public class VungleWrapper : AdWrapper<VungleWrapper>
 	protected override void HandleAd( IOrderedEnumerable<AdConfig.AdEntry> sortedAds, Action<bool> callback )
 	{
 		base.HandleAd( sortedAds, callback );
-
-		AdConfig.AdEntry ad = sortedAds.FirstOrDefault();
-		if ( ad == null )
-		{
-			if ( callback != null )
-			{
-				callback( false );
-			}
-			return;
-		}
-
-		Vungle.PlayAd( ad.Location, ( placement, played ) =>
-		{
-			if ( callback != null )
-			{
-				callback( played );
-			}
-		} );
+		AdNetworkRequest.RequestFirst( sortedAds, callback, ( location, done ) => Vungle.PlayAd( location, ( placement, played ) => done( played ) ) );
 	}
 }

@@ -113,6 +113,7 @@ public class Context : SubjectObserver
 
 	/// <summary>
 	/// Adds the State components of this object and its children to m_States and assigns this context to all of them.
+	/// States under a nested context (e.g. an appliance inside its tutorial) belong to that nearer context.
 	/// </summary>
 	protected void CollectStates()
 	{
@@ -126,7 +127,7 @@ public class Context : SubjectObserver
 		State[] states = GetComponentsInChildren<State>(true);
 		for (int i = 0; i < states.Length; ++i)
 		{
-			if (!m_States.Contains(states[i]))
+			if (!m_States.Contains(states[i]) && NearestContext(states[i]) == this)
 			{
 				m_States.Add(states[i]);
 			}
@@ -139,6 +140,22 @@ public class Context : SubjectObserver
 				m_States[i].AssignContext(this);
 			}
 		}
+	}
+
+	/// <summary>
+	/// The context on the state's object or its closest ancestor.
+	/// </summary>
+	private static Context NearestContext(State state)
+	{
+		for (Transform t = state.transform; t != null; t = t.parent)
+		{
+			Context context = t.GetComponent<Context>();
+			if (context != null)
+			{
+				return context;
+			}
+		}
+		return null;
 	}
 
 	/// <summary>

@@ -107,6 +107,10 @@ public class FlowManager : MonoBehaviour
 
 	private bool m_IsBusy = false;
 
+	// Counts the transitions; the one whose view is opening or gaining focus
+	private int m_TransitionId;
+	private int m_OpeningTransitionId = -1;
+
 	// Scene being loaded for a view
 	private string m_PendingSceneName;
 	private bool m_IsPendingSceneLoaded;
@@ -253,6 +257,7 @@ public class FlowManager : MonoBehaviour
 		m_LastUsedActionKey = string.Empty;
 
 		m_IsBusy = true;
+		m_TransitionId++;
 		StartCoroutine(GoToView(firstView, new Dictionary<string, object>(), null, LoadSceneMode.Additive, false, showLoadingScreen));
 	}
 
@@ -367,6 +372,12 @@ public class FlowManager : MonoBehaviour
 	public void OnViewOpenedOrFocusGained()
 	{
 		m_IsViewOpenedReported = true;
+
+		// The view is open: the transition's work is done, and the view may already trigger the next action
+		if (m_OpeningTransitionId == m_TransitionId)
+		{
+			m_IsBusy = false;
+		}
 	}
 
 	/// <summary>
@@ -387,6 +398,7 @@ public class FlowManager : MonoBehaviour
 		m_LastActiveViewKey = top != null ? top.Node.Key : string.Empty;
 		m_LastUsedActionKey = actionKey;
 		m_IsBusy = true;
+		m_TransitionId++;
 	}
 
 	private bool Close(string actionKey, Dictionary<string, object> flowParameters, Action onDone, LoadSceneMode loadSceneMode)
@@ -433,6 +445,8 @@ public class FlowManager : MonoBehaviour
 	/// </summary>
 	private IEnumerator GoToView(ViewNode target, Dictionary<string, object> parameters, Action onDone, LoadSceneMode loadSceneMode, bool addToHistory, bool useLoadingScreen)
 	{
+		int transition = m_TransitionId;
+
 		for (int i = m_ViewStack.Count - 1; i >= 0; i--)
 		{
 			ViewEntry entry = m_ViewStack[i];
@@ -487,7 +501,7 @@ public class FlowManager : MonoBehaviour
 
 		yield return OpenView(TopEntry, parameters);
 
-		EndTransition(onDone);
+		EndTransition(onDone, transition);
 	}
 
 	/// <summary>
@@ -495,6 +509,8 @@ public class FlowManager : MonoBehaviour
 	/// </summary>
 	private IEnumerator OpenPopup(ViewNode target, Dictionary<string, object> parameters, Action onDone)
 	{
+		int transition = m_TransitionId;
+
 		ViewEntry below = TopEntry;
 
 		if (below != null && below.View != null)
@@ -507,7 +523,7 @@ public class FlowManager : MonoBehaviour
 		yield return LoadView(target, parameters, LoadSceneMode.Additive);
 		yield return OpenView(TopEntry, parameters);
 
-		EndTransition(onDone);
+		EndTransition(onDone, transition);
 	}
 
 	/// <summary>
@@ -515,6 +531,8 @@ public class FlowManager : MonoBehaviour
 	/// </summary>
 	private IEnumerator ClosePopup(ViewEntry popup, Dictionary<string, object> parameters, Action onDone)
 	{
+		int transition = m_TransitionId;
+
 		if (popup.View != null)
 		{
 			m_IsViewClosedReported = false;
@@ -530,11 +548,12 @@ public class FlowManager : MonoBehaviour
 		if (below != null && below.View != null)
 		{
 			m_IsViewOpenedReported = false;
+			m_OpeningTransitionId = m_TransitionId;
 			below.View.GainFocus(parameters);
 			yield return WaitForViewState(below, View.eStateId.OPENED);
 		}
 
-		EndTransition(onDone);
+		EndTransition(onDone, transition);
 
 		// Tell whoever opened the popup that it has been closed (e.g. a dialog's CLOSED_ACTION)
 		if (!string.IsNullOrEmpty(popup.Node.ClosedCallbackKey))
@@ -606,13 +625,18 @@ public class FlowManager : MonoBehaviour
 		}
 
 		m_IsViewOpenedReported = false;
+		m_OpeningTransitionId = m_TransitionId;
 		entry.View.OpenView(parameters);
 		yield return WaitForViewState(entry, View.eStateId.OPENED);
 	}
 
-	private void EndTransition(Action onDone)
+	private void EndTransition(Action onDone, int transition)
 	{
-		m_IsBusy = false;
+		if (transition == m_TransitionId)
+		{
+			m_IsBusy = false;
+		}
+
 		InvokeCallback(onDone);
 	}
 

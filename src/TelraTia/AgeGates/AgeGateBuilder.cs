@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 
 namespace TelraTia.AgeGates
@@ -97,6 +98,13 @@ namespace TelraTia.AgeGates
 			parameters[ RESULT_CALLBACK_PARAM_KEY ] = onResult;
 			parameters[ CLOSED_ACTION_PARAM_KEY ] = onClosed;
 
+			// A gate asked while the flow is still moving (e.g. from a view's OnViewOpened) opens once it is idle
+			if ( FlowManager.Instance.IsBusy )
+			{
+				FlowManager.Instance.StartCoroutine( ShowWhenFlowIsIdle( parameters ) );
+				return;
+			}
+
 			if ( !FlowManager.Instance.TriggerAction( AGE_GATE_ACTION_KEY, parameters ) )
 			{
 				OnClosed();
@@ -106,6 +114,19 @@ namespace TelraTia.AgeGates
 		#endregion
 
 		#region Private methods
+
+		private IEnumerator ShowWhenFlowIsIdle( Dictionary<string, object> parameters )
+		{
+			while ( !FlowManager.IsInstanceNull && FlowManager.Instance.IsBusy )
+			{
+				yield return null;
+			}
+
+			if ( FlowManager.IsInstanceNull || !FlowManager.Instance.TriggerAction( AGE_GATE_ACTION_KEY, parameters ) )
+			{
+				OnClosed();
+			}
+		}
 
 		private void OnResult( AgeGate.eResult result )
 		{

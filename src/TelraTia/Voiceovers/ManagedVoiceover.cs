@@ -243,6 +243,25 @@ namespace TelraTia.Voiceovers
 			Invoke(OnIgnore);
 		}
 
+		/// <summary>
+		/// Two plays are the same voiceover when they play the same resource: the manager finds a voiceover in its
+		/// pending, queued and disabled lists by this, so a voiceover played again during its disable period is ignored.
+		/// </summary>
+		public override bool Equals(object obj)
+		{
+			ManagedVoiceover other = obj as ManagedVoiceover;
+			if (ReferenceEquals(other, null))
+			{
+				return false;
+			}
+			return ReferenceEquals(other, this) || other.m_Resource == m_Resource;
+		}
+
+		public override int GetHashCode()
+		{
+			return ReferenceEquals(m_Resource, null) ? 0 : m_Resource.GetHashCode();
+		}
+
 		public override string ToString()
 		{
 			return string.Format("ManagedVoiceover({0})", m_Resource != null ? m_Resource.Name : "null");

@@ -89,7 +89,7 @@ namespace UnityEngine
             if (string.IsNullOrEmpty(json)) return null;
             if (typeof(MonoBehaviour).IsAssignableFrom(type) || typeof(ScriptableObject).IsAssignableFrom(type))
                 throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + "'.");
-            object obj = type.IsValueType ? Activator.CreateInstance(type) : Activator.CreateInstance(type, true);
+            object obj = NewInstance(type);
             using JsonDocument doc = JsonDocument.Parse(json, new JsonDocumentOptions { AllowTrailingCommas = true });
             obj = ReadObject(doc.RootElement, obj);
             return obj;
@@ -145,8 +145,23 @@ namespace UnityEngine
                 return list;
             }
             if (e.ValueKind != JsonValueKind.Object) return existing;
-            object target = existing ?? (type.IsValueType ? Activator.CreateInstance(type) : Activator.CreateInstance(type, true));
+            object target = existing ?? NewInstance(type);
             return ReadObject(e, target);
+        }
+
+        // Unity's serializer makes a class with no parameterless constructor without running one (its field initialisers do not run).
+        static object NewInstance(Type type)
+        {
+            if (type.IsValueType) return Activator.CreateInstance(type);
+            if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null) return Activator.CreateInstance(type, true);
+            return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+        }
+
+        // Stand-in only: a value of any serializable type (an array or List too) read from its JSON, for the prefab reader.
+        internal static object ReadValue(string json, Type type)
+        {
+            using JsonDocument doc = JsonDocument.Parse(json, new JsonDocumentOptions { AllowTrailingCommas = true });
+            return ReadValue(doc.RootElement, type, type.IsValueType ? Activator.CreateInstance(type) : null);
         }
     }
 }

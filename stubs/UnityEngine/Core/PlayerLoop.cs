@@ -110,11 +110,13 @@ namespace UnityEngine
             try { Resetting?.Invoke(); } catch (Exception e) { Debug.LogException(e); }
             bool rethrow = RethrowExceptions;
             RethrowExceptions = false;
-            foreach (GameObject go in GameObject.s_All.ToArray())
-                if (!go.m_Destroyed && go.m_Transform.m_Parent == null)
-                {
-                    try { go.DestroyNow(); } catch (Exception e) { Debug.LogException(e); }
-                }
+            // OnDestroy handlers may create objects (e.g. a lazy singleton's Instance): destroy those too.
+            for (int pass = 0; pass < 5 && GameObject.s_All.Any(go => !go.m_Destroyed); pass++)
+                foreach (GameObject go in GameObject.s_All.ToArray())
+                    if (!go.m_Destroyed && go.m_Transform.m_Parent == null)
+                    {
+                        try { go.DestroyNow(); } catch (Exception e) { Debug.LogException(e); }
+                    }
             foreach (ScriptableObject so in ScriptableObject.s_Live.ToArray())
             {
                 try { so.DestroyNow(); } catch (Exception e) { Debug.LogException(e); }

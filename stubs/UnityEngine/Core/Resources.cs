@@ -28,6 +28,7 @@ namespace UnityEngine
             Type type = systemTypeInstance ?? typeof(Object);
             path = path.Replace('\\', '/').Trim('/');
             string key = type.FullName + "|" + path.ToLowerInvariant();
+            if (s_Placed.TryGetValue(path.ToLowerInvariant(), out Object placed) && placed != null && type.IsInstanceOfType(placed)) return placed;
             if (s_Cache.TryGetValue(key, out Object cached) && cached != null) return cached;
             Object asset = LoadFile(FindFiles(path), path, type) ?? Placeholder(path, type);
             if (asset != null) s_Cache[key] = asset;
@@ -69,7 +70,12 @@ namespace UnityEngine
             op.Complete();
             return op;
         }
-        internal static void Reset() { s_Cache.Clear(); }
+        internal static void Reset() { s_Cache.Clear(); s_Placed.Clear(); }
+
+        // Stand-in only: the Player or a test puts an asset that the game's Resources folder would hold (a ScriptableObject
+        // made with CreateInstance, as the asset file would give it) at a path; Load answers it for any type it is.
+        static readonly Dictionary<string, Object> s_Placed = new Dictionary<string, Object>();
+        public static void Place(string path, Object asset) { s_Placed[(path ?? "").Replace('\\', '/').Trim('/').ToLowerInvariant()] = asset; }
 
         // ---- files ----
         static string FindDirectory(string path)
@@ -101,6 +107,11 @@ namespace UnityEngine
             {
                 string ext = Path.GetExtension(f).ToLowerInvariant();
                 if (ext == ".meta") continue;
+                if (ext == ".prefab" && (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
+                {
+                    GameObject prefab = Prefab.Build(File.ReadAllText(f), name);
+                    return type == typeof(Object) || type == typeof(GameObject) ? prefab : prefab.GetComponent(type);
+                }
                 bool text = TextExtensions.Contains(ext);
                 if (text && type.IsAssignableFrom(typeof(TextAsset))) return new TextAsset(name, File.ReadAllBytes(f));
                 if (ext == ".json" && typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
