@@ -47,6 +47,20 @@ public class FtuxTests : World, System.IDisposable
             Resources.Place("Voiceovers/" + key, vo);
         }
 
+        // The pulse tap hint the Resources folder holds: a particle pulse played on demand
+        GameObject pulse = new GameObject("PulseTapHint");
+        GameObject particles = Child(pulse, "Pulse");
+        particles.SetActive(false);
+        ParticleSystem.MainModule pulseMain = particles.AddComponent<ParticleSystem>().main;
+        pulseMain.playOnAwake = false;
+        particles.SetActive(true);
+        Resources.Place("Prefabs/Hints/PulseTapHint", pulse.AddComponent<PulseTapHint>());
+
+        // and the reminder bubble, holding the reminded item in its anchor
+        ReminderBubble reminder = new GameObject("ReminderBubble").AddComponent<ReminderBubble>();
+        Set(reminder, "m_ItemAnchor", Child(reminder.gameObject, "ItemAnchor").AddComponent<BoxCollider2D>());
+        Resources.Place("Prefabs/Hints/ReminderBubble", reminder);
+
         new GameObject("AppLauncher").AddComponent<AppLauncher>();
         Frames(3);
         CameraManager.Instance.MainCamera.orthographicSize = 384f;
@@ -66,10 +80,10 @@ public class FtuxTests : World, System.IDisposable
         Frames(5);
     }
 
-    /// <summary>Customers of a REGULAR treat asking for the given items, one at a time, as the level data would give them.</summary>
-    static LevelData Level(int customers, params string[] requests)
+    /// <summary>Customers of a treat asking for the given items, one at a time, as the level data would give them.</summary>
+    static LevelData Level(string treat, int customers, params string[] requests)
     {
-        string customer = "{\"Customer\":\"CUSTOMER_01\",\"Min Hearts\":0,\"Heart Depletion Time\":60,\"Delay\":0,\"Treat Type\":\"REGULAR\",\"Requests\":[\""
+        string customer = "{\"Customer\":\"CUSTOMER_01\",\"Min Hearts\":0,\"Heart Depletion Time\":60,\"Delay\":0,\"Treat Type\":\"" + treat + "\",\"Requests\":[\""
             + string.Join("\",\"", requests) + "\"]}";
         string json = "{\"L\":{\"Level ID\":\"TEST_1\",\"3 STARS\":60,\"SPECIAL EVENT\":false,\"waves\":[{\"Wave ID\":\"TEST_1_WAVE_1\",\"Max Customers\":1,\"Customers\":["
             + string.Join(",", System.Linq.Enumerable.Repeat(customer, customers)) + "]}]}}";
@@ -379,7 +393,7 @@ public class FtuxTests : World, System.IDisposable
     public void CoreTutorial_WalksThroughEachStepWithOnlyItsDispenser_AndIsSavedOnce()
     {
         Boot();
-        EnterLevel(Level(2, "VANILLA_ICE_CREAM", "STRAWBERRIES", "CHOCOLATE_SAUCE"));
+        EnterLevel(Level("REGULAR", 2, "VANILLA_ICE_CREAM", "STRAWBERRIES", "CHOCOLATE_SAUCE"));
         Seconds(3);
         CustomerSlot slot = OccupiedSlot();
         Assert.NotNull(slot);
@@ -427,7 +441,7 @@ public class FtuxTests : World, System.IDisposable
         Assert.True(SaveManager.Instance.Load(InGameCoreFtuxContext.SAVE_KEY_CORE_FTUX_COMPLETED, false));
 
         // The next level: no tutorial
-        EnterLevel(Level(1, "VANILLA_ICE_CREAM"));
+        EnterLevel(Level("REGULAR", 1, "VANILLA_ICE_CREAM"));
         Seconds(3);
         Assert.NotNull(OccupiedSlot());
         Assert.Null(m_Core.CurrentState);
@@ -438,7 +452,7 @@ public class FtuxTests : World, System.IDisposable
     {
         Boot();
         SaveManager.Instance.Save(InGameCoreFtuxContext.SAVE_KEY_CORE_FTUX_COMPLETED, true);
-        EnterLevel(Level(1, "VANILLA_ICE_CREAM"));
+        EnterLevel(Level("REGULAR", 1, "VANILLA_ICE_CREAM"));
         Seconds(3);
         Assert.Null(m_Core.CurrentState);
         CustomerSlot slot = OccupiedSlot();
@@ -467,5 +481,192 @@ public class FtuxTests : World, System.IDisposable
         Seconds(2);
         Assert.Null(m_Progression.CurrentState);
         Assert.True(SaveManager.Instance.Load(InGameProgressionFtuxContext.SAVE_KEY_PROGRESSION_FTUX_COMPLETED, false));
+    }
+
+    // ---- a soft-serve machine with its tutorial, as the truck prefab of the machine's first level holds it ----
+
+    static readonly Vector3 CUPS = new Vector3(-450, -250, 0), MACHINE = new Vector3(-250, -50, 0), BUTTON = new Vector3(-250, 80, 0);
+    TreatApplianceContext m_Machine;
+    ApplianceButton m_MachineButton;
+    SoftIceCreamFtuxContext m_MachineFtux;
+
+    void BuildSoftMachine(GameObject root, GameObject truck)
+    {
+        GameObject machineRoot = Child(truck, "SoftMachine");
+        m_MachineFtux = machineRoot.AddComponent<SoftIceCreamFtuxContext>();
+        Set(m_MachineFtux, "m_TreatType", "SOFT");
+        CupDispenser(machineRoot);
+        m_Machine = Machine(machineRoot, "Machine", MACHINE, BUTTON, out m_MachineButton);
+
+        // The machine's tutorial
+        FtuxState<WaitForNewRequestState>(machineRoot, "WAIT_FOR_NEW_REQUEST_OF_TYPE_STATE", "TREAT_CONTAINER_FTUX_STATE");
+        FtuxState<ApplianceTreatContainerFtuxState>(machineRoot, "TREAT_CONTAINER_FTUX_STATE", "APPLIANCE_INGREDIENT_STATE");
+        Set(FtuxState<ApplianceIngredientFtuxState>(machineRoot, "APPLIANCE_INGREDIENT_STATE", "APPLIANCE_DISPENSING_FTUX_STATE"), "m_IngredientType", "FLAVOUR");
+        FtuxState<StartDispensingFtuxState>(machineRoot, "APPLIANCE_DISPENSING_FTUX_STATE", "APPLIANCE_TO_PREP_AREA_FTUX_STATE");
+        FtuxState<ApplianceToPrepAreaFtuxState>(machineRoot, "APPLIANCE_TO_PREP_AREA_FTUX_STATE", "FTUX_COMPLETED_STATE");
+        FtuxState<FtuxCompleteState>(machineRoot, "FTUX_COMPLETED_STATE", null);
+    }
+
+    /// <summary>The waffle-cup dispenser of the SOFT treat, and the treat's progression on the machines' root.</summary>
+    static void CupDispenser(GameObject machineRoot)
+    {
+        GameObject cups = At(Child(machineRoot, "CupDispenser"), CUPS);
+        GameObject cup = Item(cups, "WaffleCup");
+        TreatContainer container = cup.AddComponent<TreatContainer>();
+        Set(container, "m_TreatType", "SOFT");
+        Set(container, "m_NumFlavoursAllowed", 2);
+        Set(container, "m_FoodItemId", "WAFFLE_CUP");
+        FoodItem.sTreatSpecificSlot cupSlots = new FoodItem.sTreatSpecificSlot(eTreatType.SOFT);
+        cupSlots.m_FoodItemSlots.Add(new FoodItemSlot(Child(cup, "Flavour1").transform, eFoodItemType.FLAVOUR));
+        cupSlots.m_FoodItemSlots.Add(new FoodItemSlot(Child(cup, "Flavour2").transform, eFoodItemType.FLAVOUR));
+        Set(container, "m_ChildSlots", new List<FoodItem.sTreatSpecificSlot> { cupSlots });
+        Set(container, "m_DefaultDragEndAction", DraggableItem.eDragEndAction.MOVE_BACK);
+        Dispenser cupDispenser = cups.AddComponent<Dispenser>();
+        Set(cupDispenser, "m_ItemToDispense", container);
+        TreatTypeProgression treat = machineRoot.AddComponent<TreatTypeProgression>();
+        Set(treat, "m_TreatType", "SOFT");
+        Set(treat, "m_DispenserType", "SOFT");
+        Set(treat, "m_TreatDispenser", cupDispenser);
+    }
+
+    /// <summary>A soft-serve machine: a drop zone, a cup slot, two flavour slots, its button and its states.</summary>
+    static TreatApplianceContext Machine(GameObject parent, string name, Vector3 position, Vector3 buttonPosition, out ApplianceButton applianceButton)
+    {
+        GameObject machine = At(Child(parent, name), position);
+        machine.AddComponent<BoxCollider2D>().size = new Vector2(120, 120);
+        TreatApplianceContext context = machine.AddComponent<TreatApplianceContext>();
+        Set(context, "m_TreatType", "SOFT");
+        Set(context, "m_AcceptedContainerType", "SOFT");
+        Set(context, "m_DropZone", machine.AddComponent<DropZone>());
+        Set(context, "m_TreatSlot", new FoodItemSlot(Child(machine, "CupAnchor").transform, eFoodItemType.TREAT));
+        List<ApplianceItemSlot> ingredients = new List<ApplianceItemSlot>();
+        for (int i = 0; i < 2; i++)
+        {
+            ApplianceItemSlot slot = new ApplianceItemSlot();
+            GameObject anchor = Child(machine, "Ingredient" + i);
+            anchor.AddComponent<ApplianceSlotHandler>();
+            Set(slot, "m_Anchor", anchor.transform);
+            Set(slot, "m_AcceptedType", "FLAVOUR");
+            ingredients.Add(slot);
+        }
+        Set(context, "m_IngredientSlots", ingredients);
+        GameObject button = At(Child(machine, "Button"), buttonPosition);
+        button.AddComponent<BoxCollider2D>().size = new Vector2(40, 40);
+        applianceButton = button.AddComponent<ApplianceButton>();
+        Set(MachineState<ApplianceAddContainerState>(machine, "ADDCONTAINER_STATE"), "m_ApplianceButton", applianceButton);
+        Set(MachineState<ApplianceAddIngredientsState>(machine, "ADDINGREDIENTS_STATE"), "m_ApplianceButton", applianceButton);
+        Set(MachineState<ApplianceWaitForInputState>(machine, "WAITFORINPUT_STATE"), "m_ApplianceButton", applianceButton);
+        ApplianceDispensingState dispensing = MachineState<ApplianceDispensingState>(machine, "DISPENSING_STATE");
+        Set(dispensing, "m_OverlayLayers", new List<GameObject>());
+        Set(dispensing, "m_NextApplianceStateId", "ADDCONTAINER_STATE");
+        return context;
+    }
+
+    static T MachineState<T>(GameObject machine, string id) where T : ApplianceState
+    {
+        T state = Child(machine, id).AddComponent<T>();
+        state.m_ApplianceStateId = id;
+        return state;
+    }
+
+    /// <summary>Boots with the core and progression tutorials done and the soft-serve machine earned (its crate opened and shown).</summary>
+    void BootWithSoftMachine()
+    {
+        Boot();
+        SaveManager.Instance.Save(InGameCoreFtuxContext.SAVE_KEY_CORE_FTUX_COMPLETED, true);
+        SaveManager.Instance.Save(InGameProgressionFtuxContext.SAVE_KEY_PROGRESSION_FTUX_COMPLETED, true);
+        SupplyDropRewardInfo crate = AchievementManager.Instance.GetSupplyDropRewardsForCharacter(eCharacterId.STRAWBERRY).Find(r => r.RewardContent.Contains("Soft"));
+        crate.Achievement.IsCompleted = true;
+        crate.HasBeenRevealed = true;
+        m_AddToScene = BuildSoftMachine;
+    }
+
+    static void Tap(Vector3 world)
+    {
+        Camera camera = CameraManager.Instance.MainCamera;
+        Input.SetMouse(camera.WorldToScreenPoint(world), true);
+        Frames(1);
+        Input.SetMouse(camera.WorldToScreenPoint(world), false);
+        Frames(2);
+    }
+
+    [Fact]
+    public void ApplianceTutorial_WalksThroughContainerIngredientsDispensingAndPrepArea_AndIsSaved()
+    {
+        BootWithSoftMachine();
+        EnterLevel(Level("SOFT", 1, "VANILLA_ICE_CREAM", "STRAWBERRY_ICE_CREAM"));
+        Seconds(3);
+        Assert.NotNull(OccupiedSlot());
+
+        // Container: the hand goes from the cups to the machine; the prep station does not take it
+        Assert.Equal("TREAT_CONTAINER_FTUX_STATE", StateOf(m_MachineFtux));
+        Assert.Equal((CUPS.x, MACHINE.x), (HandPath().from.x, HandPath().to.x));
+        Drag(CUPS, PREP);
+        Assert.Null(m_Prep.TreatSlot.Item);
+        Drag(CUPS, MACHINE);
+        Assert.NotNull(m_Machine.TreatSlot.Item);
+        Frames(2);
+
+        // Ingredients: both flavours into the machine
+        Assert.Equal("APPLIANCE_INGREDIENT_STATE", StateOf(m_MachineFtux));
+        Assert.Contains(HandPath().from.x, new[] { VANILLA.x, STRAWBERRY.x });
+        Drag(VANILLA, MACHINE);
+        Drag(STRAWBERRY, MACHINE);
+        Frames(2);
+
+        // Dispensing: a tapping hand on the machine's button, done when the machine has made the treat
+        Assert.Equal("APPLIANCE_DISPENSING_FTUX_STATE", StateOf(m_MachineFtux));
+        TapHint tap = Get<TapHint>(SingletonComponent<HintManager>.Instance, "m_HandTapHint");
+        Assert.True(tap.IsPlaying);
+        Assert.Equal(BUTTON, tap.transform.position);
+        Tap(BUTTON);
+        Assert.Equal("APPLIANCE_DISPENSING_FTUX_STATE", StateOf(m_MachineFtux));
+        Seconds(6);
+
+        // To the prep area: the hand goes from the machine to the prep station
+        Assert.Equal("APPLIANCE_TO_PREP_AREA_FTUX_STATE", StateOf(m_MachineFtux));
+        TreatContainer treat = m_Machine.TreatSlot.Item as TreatContainer;
+        Assert.Equal(2, treat.FoodItems.Count);
+        Assert.Equal((MACHINE.x, PREP.x), (HandPath().from.x, HandPath().to.x));
+        Drag(MACHINE, PREP);
+        Assert.Same(treat, m_Prep.TreatSlot.Item);
+        Frames(3);
+        Assert.Null(m_MachineFtux.CurrentState);
+        Assert.True(SaveManager.Instance.Load(SoftIceCreamFtuxContext.SAVE_KEY_SOFT_ICECREAM_FTUX_COMPLETED, false));
+    }
+
+    static readonly Vector3 RIGHT_MACHINE = new Vector3(350, 100, 0), RIGHT_BUTTON = new Vector3(350, 230, 0);
+
+    [Fact]
+    public void DoubleAppliance_TapOnDisabledButton_HintsTheOtherAppliance()
+    {
+        BootWithSoftMachine();
+        SaveManager.Instance.Save(SoftIceCreamFtuxContext.SAVE_KEY_SOFT_ICECREAM_FTUX_COMPLETED, true);
+        m_AddToScene = (root, truck) =>
+        {
+            BuildSoftMachine(root, truck);
+            TreatApplianceContext right = Machine(m_MachineFtux.gameObject, "RightMachine", RIGHT_MACHINE, RIGHT_BUTTON, out ApplianceButton rightButton);
+            DoubleApplianceOnTapHintManager manager = m_MachineFtux.gameObject.AddComponent<DoubleApplianceOnTapHintManager>();
+            Set(manager, "m_ApplianceButtonLeft", m_MachineButton);
+            Set(manager, "m_ApplianceContextLeft", m_Machine);
+            Set(manager, "m_ApplianceButtonRight", rightButton);
+            Set(manager, "m_ApplianceContextRight", right);
+        };
+        EnterLevel(Level("SOFT", 1, "VANILLA_ICE_CREAM", "STRAWBERRY_ICE_CREAM"));
+        Seconds(3);
+        Assert.Null(m_MachineFtux.CurrentState);
+
+        // The left machine is ready to make the treat; the right one's button is tapped while it has nothing
+        Drag(CUPS, MACHINE);
+        Drag(VANILLA, MACHINE);
+        Drag(STRAWBERRY, MACHINE);
+        Frames(2);
+        Assert.True(m_MachineButton.IsEnabled);
+        PulseTapHint pulse = Get<PulseTapHint>(SingletonComponent<HintManager>.Instance, "m_PulseTapHint");
+        ParticleSystem particles = pulse.GetComponentInChildren<ParticleSystem>();
+        Assert.False(particles.isPlaying);
+        Tap(RIGHT_BUTTON);
+        Assert.True(particles.isPlaying);
+        Assert.Equal((BUTTON.x, BUTTON.y), (pulse.transform.position.x, pulse.transform.position.y));
     }
 }

@@ -22,9 +22,9 @@ public class LabTests : World
 
     static readonly Vector3 SCROLLER = new Vector3(-450, 0, 0), COUNTER = new Vector3(150, -150, 0), BELT = new Vector3(0, 250, 0);
 
-    /// <summary>Starts the app as the Player does and opens the lab through the flow, filling its scene when it loads.</summary>
     bool m_Started;
 
+    /// <summary>Starts the app as the Player does (once) and opens the lab through the flow, filling its scene when it loads.</summary>
     void OpenLab(Dictionary<string, object> parameters = null)
     {
         if (!m_Started)
@@ -409,7 +409,7 @@ public class LabTests : World
         Vector3 prep = m_Counter.Find("PrepStation").position;
         Drag(m_Counter.Find("Attach_Item_ShelfLeft").position, prep);
         Drag(m_Counter.Find("Attach_Flavour01").position, prep);
-        Assert.Equal(1, m_Counter.Find("PrepStation").GetComponent<PrepStation>().TreatSlot.Item.GetComponent<TreatContainer>().FoodItems.Count);
+        Assert.Single(m_Counter.Find("PrepStation").GetComponent<PrepStation>().TreatSlot.Item.GetComponent<TreatContainer>().FoodItems);
         Drag(prep, plate.TreatAnchor.position);
     }
 
@@ -548,17 +548,13 @@ public class LabTests : World
         List<EatingController> eating = Get<List<EatingController>>(m_Customers, "m_ActiveEatingControllers");
         Assert.Single(eating);
         CreativityLabCustomer customer = eating[0].Customer;
-        TelraTia.Drawing.CanvasEvaluation evaluation = Get<TelraTia.Drawing.CanvasEvaluation>(eating[0], "m_EatingCanvasEvaluation");
-        int bites = 0;
-        for (int i = 0; i < 600 && eating.Count > 0 && plate.IsSlotFilled; i++)
-        {
-            Frames(1);
-            if (evaluation.IsCompleted) bites++;
-        }
+        for (int i = 0; i < 600 && plate.IsSlotFilled; i++) Frames(1);
+        // it walked up to the plate brought to the middle of the belt
+        Assert.Equal(m_Belt.CenterPoint.position.x - 50f, customer.transform.position.x, 1);
         Assert.False(plate.IsSlotFilled, "the treat is eaten");
         Assert.False(File.Exists(thumbnail), "its images are gone");
         Seconds(5);
         Assert.Empty(eating);
-        Assert.False(customer.gameObject.activeInHierarchy && customer.transform.position.x < 600, "the customer walked off");
+        Assert.Contains(customer, Get<MonoBehaviourPool<CreativityLabCustomer>>(m_Customers, "m_CustomerPool").ItemsInPool);
     }
 }

@@ -63,20 +63,32 @@ namespace UnityEngine
         internal bool InWorld { get { return !m_Destroyed && !Root.m_IsAsset; } }
 
         // Brings every object of this subtree in line with its active state: Awake/OnEnable or OnDisable.
+        // The whole hierarchy turns live (or dead) at once, as in Unity; then its components hear of it, parents first.
         internal void RefreshLive()
+        {
+            List<GameObject> changed = new List<GameObject>();
+            CollectLiveChanges(changed);
+            foreach (GameObject go in changed)
+            {
+                bool live = go.m_Live;
+                foreach (Component c in go.m_Components.ToArray())
+                {
+                    if (c.m_Destroyed || c.m_GameObject != go || go.m_Live != live) continue;
+                    if (live) c.OnBecameLive(); else c.OnBecameDead();
+                }
+            }
+        }
+
+        void CollectLiveChanges(List<GameObject> changed)
         {
             bool live = InWorld && activeInHierarchy;
             if (live != m_Live)
             {
                 m_Live = live;
-                foreach (Component c in m_Components.ToArray())
-                {
-                    if (c.m_Destroyed || c.m_GameObject != this || m_Live != live) continue;
-                    if (live) c.OnBecameLive(); else c.OnBecameDead();
-                }
+                changed.Add(this);
             }
             foreach (Transform child in m_Transform.m_Children.ToArray())
-                if (!child.m_Destroyed) child.m_GameObject.RefreshLive();
+                if (!child.m_Destroyed) child.m_GameObject.CollectLiveChanges(changed);
         }
 
         internal void MoveToScene(SceneData scene)
