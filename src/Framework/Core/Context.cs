@@ -47,7 +47,11 @@ public class Context : SubjectObserver
 	{
 		if (m_CurrentState != null)
 		{
-			m_CurrentState.UpdateState();
+			// A state that is already done (e.g. by a tap earlier in the frame) is ended, not updated again.
+			if (!m_CurrentState.IsDone)
+			{
+				m_CurrentState.UpdateState();
+			}
 			CheckCurrentStateDone();
 		}
 	}
@@ -56,7 +60,10 @@ public class Context : SubjectObserver
 	{
 		if (m_CurrentState != null)
 		{
-			m_CurrentState.LateUpdateState();
+			if (!m_CurrentState.IsDone)
+			{
+				m_CurrentState.LateUpdateState();
+			}
 			CheckCurrentStateDone();
 		}
 	}

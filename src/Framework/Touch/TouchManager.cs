@@ -35,6 +35,7 @@ public class TouchManager : SingletonComponent<TouchManager>
 	private Vector2						m_HitCachePosition		= Vector2.zero;
 	private HashSet<Collider2D>			m_HitColliders			= new HashSet<Collider2D>();
 	private List<Vector3>				m_HitWorldPoints		= new List<Vector3>();
+	private List<int>					m_HitCullingMasks		= new List<int>();
 
 	#endregion
 
@@ -181,7 +182,8 @@ public class TouchManager : SingletonComponent<TouchManager>
 
 	/// <summary>
 	/// Whether a screen position is on the handler's owner: on one of its enabled colliders, seen through
-	/// the main camera or another active camera. An owner without colliders covers the whole screen.
+	/// the main camera or another active camera that renders the collider's layer (a map object is not
+	/// touched through the GUI camera). An owner without colliders covers the whole screen.
 	/// </summary>
 	internal bool HitTest(TouchHandler handler, Vector2 screenPosition)
 	{
@@ -221,7 +223,7 @@ public class TouchManager : SingletonComponent<TouchManager>
 			for (int j = 0; j < m_HitWorldPoints.Count; j++)
 			{
 				Vector3 point = m_HitWorldPoints[j];
-				if (point.x >= bounds.min.x && point.x <= bounds.max.x && point.y >= bounds.min.y && point.y <= bounds.max.y)
+				if ((m_HitCullingMasks[j] & (1 << collider.gameObject.layer)) != 0 && point.x >= bounds.min.x && point.x <= bounds.max.x && point.y >= bounds.min.y && point.y <= bounds.max.y)
 				{
 					return true;
 				}
@@ -501,7 +503,8 @@ public class TouchManager : SingletonComponent<TouchManager>
 	}
 
 	/// <summary>
-	/// The colliders under a screen position, seen through the main camera and every other active camera.
+	/// The colliders under a screen position, seen through the main camera and every other active camera;
+	/// each camera sees only the layers it renders (its culling mask).
 	/// </summary>
 	private void ComputeHits(Vector2 screenPosition)
 	{
@@ -514,6 +517,7 @@ public class TouchManager : SingletonComponent<TouchManager>
 		m_HitCachePosition	= screenPosition;
 		m_HitColliders.Clear();
 		m_HitWorldPoints.Clear();
+		m_HitCullingMasks.Clear();
 
 		List<Camera> cameras = new List<Camera>();
 		Camera mainCamera = Camera.main;
@@ -537,8 +541,9 @@ public class TouchManager : SingletonComponent<TouchManager>
 		{
 			Vector3 worldPoint = cameras[i].ScreenToWorldPoint(screenPoint);
 			m_HitWorldPoints.Add(worldPoint);
+			m_HitCullingMasks.Add(cameras[i].cullingMask);
 
-			Collider2D[] hits = Physics2D.OverlapPointAll(new Vector2(worldPoint.x, worldPoint.y));
+			Collider2D[] hits = Physics2D.OverlapPointAll(new Vector2(worldPoint.x, worldPoint.y), cameras[i].cullingMask);
 			if (hits == null)
 			{
 				continue;
