@@ -257,8 +257,9 @@ public class LabTests : World
             Set(slot, "m_AcceptedType", "TREAT");
             Set(plate, "m_TreatSlot", slot);
             Set(plate, "m_Camera", Child(plateObj, "Camera").AddComponent<Camera>());
+            // The layers showing the treat's captures: unit quads over the drop zone, which the plate scales to each capture
             foreach (string layer in new[] { "Front", "Middle", "Back" })
-                Set(plate, "m_" + layer + "Renderer", Child(plateObj, layer).AddComponent<MeshRenderer>());
+                Set(plate, "m_" + layer + "Renderer", Quad(Child(drop, layer), 1, 1));
             m_Plates.Add(plate);
         }
         Set(belt, "m_ScrollItemController", scroll);
@@ -532,14 +533,34 @@ public class LabTests : World
         Assert.Equal(scroll.CenterPoint.position.x, plate.transform.position.x, 1);
     }
 
+    /// <summary>Watches a subject's notifications.</summary>
+    class Watcher : IObserver
+    {
+        public object Args;
+        public void OnNotify(ISubject subject, object args) { Args = args; }
+    }
+
+    const int TREAT_TOP_ROW = 229;
+
+    /// <summary>A treat plated on an earlier visit, as the gallery keeps it: a 128x256 capture, opaque up to row 229, clear above.</summary>
+    static void SavedTreat(int plateIndex)
+    {
+        Texture2D capture = new Texture2D(128, 256, TextureFormat.ARGB32, false);
+        for (int y = 0; y < 256; y++)
+            for (int x = 0; x < 128; x++)
+                capture.SetPixel(x, y, y <= TREAT_TOP_ROW && Mathf.Abs(x - 63.5f) < 40 ? new Color(1f, 0.9f, 0.7f, 1f) : Color.clear);
+        new GalleryItemData(plateIndex, capture, null);
+    }
+
     [Fact]
     public void CallingACustomer_ThePooledCustomerEatsTheTreatBiteByBite_AndThePlateIsCleared()
     {
+        // The stand-in's cameras draw nothing, so a treat plated now captures blank: eat one the gallery kept
+        SavedTreat(0);
         OpenLab();
-        BuildCounter();
         PlateScrollDataItem plate = m_Plates[0];
-        PlateVanillaCone(plate);
-        Seconds(2);
+        Assert.True(plate.IsSlotFilled, "the plate shows the gallery's treat");
+        Seconds(1);
         Assert.True(m_Chain.IsShown, "an edible plate shows the chain");
         string thumbnail = Path.Combine(Application.persistentDataPath, "Gallery", "Thumbnail_0.png");
         Assert.True(File.Exists(thumbnail));
@@ -547,11 +568,29 @@ public class LabTests : World
         Tap(m_Chain.transform.position);
         List<EatingController> eating = Get<List<EatingController>>(m_Customers, "m_ActiveEatingControllers");
         Assert.Single(eating);
-        CreativityLabCustomer customer = eating[0].Customer;
-        for (int i = 0; i < 600 && plate.IsSlotFilled; i++) Frames(1);
+        EatingController controller = eating[0];
+        CreativityLabCustomer customer = controller.Customer;
+        TelraTia.Drawing.CanvasEvaluation evaluation = Get<TelraTia.Drawing.CanvasEvaluation>(controller, "m_EatingCanvasEvaluation");
+        Watcher eaten = new Watcher();
+        Get<EatingCanvas>(controller, "m_EatingCanvas").RegisterObserver(eaten);
+        List<float> bites = new List<float>();
+        for (int i = 0; i < 600 && plate.IsSlotFilled; i++)
+        {
+            Frames(1);
+            float y = Get<Vector3>(controller, "m_Cursor").y;
+            if (Get<Vector3>(controller, "m_TopLeft") != Vector3.zero && (bites.Count == 0 || bites[bites.Count - 1] != y)) bites.Add(y);
+        }
         // it walked up to the plate brought to the middle of the belt
         Assert.Equal(m_Belt.CenterPoint.position.x - 50f, customer.transform.position.x, 1);
+        // bite by bite, 30 apart, from the top of the treat down, until the canvas evaluation found it eaten
+        Assert.Equal(plate.TreatAnchor.position.y + TREAT_TOP_ROW, bites[0], 1);
+        Assert.True(bites.Count >= 5, "several bites: " + bites.Count);
+        for (int i = 1; i < bites.Count; i++) Assert.Equal(bites[i - 1] - 30f, bites[i], 1);
+        Assert.True(evaluation.IsCompleted, "the canvas evaluation completed");
+        Assert.Same(evaluation, eaten.Args);
+        Assert.True(bites[bites.Count - 1] > plate.TreatAnchor.position.y, "the evaluation, not the plate's bottom, ended the meal");
         Assert.False(plate.IsSlotFilled, "the treat is eaten");
+        Assert.False(plate.MiddleRenderer.gameObject.activeSelf);
         Assert.False(File.Exists(thumbnail), "its images are gone");
         Seconds(5);
         Assert.Empty(eating);

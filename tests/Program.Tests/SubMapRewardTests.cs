@@ -126,6 +126,9 @@ public class SubMapRewardTests : SubMapScene
         RunUntil(crate, "REVEAL_CREATIVITY_LAB");
         Assert.Null(level2.Reward);
         Assert.Equal(2, SaveManager.Instance.Load(CreativityLabButton.LAB_UNSEEN_REWARDS_KEY, 0));
+        // The lab's Berrykin celebrates and slides away; then the crate is gone and the play button is back
+        RunUntil(crate, null);
+        Assert.NotEqual(ConfirmationButton.eState.HIDDEN, m_Scene.Confirm.State);
 
         // Saved: after a relaunch the crate is opened and no longer lands on its level
         Relaunch();

@@ -63,6 +63,29 @@ public class SubMapTests : SubMapScene
     }
 
     [Fact]
+    public void CompletingTheLevelBeforeTheGarageRevealsTheGarageThenTheRoadPastIt_AndSavesIt()
+    {
+        Launch();
+        // Levels 1-2 done and level 3 just played; every other character's starter content is done
+        SaveProgress(2);
+        foreach (eCharacterId character in STRAWBERRY.Values)
+            if (character != STRAWBERRY) SaveManager.Instance.SetPreGarageContentComplete(character, true);
+        AchievementManager.Instance.CompleteLevel(STRAWBERRY, 2, 3);
+        SaveManager.Instance.SetLastPlayedLevel(STRAWBERRY, new MapNode.LevelInfo(MapNode.eLevelType.NORMAL, 2));
+        OpenSubMap();
+        Assert.Equal(MapNode.eRevealState.LOCKED, m_Scene.Garage.RevealState);
+
+        // The road to the garage (and the chest beside level 3) is revealed, then the road past the garage; the states end
+        RunStates();
+        Assert.Equal(LevelIcon.eLevelState.TO_DO, m_Scene.Garage.LevelIcon.LevelState);
+        Assert.Equal(MapNode.eRevealState.PARTIAL, m_Scene.Levels[3].RevealState);
+        Assert.True(SaveManager.Instance.GetPreGarageContentComplete(STRAWBERRY));
+        Assert.True(SaveManager.Instance.Load("FREE_CONTENT_COMPLETE", false));
+        Assert.Equal(LevelIcon.eLevelState.TO_DO, AchievementManager.Instance.GetPreviousLevelState(STRAWBERRY, MapNode.eLevelType.GARAGE, 0));
+        Assert.Equal(MapNode.eLevelType.GARAGE, SaveManager.Instance.GetLastPlayedLevel(STRAWBERRY).Type);
+    }
+
+    [Fact]
     public void TappingALevelDrivesTheTruckThereAndThePlayButtonStartsIt()
     {
         Launch();

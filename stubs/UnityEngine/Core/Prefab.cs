@@ -78,8 +78,8 @@ namespace UnityEngine
                 if (target == null) throw new ArgumentException("Prefab path not found: " + path);
                 return type == typeof(GameObject) ? target.gameObject : type == typeof(Transform) ? target : (object)target.GetComponent(type);
             }
-            // An asset held inline (e.g. an Animator's controller with its clips): a new one with the given members.
-            if (typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject) && value.ValueKind == JsonValueKind.Object)
+            // An asset held inline (e.g. an Animator's controller with its clips, a clip's events): a new one with the given members.
+            if ((typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject) || type == typeof(AnimationEvent)) && value.ValueKind == JsonValueKind.Object)
             {
                 object asset = Activator.CreateInstance(type, true);
                 foreach (JsonProperty p in value.EnumerateObject())
@@ -92,7 +92,7 @@ namespace UnityEngine
                 }
                 return asset;
             }
-            if (type.IsArray && value.ValueKind == JsonValueKind.Array && typeof(Object).IsAssignableFrom(type.GetElementType()))
+            if (type.IsArray && value.ValueKind == JsonValueKind.Array && (typeof(Object).IsAssignableFrom(type.GetElementType()) || type.GetElementType() == typeof(AnimationEvent)))
             {
                 JsonElement[] items = value.EnumerateArray().ToArray();
                 Array array = Array.CreateInstance(type.GetElementType(), items.Length);

@@ -445,7 +445,9 @@ public class MapNode : Subject
 
             this.StartStoppableCoroutine(RevealCoroutine(startPosition, revealTargets, revealNodes, time, onDone: onDone, particle: particle));
 
-            m_RevealState = eRevealState.REVEALING;
+            // The active garage's reveal ends at once (RevealCoroutine skips its timed mask): keep the state it ended in
+            if (!(this.m_LevelIcon is GarageLevelIcon && (this.m_LevelIcon as GarageLevelIcon).IsActive))
+                m_RevealState = eRevealState.REVEALING;
 
         }
         else if (onDone != null)
