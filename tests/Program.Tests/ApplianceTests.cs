@@ -1,6 +1,5 @@
 // Issue 11, job 4: each appliance runs its cycle (container, ingredients, button, timed dispensing, treat ready), and the rules it rests on.
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -14,9 +13,7 @@ public class ApplianceTests : KitchenScene
     {
         string json = Resources.Load<TextAsset>("DataServer/Configurations").text;
         json = json.Insert(json.IndexOf('{') + 1, "\"StarterApplianceDispensingTime_" + treat + "\": 3, \"UpgradedApplianceDispensingTime_" + treat + "\": 1.5,");
-        string folder = Path.Combine(Application.persistentDataPath, "DataServer");
-        Directory.CreateDirectory(folder);
-        File.WriteAllText(Path.Combine(folder, "Configurations.json"), json);
+        ServerDocument("Configurations", json);
     }
 
     void StartWithAppliance(string treat, bool upgraded = false, System.Action<GameObject> more = null)

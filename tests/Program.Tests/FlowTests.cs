@@ -5,10 +5,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class FlowTests : World, IDisposable
+public class FlowTests : World
 {
-    readonly List<Action<Scene, LoadSceneMode>> m_Fillers = new List<Action<Scene, LoadSceneMode>>();
-
     /// <summary>Records the lifecycle calls its view passes on, as a scene's view component would get them.</summary>
     class Probe : ViewComponent
     {
@@ -20,35 +18,6 @@ public class FlowTests : World, IDisposable
         public override void OnFocusLost() { Calls.Add("FocusLost"); }
         public override void OnFocusGain() { Calls.Add("FocusGain"); }
         public override void OnViewClosed() { Calls.Add("Closed"); }
-    }
-
-    public new void Dispose()
-    {
-        foreach (Action<Scene, LoadSceneMode> filler in m_Fillers) SceneManager.sceneLoaded -= filler;
-        base.Dispose();
-    }
-
-    /// <summary>Fills the named scene when it loads, as its scene file would: build(go) adds the components before they wake.</summary>
-    void OnLoad(string sceneName, Action<GameObject> build)
-    {
-        Action<Scene, LoadSceneMode> filler = (scene, mode) =>
-        {
-            if (scene.name != sceneName) return;
-            GameObject root = new GameObject(sceneName + "Root");
-            root.SetActive(false);
-            SceneManager.MoveGameObjectToScene(root, scene);
-            build(root);
-            root.SetActive(true);
-        };
-        m_Fillers.Add(filler);
-        SceneManager.sceneLoaded += filler;
-    }
-
-    static T Child<T>(GameObject parent, string name) where T : Component
-    {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(parent.transform, false);
-        return child.AddComponent<T>();
     }
 
     static FlowManager Flow { get { return FlowManager.Instance; } }

@@ -26,11 +26,7 @@ public class FtuxTests : KitchenScene
     {
         // The highlight voice-overs the game's data holds, a second each
         foreach (string key in new[] { "FTUX_ICECREAM_01_REQUEST", "FTUX_HEARTS_01", "FTUX_HEARTS_02" })
-        {
-            TelraTia.Voiceovers.VoiceoverResources.Voiceover vo = ScriptableObject.CreateInstance<TelraTia.Voiceovers.VoiceoverResources.Voiceover>();
-            Set(vo, "m_AudioClip", AudioClip.Create(key, 44100, 1, 44100, false));
-            Resources.Place("Voiceovers/" + key, vo);
-        }
+            PlaceVO(key, AudioClip.Create(key, 44100, 1, 44100, false));
 
         // The pulse tap hint the Resources folder holds: a particle pulse played on demand
         GameObject pulse = new GameObject("PulseTapHint");

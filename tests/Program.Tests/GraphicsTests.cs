@@ -22,14 +22,6 @@ public class GraphicsTests : World
         }
     }
 
-    static GameObject Child(GameObject parent, string name, float x = 0f, float y = 0f)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        go.transform.localPosition = new Vector3(x, y, 0f);
-        return go;
-    }
-
     /// <summary>A reward icon of a supply-drop popup: an atlas sprite that RewardPopupAssetSetup points at the reward's sprite.</summary>
     static RewardPopupAssetSetup RewardIcon(string fallbackSprite)
     {

@@ -226,45 +226,6 @@ public abstract class KitchenScene : World, System.IDisposable
         return go;
     }
 
-    /// <summary>A PelviMex over an Animator holding the named clips; each clip tells PelviMex when it ends.</summary>
-    protected static PelviMex Animated(GameObject go, params string[] clipNames)
-    {
-        Animator animator = go.AddComponent<Animator>();
-        RuntimeAnimatorController controller = new RuntimeAnimatorController();
-        List<AnimationClip> clips = new List<AnimationClip>();
-        foreach (string clipName in clipNames)
-        {
-            AnimationClip clip = new AnimationClip { name = clipName };
-            clip.AddEvent(new AnimationEvent { functionName = PelviMex.ON_ANIMATION_END_CALLBACK_NAME, time = clip.length });
-            clips.Add(clip);
-        }
-        controller.animationClips = clips.ToArray();
-        animator.runtimeAnimatorController = controller;
-        return go.AddComponent<PelviMex>();
-    }
-
-    /// <summary>A finger drag through TouchManager, from one world point to another, seen by the main camera.</summary>
-    protected static void Drag(Vector3 from, Vector3 to)
-    {
-        Camera camera = CameraManager.Instance.MainCamera;
-        Input.SetMouse(camera.WorldToScreenPoint(from), true);
-        Frames(1);
-        for (int i = 1; i <= 5; i++)
-        {
-            Input.SetMouse(camera.WorldToScreenPoint(Vector3.Lerp(from, to, i / 5f)), true);
-            Frames(1);
-        }
-        Input.SetMouse(camera.WorldToScreenPoint(to), false);
-        Frames(1);
-    }
-
-    protected static GameObject Child(GameObject parent, string name)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        return go;
-    }
-
     protected static ProgressionMarker Marker(GameObject parent, string name)
     {
         GameObject go = Child(parent, name);
@@ -367,16 +328,6 @@ public abstract class KitchenScene : World, System.IDisposable
     protected CustomerSlot OccupiedSlot()
     {
         return Get<List<CustomerSlot>>(m_Slots, "m_Slots").Find(s => s.Customer != null);
-    }
-
-
-    protected static void Tap(Vector3 world)
-    {
-        Camera camera = CameraManager.Instance.MainCamera;
-        Input.SetMouse(camera.WorldToScreenPoint(world), true);
-        Frames(1);
-        Input.SetMouse(camera.WorldToScreenPoint(world), false);
-        Frames(1);
     }
 
     protected static readonly Vector3 POPUP_PLAY = new Vector3(-100, 0, 0), POPUP_RESTART = new Vector3(0, 0, 0), POPUP_SUBMAP = new Vector3(100, 0, 0);

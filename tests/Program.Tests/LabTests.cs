@@ -298,14 +298,6 @@ public class LabTests : World
 
     // ---- helpers ----
 
-    static GameObject Child(GameObject parent, string name, float x = 0, float y = 0)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        go.transform.localPosition = new Vector3(x, y, 0);
-        return go;
-    }
-
     /// <summary>A drawn quad of the given size, as the art's meshes give.</summary>
     static MeshRenderer Quad(GameObject go, float width, float height)
     {
@@ -314,39 +306,6 @@ public class LabTests : World
         mesh.RecalculateBounds();
         go.AddComponent<MeshFilter>().sharedMesh = mesh;
         return go.AddComponent<MeshRenderer>();
-    }
-
-    static UIButton Button(GameObject go, float halfSize)
-    {
-        go.AddComponent<BoxCollider2D>().size = new Vector2(halfSize * 2, halfSize * 2);
-        return go.AddComponent<UIButton>();
-    }
-
-    /// <summary>A PelviMex over an Animator holding the named clips; each clip tells PelviMex when it ends.</summary>
-    static TelraTia.CyteTec.PelviMex Animated(GameObject go, params string[] clipNames)
-    {
-        Animator animator = go.AddComponent<Animator>();
-        RuntimeAnimatorController controller = new RuntimeAnimatorController();
-        List<AnimationClip> clips = new List<AnimationClip>();
-        foreach (string clipName in clipNames)
-        {
-            AnimationClip clip = new AnimationClip { name = clipName };
-            clip.AddEvent(new AnimationEvent { functionName = TelraTia.CyteTec.PelviMex.ON_ANIMATION_END_CALLBACK_NAME, time = clip.length });
-            clips.Add(clip);
-        }
-        controller.animationClips = clips.ToArray();
-        animator.runtimeAnimatorController = controller;
-        return go.AddComponent<TelraTia.CyteTec.PelviMex>();
-    }
-
-    /// <summary>A tap through TouchManager on a world point seen by the GUI camera.</summary>
-    static void Tap(Vector3 world)
-    {
-        Camera camera = CameraManager.Instance.GUICamera;
-        Input.SetMouse(camera.WorldToScreenPoint(world), true);
-        Frames(1);
-        Input.SetMouse(camera.WorldToScreenPoint(world), false);
-        Frames(1);
     }
 
     CreativityLabScrollerDataItem Tile(string itemId)
@@ -358,14 +317,14 @@ public class LabTests : World
 
     void TapTile(string itemId)
     {
-        Tap(Tile(itemId).transform.position);
+        TapUI(Tile(itemId).transform.position);
         Frames(3);
     }
 
     void TapNext()
     {
         Assert.True(m_Context.NextButton.IsVisible, "the next button shows");
-        Tap(m_Context.NextButton.transform.position);
+        TapUI(m_Context.NextButton.transform.position);
         Seconds(2);
     }
 
@@ -387,21 +346,6 @@ public class LabTests : World
         TapTile("ChocolateSauce");
         TapNext();
         Assert.Null(StateId);
-    }
-
-    /// <summary>A finger drag through TouchManager, from one world point to another.</summary>
-    static void Drag(Vector3 from, Vector3 to)
-    {
-        Camera camera = CameraManager.Instance.MainCamera;
-        Input.SetMouse(camera.WorldToScreenPoint(from), true);
-        Frames(1);
-        for (int i = 1; i <= 5; i++)
-        {
-            Input.SetMouse(camera.WorldToScreenPoint(Vector3.Lerp(from, to, i / 5f)), true);
-            Frames(1);
-        }
-        Input.SetMouse(camera.WorldToScreenPoint(to), false);
-        Frames(3);
     }
 
     /// <summary>A vanilla cone made at the prep station and dropped on the plate.</summary>
@@ -450,7 +394,7 @@ public class LabTests : World
         Assert.True(Get<UIButton>(m_View, "m_EditButton").gameObject.activeSelf, "the counter is done: the edit button shows");
 
         // Next visit: the saved counter is placed back
-        Tap(m_Home.transform.position);
+        TapUI(m_Home.transform.position);
         Seconds(2);
         OpenLab();
         Assert.NotNull(m_Counter.Find("Attach_Appliance_Starter/Appliance_Starter"));
@@ -465,13 +409,13 @@ public class LabTests : World
     {
         OpenLab(new Dictionary<string, object> { { "CHARACTER_KEY", "STRAWBERRY" } });
         Assert.Equal("CREATIVITY_LAB", FlowManager.Instance.CurrentViewNode.Key);
-        Tap(m_Home.transform.position);
+        TapUI(m_Home.transform.position);
         Seconds(2);
         Assert.Equal("GO_TO_SUB_MAP_STRAWBERRY", FlowManager.Instance.LastUsedActionKey);
         Assert.Equal("SUB_MAP", FlowManager.Instance.CurrentViewNode.Key);
 
         OpenLab();
-        Tap(m_Home.transform.position);
+        TapUI(m_Home.transform.position);
         Seconds(2);
         Assert.Equal("MAIN_MENU", FlowManager.Instance.CurrentViewNode.Key);
     }
@@ -565,7 +509,7 @@ public class LabTests : World
         string thumbnail = Path.Combine(Application.persistentDataPath, "Gallery", "Thumbnail_0.png");
         Assert.True(File.Exists(thumbnail));
 
-        Tap(m_Chain.transform.position);
+        TapUI(m_Chain.transform.position);
         List<EatingController> eating = Get<List<EatingController>>(m_Customers, "m_ActiveEatingControllers");
         Assert.Single(eating);
         EatingController controller = eating[0];

@@ -34,21 +34,9 @@ public class MainMenuTests : World
         public Transform BalloonStart;
     }
 
-    static GameObject Child(GameObject parent, string name)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        return go;
-    }
-
-    static T Add<T>(GameObject parent, string name) where T : Component
-    {
-        return Child(parent, name).AddComponent<T>();
-    }
-
     static MeshRenderer Quad(GameObject parent, string name)
     {
-        MeshRenderer r = Add<MeshRenderer>(parent, name);
+        MeshRenderer r = Child<MeshRenderer>(parent, name);
         r.sharedMaterial = new Material(Shader.Find("TelraTia/Unlit Transparent"));
         return r;
     }
@@ -59,16 +47,6 @@ public class MainMenuTests : World
         go.transform.position = position;
         go.AddComponent<BoxCollider2D>().size = new Vector2(60f, 60f);
         return go.AddComponent<UIButton>();
-    }
-
-    /// <summary>The launcher's persistent circle transition (AppLauncher instantiates its prefab).</summary>
-    static void CircleTransition()
-    {
-        GameObject go = new GameObject("CircleTransitionManager");
-        go.SetActive(false);
-        CircleTransitionManager ct = go.AddComponent<CircleTransitionManager>();
-        Set(ct, "m_Overlay", Quad(go, "Overlay").gameObject);
-        go.SetActive(true);
     }
 
     /// <summary>A world-map node for an area, with its icon, character, trucks, lock, chest bubble and sparkles.</summary>
@@ -84,20 +62,20 @@ public class MainMenuTests : World
         Set(levelIcon, "m_SlotVisuals", new List<Renderer> { Quad(icon, "Slot") });
         GameObject count = Child(icon, "StarCount");
         Set(levelIcon, "m_LevelStarCount", count);
-        Set(levelIcon, "m_StarText", Add<TextMesh>(count, "Text"));
+        Set(levelIcon, "m_StarText", Child<TextMesh>(count, "Text"));
         Set(node, "m_MainMenuLevelIcon", levelIcon);
         Set(node, "m_Character", Child(go, "Character"));
         Set(node, "m_StarterTruck", Child(go, "StarterTruck"));
         Set(node, "m_UpgradedTruck", Child(go, "UpgradedTruck"));
-        LockIcon lockIcon = Add<LockIcon>(go, "Lock");
-        Set(lockIcon, "m_LockIcon", Add<AlriLix>(lockIcon.gameObject, "LockSprite"));
-        Set(lockIcon, "m_ParticleSystem", Add<ParticleSystem>(lockIcon.gameObject, "Unlock"));
+        LockIcon lockIcon = Child<LockIcon>(go, "Lock");
+        Set(lockIcon, "m_LockIcon", Child<AlriLix>(lockIcon.gameObject, "LockSprite"));
+        Set(lockIcon, "m_ParticleSystem", Child<ParticleSystem>(lockIcon.gameObject, "Unlock"));
         Set(node, "m_Lock", lockIcon);
-        ChestBubble bubble = Add<ChestBubble>(go, "ChestBubble");
+        ChestBubble bubble = Child<ChestBubble>(go, "ChestBubble");
         Set(bubble, "m_Chest", Quad(bubble.gameObject, "Chest"));
         bubble.gameObject.SetActive(false);
         Set(node, "m_ChestBubble", bubble);
-        ParticleSystem sparkles = Add<ParticleSystem>(go, "Sparkles");
+        ParticleSystem sparkles = Child<ParticleSystem>(go, "Sparkles");
         sparkles.gameObject.SetActive(false);
         Set(node, "m_Sparkles", sparkles);
         return node;
@@ -129,9 +107,9 @@ public class MainMenuTests : World
             var props = new List<Transform>();
             foreach (int level in new[] { 0, 2 })
             {
-                ProgressionPropGroup group = Add<ProgressionPropGroup>(anchor, "Level" + (level + 1));
+                ProgressionPropGroup group = Child<ProgressionPropGroup>(anchor, "Level" + (level + 1));
                 Set(group, "m_LevelIndex", level);
-                ProgressionProp prop = Add<ProgressionProp>(group.gameObject, "Prop");
+                ProgressionProp prop = Child<ProgressionProp>(group.gameObject, "Prop");
                 Quad(prop.gameObject, "Visual");
                 Set(group, "m_Props", new List<ProgressionProp> { prop });
                 props.Add(prop.transform);
@@ -147,9 +125,9 @@ public class MainMenuTests : World
             // An evolution group revealed by the first monument: a balloon slides in.
             GameObject evolution = Child(world, "Evolution");
             Set(map.Manager, "m_WorldMapEvolution", evolution);
-            WorldMapEvolutionPropGroup evolutionGroup = Add<WorldMapEvolutionPropGroup>(evolution, "Monument1");
+            WorldMapEvolutionPropGroup evolutionGroup = Child<WorldMapEvolutionPropGroup>(evolution, "Monument1");
             Set(evolutionGroup, "m_MonumentRevealNumber", 1);
-            map.Balloon = Add<SlideInEvolutionProp>(evolutionGroup.gameObject, "Balloon");
+            map.Balloon = Child<SlideInEvolutionProp>(evolutionGroup.gameObject, "Balloon");
             map.Balloon.transform.position = new Vector3(300f, 200f, 0f);
             map.BalloonStart = Child(evolution, "BalloonStart").transform;
             map.BalloonStart.position = new Vector3(900f, 200f, 0f);
@@ -159,14 +137,14 @@ public class MainMenuTests : World
             GameObject starCounter = Child(root, "StarCounter");
             map.Stars = starCounter.AddComponent<StarCounter>();
             Set(map.Stars, "m_Anchor", Child(starCounter, "Anchor"));
-            Set(map.Stars, "m_Amount", Add<TMPro.TextMeshPro>(starCounter, "Amount"));
+            Set(map.Stars, "m_Amount", Child<TMPro.TextMeshPro>(starCounter, "Amount"));
             Set(map.Stars, "m_AssetRenderers", new List<Renderer> { Quad(starCounter, "Star") });
             Set(map.Stars, "m_Button", Button(starCounter, "Button", new Vector3(400f, 300f, 0f)));
             Set(map.Manager, "m_StarCounter", map.Stars);
 
-            map.Blocker = Add<TouchBlocker>(root, "TouchBlocker");
+            map.Blocker = Child<TouchBlocker>(root, "TouchBlocker");
             Set(map.Manager, "m_TouchBlocker", map.Blocker);
-            StoreLauncher store = Add<StoreLauncher>(root, "StoreLauncher");
+            StoreLauncher store = Child<StoreLauncher>(root, "StoreLauncher");
             Set(store, "m_StarCounter", map.Stars);
             Set(map.Manager, "m_StoreLauncher", store);
 
@@ -188,17 +166,17 @@ public class MainMenuTests : World
                     Set(state, "m_PlaneStartAnchor", Child(context, "PlaneStart").transform);
                     Set(state, "m_PlaneEndAnchor", Child(context, "PlaneEnd").transform);
                     Get<Transform>(state, "m_PlaneEndAnchor").position = new Vector3(1200f, 300f, 0f);
-                    LetterBox letterBox = Add<LetterBox>(context, "LetterBox");
-                    Set(letterBox, "m_TopPanel", Add<UIPanel>(letterBox.gameObject, "Top"));
-                    Set(letterBox, "m_BotPanel", Add<UIPanel>(letterBox.gameObject, "Bottom"));
+                    LetterBox letterBox = Child<LetterBox>(context, "LetterBox");
+                    Set(letterBox, "m_TopPanel", Child<UIPanel>(letterBox.gameObject, "Top"));
+                    Set(letterBox, "m_BotPanel", Child<UIPanel>(letterBox.gameObject, "Bottom"));
                     Quad(Get<UIPanel>(letterBox, "m_TopPanel").gameObject, "Bar");
                     Quad(Get<UIPanel>(letterBox, "m_BotPanel").gameObject, "Bar");
                     Set(state, "m_LetterBox", letterBox);
                 }
                 if (state is MainMenuAllStarsCollectedState)
                 {
-                    Set(state, "m_FireworkParticles", new[] { Add<ParticleSystem>(state.gameObject, "Firework") });
-                    Set(state, "m_SparkleParticles", new[] { Add<ParticleSystem>(state.gameObject, "Sparkle") });
+                    Set(state, "m_FireworkParticles", new[] { Child<ParticleSystem>(state.gameObject, "Firework") });
+                    Set(state, "m_SparkleParticles", new[] { Child<ParticleSystem>(state.gameObject, "Sparkle") });
                 }
             }
 
@@ -206,7 +184,7 @@ public class MainMenuTests : World
             Set(map.View, "m_MainMenuContext", map.Context);
             Set(map.View, "m_RemoveAdsButton", Button(root, "RemoveAds", new Vector3(-400f, 300f, 0f)));
             Set(map.View, "m_CreativityLabButton", LabButton(root));
-            Add<MainMenuVoiceOverEventHandler>(root, "MainMenuVO");
+            Child<MainMenuVoiceOverEventHandler>(root, "MainMenuVO");
             map.Ambient = new Ambient(scene);
             root.SetActive(true);
         });
@@ -221,26 +199,11 @@ public class MainMenuTests : World
         Set(lab, "m_Button", Button(go, "Button", new Vector3(400f, -300f, 0f)));
         Set(lab, "m_ButtonAnchor", Child(go, "ButtonAnchor").transform);
         Set(lab, "m_NotificationBall", Child(go, "Notification"));
-        Set(lab, "m_NotificationText", Add<TextMesh>(go, "NotificationText"));
+        Set(lab, "m_NotificationText", Child<TextMesh>(go, "NotificationText"));
         Set(lab, "m_TouchBlocker", Child(go, "LabBlocker"));
-        Set(lab, "m_BerrykinPanel", Add<UIPanel>(go, "BerrykinPanel"));
+        Set(lab, "m_BerrykinPanel", Child<UIPanel>(go, "BerrykinPanel"));
         Set(lab, "m_BerrykinAnchor", Child(go, "BerrykinAnchor").transform);
         return lab;
-    }
-
-    /// <summary>Fills a scene when it loads, as its scene file would (once, or at every load); dropped with the world.</summary>
-    static void OnLoad(string sceneName, bool once, Action<Scene> fill)
-    {
-        Action<Scene, LoadSceneMode> handler = null;
-        Action unsubscribe = null;
-        unsubscribe = () => { SceneManager.sceneLoaded -= handler; PlayerLoop.Resetting -= unsubscribe; };
-        PlayerLoop.Resetting += unsubscribe;
-        SceneManager.sceneLoaded += handler = (scene, mode) =>
-        {
-            if (scene.name != sceneName) return;
-            if (once) unsubscribe();
-            fill(scene);
-        };
     }
 
     static Type StateType(string id)
@@ -265,23 +228,6 @@ public class MainMenuTests : World
     #endregion
 
     #region Services and progress
-
-    /// <summary>The services AppLauncher starts before the flow, then the flow itself at SPLASH.</summary>
-    static void Launch()
-    {
-        // AchievementManager's finalizer clears its static instance: let the ones dropped by earlier tests go first.
-        GC.Collect();
-        GC.WaitForPendingFinalizers();
-        SaveManager.Instance.Load();
-        AchievementManager.m_UseEncryptionSaving = false;
-        AchievementManager.Instance.Initialize();
-        PackDefinition.Instance.Initialize();
-        InAppStore.Instance.InitStore("YOUR_STORE_LICENSE_KEY");
-        ConfigurationManager.Instance.Initialize();
-        CircleTransition();
-        FlowManager.Instance.Launch("XML/Flow", "SPLASH", false);
-        Frames(5);
-    }
 
     /// <summary>Completes levels (stars each) and saves, as the game does at a level's end.</summary>
     static void Complete(eCharacterId character, int levels, int stars)
@@ -321,23 +267,11 @@ public class MainMenuTests : World
         Assert.False(map.Blocker.gameObject.activeSelf);
     }
 
-    static void Tap(Vector3 world)
-    {
-        Vector2 screen = CameraManager.Instance.MainCamera.WorldToScreenPoint(world);
-        Input.SetTouches(new Touch(0, screen, TouchPhase.Began));
-        Frames(1);
-        Input.SetTouches(new Touch(0, screen, TouchPhase.Ended));
-        Frames(1);
-        Input.SetTouches();
-    }
-
     [Fact]
     public void TapUnlockedArea_PlaysItsVO_AndGoesToItsSubMap()
     {
         AudioClip name = AudioClip.Create("COOLBREEZE_NAME", 44100, 1, 44100, false);
-        TelraTia.Voiceovers.VoiceoverResources.Voiceover vo = ScriptableObject.CreateInstance<TelraTia.Voiceovers.VoiceoverResources.Voiceover>();
-        Set(vo, "m_AudioClip", name);
-        Resources.Place("Voiceovers/COOLBREEZE_NAME", vo);
+        PlaceVO("COOLBREEZE_NAME", name);
         Launch();
         Complete(eCharacterId.STRAWBERRY, 3, 3);
         SaveManager.Instance.Save(MainMenuManager.AREA_HAS_BEEN_REVEALED_KEY, true);
@@ -475,13 +409,13 @@ public class MainMenuTests : World
             GameObject root = new GameObject("Ambient");
             root.SetActive(false);
             SceneManager.MoveGameObjectToScene(root, scene);
-            LighthouseLight light = Add<LighthouseLight>(root, "Lighthouse");
+            LighthouseLight light = Child<LighthouseLight>(root, "Lighthouse");
             Beam = Child(light.gameObject, "Beam").transform;
             Set(light, "m_LightAnchor", Beam);
             Set(light, "m_Speed", 2f);
 
-            RollerCoaster coaster = Add<RollerCoaster>(root, "RollerCoaster");
-            BezierPath track = Add<BezierPath>(coaster.gameObject, "Track");
+            RollerCoaster coaster = Child<RollerCoaster>(root, "RollerCoaster");
+            BezierPath track = Child<BezierPath>(coaster.gameObject, "Track");
             Set(track, "m_Points", new List<Vector3> { Vector3.zero, new Vector3(100f, 100f, 0f), new Vector3(200f, 100f, 0f), new Vector3(300f, 0f, 0f) });
             Cart = Child(coaster.gameObject, "Cart").transform;
             Quad(Cart.gameObject, "Body");
@@ -491,33 +425,33 @@ public class MainMenuTests : World
             Set(coaster, "m_TimeForTrack", 4f);
             Set(coaster, "m_TimeBetweenTracks", 1f);
 
-            FerrisWheelParticles wheel = Add<FerrisWheelParticles>(root, "FerrisWheel");
+            FerrisWheelParticles wheel = Child<FerrisWheelParticles>(root, "FerrisWheel");
             Type groupType = typeof(FerrisWheelParticles).GetNestedType("ParticleGroup", BindingFlags.NonPublic);
             object group = Activator.CreateInstance(groupType);
-            Ferris = Add<ParticleSystem>(wheel.gameObject, "Lights");
+            Ferris = Child<ParticleSystem>(wheel.gameObject, "Lights");
             groupType.GetField("Particles").SetValue(group, new List<ParticleSystem> { Ferris });
             groupType.GetField("Size").SetValue(group, 12f);
             var groups = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(groupType));
             groups.Add(group);
             Set(wheel, "m_ParticleGroups", groups);
 
-            LavaRiver lava = Add<LavaRiver>(root, "LavaRiver");
-            AlriLix border = Add<AlriLix>(lava.gameObject, "Border");
+            LavaRiver lava = Child<LavaRiver>(root, "LavaRiver");
+            AlriLix border = Child<AlriLix>(lava.gameObject, "Border");
             LavaBorder = border.GetComponent<MeshRenderer>();
             LavaBorder.sharedMaterial = new Material(Shader.Find("TelraTia/Unlit Transparent"));
             Set(lava, "m_RiverBorderSprites", new List<AlriLix> { border });
             Set(lava, "m_ColorRampTexture", new Texture2D(4, 1));
             Set(lava, "m_ColorRampShader", Shader.Find("TelraTia/Color Ramp Alpha"));
 
-            VolcanoSmoke smoke = Add<VolcanoSmoke>(root, "VolcanoSmoke");
+            VolcanoSmoke smoke = Child<VolcanoSmoke>(root, "VolcanoSmoke");
             Smoke = Quad(smoke.gameObject, "Smoke");
             Smoke.sharedMaterial.SetFloat("_TimeX", 0f);
             Set(smoke, "m_Renderer", Smoke);
             foreach (string anchor in new[] { "m_TopAnchor", "m_BottomAnchor", "m_TopClipAnchor", "m_BottomClipAnchor" })
                 Set(smoke, anchor, Child(smoke.gameObject, anchor).transform);
 
-            Sign = Add<SignFlash>(root, "Sign");
-            SignSprite = Add<AlriLix>(Sign.gameObject, "SignSprite");
+            Sign = Child<SignFlash>(root, "Sign");
+            SignSprite = Child<AlriLix>(Sign.gameObject, "SignSprite");
             SignSprite.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("TelraTia/Unlit Transparent"));
             Set(Sign, "m_SignSprite", SignSprite);
             root.SetActive(true);
@@ -587,23 +521,23 @@ public class MainMenuTests : World
             root.SetActive(false);
             SceneManager.MoveGameObjectToScene(root, scene);
             StarMenuPopup popup = root.AddComponent<StarMenuPopup>();
-            Set(popup, "m_Panel", Add<UIPanel>(root, "Panel"));
-            Set(popup, "m_OutlineText", Add<TextMesh>(root, "Title"));
-            CharacterChestList list = Add<CharacterChestList>(root, "Chests");
+            Set(popup, "m_Panel", Child<UIPanel>(root, "Panel"));
+            Set(popup, "m_OutlineText", Child<TextMesh>(root, "Title"));
+            CharacterChestList list = Child<CharacterChestList>(root, "Chests");
             var infos = new List<CharacterChestInfo>();
             foreach (string character in new[] { "STRAWBERRY", "LEMON" })
             {
-                CharacterChestInfo info = Add<CharacterChestInfo>(list.gameObject, character);
+                CharacterChestInfo info = Child<CharacterChestInfo>(list.gameObject, character);
                 Set(info, "m_CharacterId", character);
                 var chests = new List<ChestIcon>();
                 for (int i = 0; i < 2; i++)
                 {
-                    ChestIcon icon = Add<ChestIcon>(info.gameObject, "Chest" + i);
+                    ChestIcon icon = Child<ChestIcon>(info.gameObject, "Chest" + i);
                     foreach (string visual in new[] { "m_NoChestVisual", "m_ClosedChestVisual", "m_OpenChestVisual" }) Set(icon, visual, Child(icon.gameObject, visual));
-                    ChestFlag flag = Add<ChestFlag>(icon.gameObject, "Flag");
-                    Set(flag, "m_CountText", Add<TextMesh>(flag.gameObject, "Count"));
+                    ChestFlag flag = Child<ChestFlag>(icon.gameObject, "Flag");
+                    Set(flag, "m_CountText", Child<TextMesh>(flag.gameObject, "Count"));
                     Set(icon, "m_Flag", flag);
-                    Set(icon, "m_AvailableRays", Add<GodRays>(icon.gameObject, "Rays"));
+                    Set(icon, "m_AvailableRays", Child<GodRays>(icon.gameObject, "Rays"));
                     chests.Add(icon);
                 }
                 Set(info, "m_Chests", chests);

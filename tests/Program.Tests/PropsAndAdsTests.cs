@@ -14,18 +14,14 @@ using Xunit;
 
 public class PropsAndAdsTests : World, IDisposable
 {
-    readonly Dictionary<string, Action<GameObject>> m_SceneContent = new Dictionary<string, Action<GameObject>>();
-
     public PropsAndAdsTests()
     {
         BillingClient.TestReset();
-        SceneManager.sceneLoaded += FillScene;
     }
 
     // Puts back the ad statics these jobs change, so other tests start as a fresh session would
     void IDisposable.Dispose()
     {
-        SceneManager.sceneLoaded -= FillScene;
         string documents = Path.Combine(Application.persistentDataPath, "DataServer");
         if (Directory.Exists(documents)) Directory.Delete(documents, true);
         CBWrapper.Initialize(false);
@@ -51,14 +47,6 @@ public class PropsAndAdsTests : World, IDisposable
         public Renderer Rain;
     }
 
-    static GameObject Child(GameObject parent, string name, float x = 0f, float y = 0f)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        go.transform.localPosition = new Vector3(x, y, 0f);
-        return go;
-    }
-
     static MeshRenderer Visual(GameObject go, float size = 100f)
     {
         go.AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, new Vector3(size, size, 0f)) };
@@ -67,8 +55,8 @@ public class PropsAndAdsTests : World, IDisposable
         return r;
     }
 
-    /// <summary>An animated object: its controller holds the named clips, the first one its idle.</summary>
-    static PelviMex Animated(GameObject go, params string[] clipNames)
+    /// <summary>An animated prop: its controller holds the named clips, the first one its idle (World.Animated plays none at start).</summary>
+    static new PelviMex Animated(GameObject go, params string[] clipNames)
     {
         AnimationClip[] clips = clipNames.Select(n => new AnimationClip { name = n, length = 1f }).ToArray();
         go.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = clips, speedParameter = PelviMex.SPEED_PARAMETER_ID };
@@ -267,14 +255,8 @@ public class PropsAndAdsTests : World, IDisposable
     static Map FillMainMenuScene(string kind)
     {
         Map map = new Map();
-        Action<Scene, LoadSceneMode> fill = null;
-        Action unsubscribe = null;
-        unsubscribe = () => { SceneManager.sceneLoaded -= fill; PlayerLoop.Resetting -= unsubscribe; };
-        PlayerLoop.Resetting += unsubscribe;
-        SceneManager.sceneLoaded += fill = (scene, mode) =>
+        OnLoad("MainMenu", true, scene =>
         {
-            if (scene.name != "MainMenu") return;
-            unsubscribe();
             GameObject root = new GameObject("MainMenuView");
             root.SetActive(false);
             SceneManager.MoveGameObjectToScene(root, scene);
@@ -328,29 +310,8 @@ public class PropsAndAdsTests : World, IDisposable
             Set(view, "m_MainMenu", map.Manager);
             Set(view, "m_MainMenuContext", map.Context);
             root.SetActive(true);
-        };
+        });
         return map;
-    }
-
-    /// <summary>The services AppLauncher starts before the flow, then the flow at SPLASH, as at each start of the app.</summary>
-    static void Launch()
-    {
-        GC.Collect();
-        GC.WaitForPendingFinalizers();
-        MainMenuContext.m_ContextDone = false;
-        SaveManager.Instance.Load();
-        AchievementManager.m_UseEncryptionSaving = false;
-        AchievementManager.Instance.Initialize();
-        PackDefinition.Instance.Initialize();
-        InAppStore.Instance.InitStore("YOUR_STORE_LICENSE_KEY");
-        ConfigurationManager.Instance.Initialize();
-        GameObject circle = new GameObject("CircleTransitionManager");
-        circle.SetActive(false);
-        CircleTransitionManager transition = circle.AddComponent<CircleTransitionManager>();
-        Set(transition, "m_Overlay", Visual(Child(circle, "Overlay")).gameObject);
-        circle.SetActive(true);
-        FlowManager.Instance.Launch("XML/Flow", "SPLASH", false);
-        Frames(5);
     }
 
     static Map OpenMap(string kind, string action = "GO_TO_MAIN_MENU", Dictionary<string, object> parameters = null)
@@ -449,69 +410,6 @@ public class PropsAndAdsTests : World, IDisposable
     static readonly int OldEnough = DateTime.Now.Year - 30;
     static readonly int TooYoung = DateTime.Now.Year - 5;
 
-    /// <summary>Fills a view's scene as its scene file would: a root holding the view, built inactive then woken.</summary>
-    void FillScene(Scene scene, LoadSceneMode mode)
-    {
-        Action<GameObject> build;
-        if (!m_SceneContent.TryGetValue(scene.name, out build)) return;
-        GameObject root = new GameObject(scene.name);
-        root.SetActive(false);
-        build(root);
-        SceneManager.MoveGameObjectToScene(root, scene);
-        root.SetActive(true);
-    }
-
-    static T Child<T>(GameObject parent, string name, float x = 0f) where T : Component
-    {
-        return Child(parent, name, x).AddComponent<T>();
-    }
-
-    /// <summary>AppLauncher's store and network start, with the native reachability plugin answering "online".</summary>
-    static void StartStore()
-    {
-        SaveManager.Instance.Load();
-        PackDefinition.Instance.Initialize();
-        InAppStore.Instance.InitStore("YOUR_STORE_LICENSE_KEY");
-        LandanoInternetReachability.Instance.InternetIsReachableCallback("true");
-        // As AdvertisementHelper.Initialize and AppLauncher bind them, to this start (not to an earlier test's)
-        AdvertisementHelper.IsPaidUser = InAppStoreController.Instance.HasUserPurchasedProducts;
-        AdvertisementHelper.IsFreeLoopCompleted = () => SaveManager.Instance.IsFirstLoopComplete;
-    }
-
-    static void LaunchAt(string firstView)
-    {
-        FlowManager.Instance.Launch("XML/Flow", firstView, false);
-        Frames(10);
-    }
-
-    /// <summary>A data server document, as the server would have saved it.</summary>
-    static void ServerDocument(string key, string json)
-    {
-        string dir = Path.Combine(Application.persistentDataPath, "DataServer");
-        Directory.CreateDirectory(dir);
-        File.WriteAllText(Path.Combine(dir, key + ".json"), json);
-    }
-
-    /// <summary>A finger tap on the object, through the main camera and TouchManager.</summary>
-    static void Tap(Component target)
-    {
-        if (Camera.main == null)
-        {
-            Camera cam = new GameObject("Main Camera").AddComponent<Camera>();
-            cam.tag = "MainCamera";
-            cam.orthographic = true;
-            cam.transform.position = new Vector3(0, 0, -10);
-        }
-        if (target.GetComponent<Collider2D>() == null) target.gameObject.AddComponent<BoxCollider2D>();
-        Vector3 screen = Camera.main.WorldToScreenPoint(target.transform.position);
-        Input.SetTouches(new Touch(0, screen, TouchPhase.Began));
-        Frames(1);
-        Input.SetTouches(new Touch(0, screen, TouchPhase.Ended));
-        Frames(1);
-        Input.SetTouches();
-        Frames(2);
-    }
-
     static string CurrentView
     {
         get { return FlowManager.Instance.CurrentViewNode.Key; }
@@ -546,7 +444,7 @@ public class PropsAndAdsTests : World, IDisposable
 
         // The intro video screen asks Chartboost for its video; none comes, and the screen moves on after its timeout
         CBWrapper.Initialize(false);
-        m_SceneContent["ChartboostIntroVideo"] = root => Set(root.AddComponent<ChartboostVideoView>(), "m_ActionKey", "GO_TO_MAIN_MENU");
+        OnLoad("ChartboostIntroVideo", root => Set(root.AddComponent<ChartboostVideoView>(), "m_ActionKey", "GO_TO_MAIN_MENU"));
         LaunchAt("CHARTBOOST_INTRO_VIDEO");
         Seconds(2f);
         Assert.Equal("CHARTBOOST_INTRO_VIDEO", CurrentView);
@@ -564,12 +462,12 @@ public class PropsAndAdsTests : World, IDisposable
         string config = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "DataServer", "Configurations.json"));
         ServerDocument("Configurations", config.Replace("\"UseMessageBox\": true", "\"UseMessageBox\": false"));
         GameObject messageBox = null;
-        m_SceneContent["AdvertisementWarning"] = root =>
+        OnLoad("AdvertisementWarning", root =>
         {
             Child<TelraTia.AgeGates.AgeGate>(root, "Gate");
             messageBox = Child(root, "MessageBox");
             Set(root.AddComponent<AdvertisementAgeGate>(), "m_MessageBox", messageBox);
-        };
+        });
         StartStore();
         ConfigurationManager.Instance.Initialize();
         AdvertisementHelper.Initialize();
@@ -598,14 +496,14 @@ public class PropsAndAdsTests : World, IDisposable
     public void Marketing_RateThisAppPopup_RatesOnlyAfterThePassedAgeGate_AndResumesTheGame(bool passes)
     {
         UIButton rateIt = null;
-        m_SceneContent["RateThisAppPopup"] = root =>
+        OnLoad("RateThisAppPopup", root =>
         {
             CustomRateThisAppView view = root.AddComponent<CustomRateThisAppView>();
             Set(view, "m_RateIt", rateIt = Child<UIButton>(root, "RateIt"));
             Set(view, "m_RemindLater", Child<UIButton>(root, "RemindLater", 3f));
             foreach (UIButton button in root.GetComponentsInChildren<UIButton>(true)) button.gameObject.AddComponent<BoxCollider2D>();
-        };
-        m_SceneContent["AgeGatePopup"] = root => root.AddComponent<BirthYearAgeGateView>();
+        });
+        OnLoad("AgeGatePopup", root => root.AddComponent<BirthYearAgeGateView>());
         StartStore();
         RateThisAppManager.Instance.InitializeAppId("YOUR_STORE_APP_ID");
         LaunchAt("MAIN_MENU");

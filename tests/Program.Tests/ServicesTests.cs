@@ -1,7 +1,6 @@
 // Services (issue 6): audio, voiceovers, settings and configurations, level data, achievements, through the game's own classes.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using TelraTia.BelnoTra.Configurations;
@@ -39,31 +38,9 @@ public class ServicesTests : World
         AchievementManager.Instance.Initialize();
     }
 
-    // A copy of a keyed JSON document as the data server would have saved it.
-    static void SaveServerCopy(string key, string json)
-    {
-        string dir = Path.Combine(Application.persistentDataPath, "DataServer");
-        Directory.CreateDirectory(dir);
-        File.WriteAllText(Path.Combine(dir, key + ".json"), json);
-    }
-
     static AudioSource[] Sources() { return AudioManager.Instance.GetComponents<AudioSource>(); }
 
     static AudioClip Clip(string name, float seconds) { return AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false); }
-
-    // A voiceover asset at Resources/Voiceovers/<key>, as the game's data holds it.
-    static Voiceover PlaceVO(string key, AudioClip clip, float delay = 0f, float disable = 0f, bool queueable = false, VoiceoverResource.ePriority priority = VoiceoverResource.ePriority.DEFAULT)
-    {
-        Voiceover vo = ScriptableObject.CreateInstance<Voiceover>();
-        vo.name = key;
-        Set(vo, "m_AudioClip", clip);
-        vo.DelayDuration = delay;
-        vo.DisableDuration = disable;
-        vo.IsQueueable = queueable;
-        vo.Priority = priority;
-        Resources.Place(string.Format(VoiceoverEventHandler.PATH_SINGLE_VOICEOVER, key), vo);
-        return vo;
-    }
 
     // ---- 1. audio ----
 
@@ -233,9 +210,9 @@ public class ServicesTests : World
         Assert.Equal("GO_TO_AGE_GATE", plain.AgeGateFlowAction);
 
         // The data server's saved copies override the defaults.
-        SaveServerCopy("Settings", "{\"Settings\":{\"Language\":{\"Default\":\"FR-CA\"},\"MoreBudge\":{\"BudgeUrl\":\"https://budge.example\"}," +
+        ServerDocument("Settings", "{\"Settings\":{\"Language\":{\"Default\":\"FR-CA\"},\"MoreBudge\":{\"BudgeUrl\":\"https://budge.example\"}," +
             "\"Legal\":{\"PrivacyPolicyUrl\":{\"EN-US\":\"https://en.example/privacy\",\"FR-CA\":\"https://fr.example/privacy\"}}}}");
-        SaveServerCopy("BelnoTra", "{\"BelnoTra\":{\"ButtonEffects\":{\"PRIVACY_POLICY\":{\"FlowAction\":\"GO_TO_PRIVACY\",\"UseAgeGate\":false}}}}");
+        ServerDocument("BelnoTra", "{\"BelnoTra\":{\"ButtonEffects\":{\"PRIVACY_POLICY\":{\"FlowAction\":\"GO_TO_PRIVACY\",\"UseAgeGate\":false}}}}");
         SettingsConfiguration settings = ScriptableObject.CreateInstance<SettingsConfiguration>();
         Assert.Equal("FR-CA", settings.DefaultLanguage);
         Assert.Equal("https://budge.example", settings.GetUrl(SettingsConfiguration.eUrlType.BUDGE));
@@ -274,7 +251,7 @@ public class ServicesTests : World
         Assert.Equal("STRAWBERRY_1", LevelManager.Instance.GetCharacterSubMapData(eCharacterId.STRAWBERRY).GetLevelData(0).LevelId);
 
         // The server's answer arrives a frame later and replaces the character's levels.
-        SaveServerCopy("STRAWBERRY", "{\"STRAWBERRY\":[{\"Level ID\":\"S_1\",\"3 STARS\":\"lots\",\"waves\":[{\"Wave ID\":\"W\",\"Max Customers\":2," +
+        ServerDocument("STRAWBERRY", "{\"STRAWBERRY\":[{\"Level ID\":\"S_1\",\"3 STARS\":\"lots\",\"waves\":[{\"Wave ID\":\"W\",\"Max Customers\":2," +
             "\"Customers\":[{\"Customer\":\"NOBODY\",\"Min Hearts\":1,\"Heart Depletion Time\":20,\"Delay\":0,\"Treat Type\":\"REGULAR\",\"Requests\":[\"VANILLA_ICE_CREAM\"]}]}]}]}");
         Frames(2);
         LevelData level1 = LevelManager.Instance.GetCharacterSubMapData(eCharacterId.STRAWBERRY).GetLevelData(0);

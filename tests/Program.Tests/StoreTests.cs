@@ -1,13 +1,11 @@
 // Issue 7: store, ads, age gate, telemetry and marketing jobs, run through the game's own classes.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Billing;
 using TelraTia.AgeGates;
 using TelraTia.AgeGates.Legacy.Views;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class StoreTests : World, IDisposable
@@ -17,19 +15,15 @@ public class StoreTests : World, IDisposable
 	static readonly int OldEnough = DateTime.Now.Year - 30;
 	static readonly int TooYoung = DateTime.Now.Year - 5;
 
-	readonly Dictionary<string, Action<GameObject>> m_SceneContent = new Dictionary<string, Action<GameObject>>();
-
 	public StoreTests()
 	{
 		BillingClient.TestReset();
 		AlraRa.Clear();
-		SceneManager.sceneLoaded += FillScene;
 	}
 
 	// Puts back the statics these jobs change, so other tests start as a fresh session would
 	void IDisposable.Dispose()
 	{
-		SceneManager.sceneLoaded -= FillScene;
 		NewSession();
 		AdvertisementHelper.IsFreeLoopCompleted = () => true;
 		TelraTia.Settings.Configurations.UserPreferences.MobileDataEnabledKey = null;
@@ -38,68 +32,6 @@ public class StoreTests : World, IDisposable
 		TelraTia.Settings.Configurations.UserPreferences.VoiceoversEnabledKey = null;
 		BillingClient.TestReset();
 		Dispose();
-	}
-
-	/// <summary>Fills a view's scene as its scene file would: a root holding the view, built inactive then woken.</summary>
-	void FillScene(Scene scene, LoadSceneMode mode)
-	{
-		Action<GameObject> build;
-		if (!m_SceneContent.TryGetValue(scene.name, out build)) return;
-		GameObject root = new GameObject(scene.name);
-		root.SetActive(false);
-		build(root);
-		SceneManager.MoveGameObjectToScene(root, scene);
-		root.SetActive(true);
-	}
-
-	static T Child<T>(GameObject parent, string name) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(parent.transform, false);
-		return go.AddComponent<T>();
-	}
-
-	/// <summary>AppLauncher's store and network start, with the native reachability plugin answering "online".</summary>
-	static void StartStore()
-	{
-		SaveManager.Instance.Load();
-		PackDefinition.Instance.Initialize();
-		InAppStore.Instance.InitStore("YOUR_STORE_LICENSE_KEY");
-		LandanoInternetReachability.Instance.InternetIsReachableCallback("true");
-	}
-
-	static void Launch(string firstView)
-	{
-		FlowManager.Instance.Launch("XML/Flow", firstView, false);
-		Frames(10);
-	}
-
-	/// <summary>A data server document, as the server would have saved it.</summary>
-	static void ServerDocument(string key, string json)
-	{
-		string dir = Path.Combine(Application.persistentDataPath, "DataServer");
-		Directory.CreateDirectory(dir);
-		File.WriteAllText(Path.Combine(dir, key + ".json"), json);
-	}
-
-	/// <summary>A finger tap on the object, through the main camera and TouchManager.</summary>
-	static void Tap(Component target)
-	{
-		if (Camera.main == null)
-		{
-			Camera cam = new GameObject("Main Camera").AddComponent<Camera>();
-			cam.tag = "MainCamera";
-			cam.orthographic = true;
-			cam.transform.position = new Vector3(0, 0, -10);
-		}
-		if (target.GetComponent<Collider2D>() == null) target.gameObject.AddComponent<BoxCollider2D>();
-		Vector3 screen = Camera.main.WorldToScreenPoint(target.transform.position);
-		Input.SetTouches(new Touch(0, screen, TouchPhase.Began));
-		Frames(1);
-		Input.SetTouches(new Touch(0, screen, TouchPhase.Ended));
-		Frames(1);
-		Input.SetTouches();
-		Frames(2);
 	}
 
 	static BirthYearAgeGateView Gate
@@ -113,7 +45,7 @@ public class StoreTests : World, IDisposable
 
 	void StoreScenes()
 	{
-		m_SceneContent["StorePopup"] = root =>
+		OnLoad("StorePopup", root =>
 		{
 			StoreView view = root.AddComponent<StoreView>();
 			Set(view, "m_ScrollItemController", Child<StoreScrollItemController>(root, "Scroller"));
@@ -132,8 +64,8 @@ public class StoreTests : World, IDisposable
 				buy.gameObject.AddComponent<BoxCollider2D>();
 				Set(buy, "m_PriceText", Child<TextMesh>(buy.gameObject, "Price"));
 			}
-		};
-		m_SceneContent["AgeGate"] = root => root.AddComponent<BirthYearAgeGateView>();
+		});
+		OnLoad("AgeGate", root => root.AddComponent<BirthYearAgeGateView>());
 	}
 
 	static ExtendedStorePackController Card(string pack)
@@ -161,7 +93,7 @@ public class StoreTests : World, IDisposable
 	{
 		StoreScenes();
 		StartStore();
-		Launch("MAIN_MENU");
+		LaunchAt("MAIN_MENU");
 
 		Host<StoreLauncher>().LaunchStore(eCharacterId.STRAWBERRY);
 		Frames(10);
@@ -258,12 +190,12 @@ public class StoreTests : World, IDisposable
 	{
 		ServerDocument("AdvertisementHelper", "{\"AdvertisementWarningEnabled\":true,\"AdvertisementWarningFrequency\":1," +
 			"\"AdvertisementMessageBoxEnabled\":false,\"ExitOnAdvertisementAgeGateFail\":true}");
-		m_SceneContent["AdvertisementWarning"] = root => root.AddComponent<AdvertisementWarningView>();
-		m_SceneContent["AgeGatePopup"] = root => root.AddComponent<BirthYearAgeGateView>();
+		OnLoad("AdvertisementWarning", root => root.AddComponent<AdvertisementWarningView>());
+		OnLoad("AgeGatePopup", root => root.AddComponent<BirthYearAgeGateView>());
 		StartStore();
 		AdvertisementHelper.Initialize();
 
-		Launch("ADVERTISEMENT_WARNING");
+		LaunchAt("ADVERTISEMENT_WARNING");
 		Assert.Equal("AGE_GATE_POPUP", FlowManager.Instance.CurrentViewNode.Key);
 		Assert.Equal(1, Gate.AgeGate.MaxAttempts);
 
@@ -343,7 +275,7 @@ public class StoreTests : World, IDisposable
 		SingletonComponent<BudgeTelemetryWrapper>.PrewarmInstance();
 		MoreAppsManager.Instance.Initialize("Prefabs/MoreApps/MainMenu_MoreAppsAnchor");
 		RateThisAppManager.Instance.InitializeAppId("YOUR_STORE_APP_ID");
-		Launch("SPLASH");
+		LaunchAt("SPLASH");
 		FlowManager.Instance.TriggerAction("GO_TO_MAIN_MENU");
 		Frames(10);
 

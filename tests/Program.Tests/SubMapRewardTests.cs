@@ -5,14 +5,6 @@ using Xunit;
 
 public class SubMapRewardTests : SubMapScene
 {
-    /// <summary>A tap on a world position seen by the GUI camera (the reward popups are on the UI layer).</summary>
-    static void TapUI(Vector3 world)
-    {
-        Vector3 screen = CameraManager.Instance.GUICamera.WorldToScreenPoint(world);
-        Input.SetMouse(screen, true); Frames(1);
-        Input.SetMouse(screen, false); Frames(1);
-    }
-
     /// <summary>Ends the app and starts it again on the same save, as a relaunch would.</summary>
     static void Relaunch()
     {

@@ -138,14 +138,6 @@ public abstract class SubMapScene : World, IDisposable
         root.SetActive(true);
     }
 
-    protected static GameObject Child(GameObject parent, string name, float x = 0, float y = 0)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        go.transform.localPosition = new Vector3(x, y, 0);
-        return go;
-    }
-
     /// <summary>Sets each named field to a new child holding a component of the field's type (or the child itself).</summary>
     protected static void Fill(Component owner, params string[] fields)
     {
@@ -158,14 +150,6 @@ public abstract class SubMapScene : World, IDisposable
             object value = f.FieldType == typeof(GameObject) ? go : f.FieldType == typeof(Transform) ? go.transform : (object)go.AddComponent(f.FieldType);
             f.SetValue(owner, value);
         }
-    }
-
-    /// <summary>A tappable button: a UIButton with a box collider of the given half size.</summary>
-    protected static UIButton Button(GameObject go, float halfSize)
-    {
-        BoxCollider2D collider = go.AddComponent<BoxCollider2D>();
-        collider.size = new Vector2(halfSize * 2, halfSize * 2);
-        return go.AddComponent<UIButton>();
     }
 
     protected static MapNode Node(GameObject map, string name, float x, float y, MapNode.eNodeType nodeType, MapNode.eLevelType levelType, int index, Material skin)
@@ -262,17 +246,8 @@ public abstract class SubMapScene : World, IDisposable
         SaveManager.Instance.Save();
     }
 
-    /// <summary>A tap (finger down, then up) on a world position seen by the main camera.</summary>
-    protected static void Tap(Vector3 world)
-    {
-        Vector3 screen = CameraManager.Instance.MainCamera.WorldToScreenPoint(world);
-        Input.SetMouse(screen, true);
-        Frames(1);
-        Input.SetMouse(screen, false);
-        Frames(1);
-    }
-
-    protected void Launch()
+    /// <summary>Starts the app as the Player does (AppLauncher) and fills the SubMap scene whenever it loads.</summary>
+    protected new void Launch()
     {
         // EncryptedSaveFile keeps the save folder of the first test run in this process (a static readonly path): empty it
         string savePath = (string)typeof(EncryptedSaveFile).GetField("PERSISTENT_DATA_PATH", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
