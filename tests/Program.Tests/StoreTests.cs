@@ -50,8 +50,11 @@ public class StoreTests : World, IDisposable
 			StoreView view = root.AddComponent<StoreView>();
 			Set(view, "m_ScrollItemController", Child<StoreScrollItemController>(root, "Scroller"));
 			Set(view, "m_TopAdText", Child<LocalizedText>(root, "TopAdText"));
-			Set(view, "m_OutlineLanguages", new List<string>());
-			Set(view, "m_TextOutlines", new List<DiscountTextOutline>());
+			// The heading is outlined in the languages that ask for it (here, the current one)
+			TextMesh title = Child<TextMesh>(root, "Title");
+			title.text = "STORE";
+			Set(view, "m_OutlineLanguages", new List<string> { LocalizationManager.Instance.Language });
+			Set(view, "m_TextOutlines", new List<DiscountTextOutline> { Outline(title.gameObject.AddComponent<MeshRenderer>()) });
 			CustomStoreFrontScrollData cards = Child<CustomStoreFrontScrollData>(root, "Cards");
 			float x = -4f;
 			foreach (PackDefinition.Pack pack in PackDefinition.Instance.Packs)
@@ -63,9 +66,24 @@ public class StoreTests : World, IDisposable
 				CustomStoreButton buy = Child<CustomStoreButton>(card.gameObject, "Buy");
 				buy.gameObject.AddComponent<BoxCollider2D>();
 				Set(buy, "m_PriceText", Child<TextMesh>(buy.gameObject, "Price"));
+				TextMesh discount = Child<TextMesh>(buy.gameObject, "Discount");
+				Set(buy, "m_DiscountText", discount);
+				Set(buy, "m_DiscountTextOutline", Outline(discount.gameObject.AddComponent<MeshRenderer>()));
 			}
 		});
 		OnLoad("AgeGate", root => root.AddComponent<BirthYearAgeGateView>());
+	}
+
+	/// <summary>A text outline as the store prefabs hold it: a camera on the outline layer and the outline quad, beside the text.</summary>
+	static DiscountTextOutline Outline(Renderer text)
+	{
+		DiscountTextOutline outline = Child<DiscountTextOutline>(text.transform.parent.gameObject, text.name + "Outline");
+		Camera camera = Child<Camera>(outline.gameObject, "Camera");
+		camera.cullingMask = 1 << LayerMask.NameToLayer("TextOutline");
+		Set(outline, "m_Camera", camera);
+		Set(outline, "m_OutlineRenderer", Child<MeshRenderer>(outline.gameObject, "Quad"));
+		Set(outline, "m_RendererToOutline", text);
+		return outline;
 	}
 
 	static ExtendedStorePackController Card(string pack)
@@ -106,6 +124,17 @@ public class StoreTests : World, IDisposable
 		foreach (string pack in paid)
 			Assert.Equal(InAppStore.Instance.StoreProducts[pack].DisplayPrice, PriceShown(pack));
 		Assert.Null(PriceShown("FREE_PACK"));
+
+		// The heading's outline is rendered and laid under it; a pack not on sale hides its discount and the discount's outline
+		DiscountTextOutline heading = Get<List<DiscountTextOutline>>(FlowManager.Instance.CurrentView, "m_TextOutlines")[0];
+		Renderer quad = Get<Renderer>(heading, "m_OutlineRenderer"), title = Get<Renderer>(heading, "m_RendererToOutline");
+		Assert.Same(title.transform, quad.transform.parent);
+		Assert.Equal(title.bounds.size.x + 30f, quad.transform.localScale.x);
+		Assert.IsType<RenderTexture>(quad.material.GetTexture("_MainTex"));
+		Assert.False(Get<Camera>(heading, "m_Camera").enabled);
+		Assert.Equal(0, title.gameObject.layer);
+		CustomStoreButton truckBuy = Card("StrawberryTruck").GetComponentInChildren<CustomStoreButton>();
+		Assert.False(Get<Renderer>(Get<DiscountTextOutline>(truckBuy, "m_DiscountTextOutline"), "m_OutlineRenderer").gameObject.activeSelf);
 		Assert.False(GenericFunctions.IsItemLockedInStore("StrawberryTruck"));
 		Assert.True(GenericFunctions.IsItemLockedInStore("StrawberryUpgrade"));
 

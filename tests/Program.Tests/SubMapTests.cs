@@ -86,6 +86,30 @@ public class SubMapTests : SubMapScene
     }
 
     [Fact]
+    public void TheConfiguredGaragesPropsAreHidden_AnotherGaragesPropsStayAndFollowTheirLevel()
+    {
+        Launch();
+        SaveProgress(3);
+        // The map holds a prop group at each garage spot (config STRAWBERRY_GARAGE = 1: garage 0 is the one in use)
+        ProgressionProp[] props = new ProgressionProp[2];
+        OnLoad("SubMap", true, scene =>
+        {
+            for (int g = 0; g < 2; g++)
+            {
+                GarageProgressionPropGroup group = Child<GarageProgressionPropGroup>(m_Scene.Manager.gameObject, "GarageProps" + g);
+                Set(group, "m_GarageIndex", g);
+                Set(group, "m_LevelIndex", 2);
+                props[g] = Child<ProgressionProp>(group.gameObject, "Prop", 10, 20);
+                Set(group, "m_Props", new List<ProgressionProp> { props[g] });
+            }
+        });
+        OpenSubMap();
+        Assert.False(props[0].transform.parent.gameObject.activeSelf, "the props at the garage in use give way to it");
+        Assert.True(props[1].transform.parent.gameObject.activeSelf, "the props at the unused garage spot stay");
+        Assert.Equal(new Vector3(10, 20, 0), props[1].transform.localPosition); // level 3 done: revealed in place
+    }
+
+    [Fact]
     public void TappingALevelDrivesTheTruckThereAndThePlayButtonStartsIt()
     {
         Launch();
