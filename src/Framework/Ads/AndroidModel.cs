@@ -9,14 +9,6 @@ public static class AndroidModel
 	public static bool IsAdOnScreen { get; private set; }
 
 	/// <summary>
-	/// Marks an ad as shown by the native layer.
-	/// </summary>
-	public static void AdShown()
-	{
-		IsAdOnScreen = true;
-	}
-
-	/// <summary>
 	/// Removes any ad from the screen, so the player gets the play field back.
 	/// </summary>
 	public static void AdShowFailed()

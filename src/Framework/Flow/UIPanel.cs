@@ -163,18 +163,6 @@ public class UIPanel : MonoBehaviour
 		transform.localPosition = HiddenPosition;
 	}
 
-	/// <summary>
-	/// Puts the panel at its shown position at once, without calling PanelAnimationComplete.
-	/// </summary>
-	public void ShowImmediate()
-	{
-		Initialize();
-
-		m_IsAnimating = false;
-		m_IsHidden = false;
-		transform.localPosition = m_ShownPosition;
-	}
-
 	#endregion
 
 	#region Private methods

@@ -43,13 +43,5 @@ public class ActiveItemManager : SingletonComponent<ActiveItemManager>
 		}
 	}
 
-	/// <summary>
-	/// Whether the item is switched on.
-	/// </summary>
-	public bool IsItemActive( string itemId )
-	{
-		return m_ActiveItems.Contains( itemId );
-	}
-
 	#endregion
 }

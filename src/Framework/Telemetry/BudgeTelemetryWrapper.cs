@@ -98,14 +98,6 @@ public class BudgeTelemetryWrapper : SingletonComponent<BudgeTelemetryWrapper>
 		}
 	}
 
-	/// <summary>
-	/// Whether the timed event has been started and not ended.
-	/// </summary>
-	public static bool IsTimedEventRunning( string eventName )
-	{
-		return !string.IsNullOrEmpty( eventName ) && !IsInstanceNull && Instance.m_TimedEventStarts.ContainsKey( eventName );
-	}
-
 	#endregion
 
 	#region Contexts
