@@ -39,12 +39,9 @@ namespace UnityEngine
 
         // Stand-in: the length is what the clip's curves would span; set it where a scene's clip would give it.
         public float length { get; set; } = BlankLength;
-        public float frameRate { get; set; } = 60f;
         public WrapMode wrapMode { get; set; }
         public bool legacy { get; set; }
         public bool isLooping { get { return wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong; } }
-        public bool empty { get { return false; } }
-        public Bounds localBounds { get; set; }
 
         public AnimationEvent[] events
         {
@@ -57,7 +54,6 @@ namespace UnityEngine
             m_Events.Add(evt.Copy());
             m_Events.Sort((a, b) => a.time.CompareTo(b.time));
         }
-        internal List<AnimationEvent> EventList { get { return m_Events; } }
 
         // Sends the messages of the events passed going from 'from' to 'to' (either way); 'from' itself counts when the clip has just started.
         internal void FireEvents(GameObject target, float from, float to, bool includeFrom)
@@ -75,8 +71,6 @@ namespace UnityEngine
     }
 
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-    public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-    public enum AnimationBlendMode { Blend = 0, Additive = 1 }
 
     public sealed class AnimationState
     {
@@ -91,21 +85,15 @@ namespace UnityEngine
         public float time { get; set; }
         public int layer { get; set; }
         public WrapMode wrapMode { get; set; }
-        public AnimationBlendMode blendMode { get; set; }
         public float length { get { return clip.length; } }
-        public float normalizedTime { get { return length > 0f ? time / length : 1f; } set { time = value * length; } }
-        public float normalizedSpeed { get { return length > 0f ? speed / length : 0f; } set { speed = value * length; } }
     }
 
     public sealed class Animation : Behaviour, IEnumerable
     {
         readonly List<AnimationState> m_States = new List<AnimationState>();
         AnimationClip m_Clip;
-
-        public AnimationClip clip { get { return m_Clip; } set { m_Clip = value; if (value != null && GetState(value.name) == null) AddClip(value, value.name); } }
         public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
-        public bool animatePhysics { get; set; }
         public bool isPlaying { get { return m_States.Any(s => s.enabled); } }
 
         public AnimationState this[string name] { get { return GetState(name); } }
@@ -118,14 +106,10 @@ namespace UnityEngine
             if (s != null) m_States.Remove(s);
             m_States.Add(new AnimationState(clip, newName) { wrapMode = clip.wrapMode != WrapMode.Default ? clip.wrapMode : wrapMode });
         }
-        public void RemoveClip(string clipName) { m_States.RemoveAll(s => s.name == clipName); }
-        public void RemoveClip(AnimationClip clip) { m_States.RemoveAll(s => s.clip == clip); }
         public AnimationClip GetClip(string name) { AnimationState s = GetState(name); return s != null ? s.clip : null; }
-        public int GetClipCount() { return m_States.Count; }
         public IEnumerator GetEnumerator() { return m_States.ToList().GetEnumerator(); }
 
         public bool Play() { return m_Clip != null && Play(m_Clip.name); }
-        public bool Play(PlayMode mode) { return Play(); }
         public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
         public bool Play(string animation, PlayMode mode)
         {
@@ -136,17 +120,6 @@ namespace UnityEngine
             s.enabled = true; s.weight = 1f;
             return true;
         }
-        public void CrossFade(string animation) { Play(animation); }
-        public void CrossFade(string animation, float fadeLength) { Play(animation); }
-        public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation, mode); }
-        public void Blend(string animation, float targetWeight = 1f, float fadeLength = 0.3f) { Play(animation); }
-        public AnimationState PlayQueued(string animation, QueueMode queue = QueueMode.CompleteOthers) { Play(animation); return GetState(animation); }
-        public bool IsPlaying(string name) { AnimationState s = GetState(name); return s != null && s.enabled; }
-        public void Stop() { foreach (AnimationState s in m_States) { s.enabled = false; s.time = 0f; } }
-        public void Stop(string name) { AnimationState s = GetState(name); if (s != null) { s.enabled = false; s.time = 0f; } }
-        public void Rewind() { foreach (AnimationState s in m_States) s.time = 0f; }
-        public void Rewind(string name) { AnimationState s = GetState(name); if (s != null) s.time = 0f; }
-        public void Sample() { }
 
         internal override void OnBecameLive() { if (enabled && playAutomatically && m_Clip != null) Play(); }
 

@@ -28,7 +28,6 @@ namespace UnityEngine
         readonly List<string> m_Extra = new List<string>();
 
         public AnimatorOverrideController() { }
-        public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; }
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public override string defaultState { get { return runtimeAnimatorController != null ? runtimeAnimatorController.defaultState : base.defaultState; } set { base.defaultState = value; } }
@@ -45,8 +44,6 @@ namespace UnityEngine
                 if (Original(name) == null && !m_Extra.Contains(name)) m_Extra.Add(name);
             }
         }
-        public AnimationClip this[AnimationClip clip] { get { return clip == null ? null : this[clip.name]; } set { if (clip != null) this[clip.name] = value; } }
-        public int overridesCount { get { return m_Overrides.Count; } }
 
         AnimationClip Original(string name)
         {
@@ -72,27 +69,15 @@ namespace UnityEngine
         internal bool m_Loop;
 
         public bool IsName(string name) { return m_Name != null && (name == m_Name || name == "Base Layer." + m_Name); }
-        public bool IsTag(string tag) { return false; }
-        public float normalizedTime { get { return m_NormalizedTime; } }
         public float length { get { return m_Length; } }
-        public float speed { get { return m_Speed; } }
-        public float speedMultiplier { get { return 1f; } }
-        public bool loop { get { return m_Loop; } }
-        public int shortNameHash { get { return m_Name == null ? 0 : Animator.StringToHash(m_Name); } }
-        public int fullPathHash { get { return m_Name == null ? 0 : Animator.StringToHash("Base Layer." + m_Name); } }
-        public int nameHash { get { return fullPathHash; } }
-        public int tagHash { get { return 0; } }
     }
 
     public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
-    public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
 
     public class Animator : Behaviour
     {
         RuntimeAnimatorController m_Controller;
         readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();
-        readonly Dictionary<int, int> m_Ints = new Dictionary<int, int>();
-        readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
         readonly List<int> m_Triggers = new List<int>();
         string m_State;
         AnimationClip m_Clip;
@@ -105,13 +90,10 @@ namespace UnityEngine
             set { m_Controller = value; EnterDefault(); }
         }
         public float speed { get; set; } = 1f;
-        public bool applyRootMotion { get; set; }
         public bool keepAnimatorControllerStateOnDisable { get; set; }
         public AnimatorUpdateMode updateMode { get; set; }
-        public AnimatorCullingMode cullingMode { get; set; }
         public bool isInitialized { get { return m_Controller != null && gameObject != null && gameObject.activeInHierarchy; } }
         public int layerCount { get { return m_Controller != null ? 1 : 0; } }
-        public bool hasBoundPlayables { get { return m_Controller != null; } }
 
         // Unity's hash of a state or parameter name (any stable hash serves: only equality is used).
         public static int StringToHash(string name)
@@ -127,17 +109,8 @@ namespace UnityEngine
         // ---- parameters ----
         public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
         public void SetFloat(int id, float value) { m_Floats[id] = value; }
-        public void SetFloat(string name, float value, float dampTime, float deltaTime) { SetFloat(name, value); }
         public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
         public float GetFloat(int id) { float v; return m_Floats.TryGetValue(id, out v) ? v : 0f; }
-        public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
-        public void SetInteger(int id, int value) { m_Ints[id] = value; }
-        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-        public int GetInteger(int id) { int v; return m_Ints.TryGetValue(id, out v) ? v : 0; }
-        public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
-        public void SetBool(int id, bool value) { m_Bools[id] = value; }
-        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
-        public bool GetBool(int id) { bool v; return m_Bools.TryGetValue(id, out v) && v; }
         public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
         public void SetTrigger(int id) { m_Triggers.Remove(id); m_Triggers.Add(id); }
         public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
@@ -151,7 +124,6 @@ namespace UnityEngine
                 if (StringToHash(s.Key) == hash || StringToHash("Base Layer." + s.Key) == hash) return s;
             return null;
         }
-        public bool HasState(int layerIndex, int stateID) { return layerIndex == 0 && FindState(stateID) != null; }
 
         void Enter(KeyValuePair<string, AnimationClip> state, float normalizedTime)
         {
@@ -168,9 +140,6 @@ namespace UnityEngine
             string def = m_Controller != null ? m_Controller.defaultState : null;
             if (def != null) { var s = FindState(StringToHash(def)); if (s != null) Enter(s.Value, 0f); }
         }
-
-        public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
-        public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
         public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName), layer, normalizedTime); }
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
@@ -185,9 +154,6 @@ namespace UnityEngine
             float len = s.Value.Value != null ? s.Value.Value.length : 0f;
             Enter(s.Value, float.IsNegativeInfinity(fixedTime) ? fixedTime : (len > 0f ? fixedTime / len : 0f));
         }
-        // No blending in the stand-in: a cross-fade enters the state at once.
-        public void CrossFade(string stateName, float normalizedTransitionDuration) { CrossFade(stateName, normalizedTransitionDuration, -1, float.NegativeInfinity); }
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset = float.NegativeInfinity) { Play(stateName, layer, normalizedTimeOffset); }
         public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration) { CrossFadeInFixedTime(stateName, fixedTransitionDuration, -1, float.NegativeInfinity); }
         public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer, float fixedTimeOffset = float.NegativeInfinity) { PlayInFixedTime(stateName, layer, fixedTimeOffset); }
 
@@ -196,13 +162,9 @@ namespace UnityEngine
             float len = m_Clip != null ? m_Clip.length : 0f;
             return new AnimatorStateInfo { m_Name = m_State, m_Length = len, m_NormalizedTime = len > 0f ? m_Time / len : (m_State != null ? 1f : 0f), m_Speed = speed, m_Loop = m_Clip != null && m_Clip.isLooping };
         }
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return default(AnimatorStateInfo); }
-        public bool IsInTransition(int layerIndex) { return false; }
 
         public void Rebind() { EnterDefault(); }
-        public void StartPlayback() { }
         public void StopPlayback() { }
-        public void Update(float deltaTime) { Step(deltaTime); }
 
         internal override void OnBecameLive() { if (!keepAnimatorControllerStateOnDisable || m_State == null) EnterDefault(); }
 

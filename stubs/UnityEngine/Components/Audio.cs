@@ -4,38 +4,15 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum AudioDataLoadState { Unloaded = 0, Loading = 1, Loaded = 2, Failed = 3 }
-
     public sealed class AudioClip : Object
     {
         // A blank clip (a placeholder for missing sound) lasts half a second.
         int m_Samples = 22050, m_Frequency = 44100, m_Channels = 1;
-        float[] m_Data;
-
-        public int samples { get { return m_Samples; } }
-        public int frequency { get { return m_Frequency; } }
-        public int channels { get { return m_Channels; } }
         public float length { get { return m_Frequency > 0 ? (float)m_Samples / m_Frequency : 0f; } }
-        public AudioDataLoadState loadState { get { return AudioDataLoadState.Loaded; } }
-        public bool preloadAudioData { get { return true; } }
-        public bool LoadAudioData() { return true; }
-        public bool UnloadAudioData() { return true; }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
             return new AudioClip { name = name, m_Samples = Math.Max(0, lengthSamples), m_Channels = Math.Max(1, channels), m_Frequency = Math.Max(1, frequency) };
-        }
-        public bool GetData(float[] data, int offsetSamples)
-        {
-            Array.Clear(data, 0, data.Length);
-            if (m_Data != null) Array.Copy(m_Data, Math.Min(offsetSamples * m_Channels, m_Data.Length), data, 0, Math.Min(data.Length, Math.Max(0, m_Data.Length - offsetSamples * m_Channels)));
-            return true;
-        }
-        public bool SetData(float[] data, int offsetSamples)
-        {
-            if (m_Data == null) m_Data = new float[m_Samples * m_Channels];
-            Array.Copy(data, 0, m_Data, Math.Min(offsetSamples * m_Channels, m_Data.Length), Math.Min(data.Length, Math.Max(0, m_Data.Length - offsetSamples * m_Channels)));
-            return true;
         }
     }
 
@@ -50,14 +27,8 @@ namespace UnityEngine
         public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public bool ignoreListenerPause { get; set; }
-        public bool bypassEffects { get; set; }
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
-        public float panStereo { get; set; }
-        public float spatialBlend { get; set; }
-        public int priority { get; set; } = 128;
-        public float minDistance { get; set; } = 1f;
-        public float maxDistance { get; set; } = 500f;
 
         public bool isPlaying { get { return (m_Playing || m_OneShots.Count > 0) && !m_Paused; } }
         public float time
@@ -65,21 +36,14 @@ namespace UnityEngine
             get { return m_Time; }
             set { m_Time = clip != null ? Mathf.Clamp(value, 0f, clip.length) : 0f; }
         }
-        public int timeSamples
-        {
-            get { return clip != null ? (int)(m_Time * clip.frequency) : 0; }
-            set { time = clip != null ? (float)value / clip.frequency : 0f; }
-        }
 
         public void Play() { PlayDelayed(0f); }
-        public void Play(ulong delay) { PlayDelayed(clip != null ? (float)delay / 44100f : 0f); }
         public void PlayDelayed(float delay)
         {
             m_Paused = false;
             if (clip == null) { m_Playing = false; return; }
             m_Playing = true; m_Time = 0f; m_Delay = Math.Max(0f, delay);
         }
-        public void PlayScheduled(double time) { PlayDelayed((float)(time - AudioSettings.dspTime)); }
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {
@@ -115,13 +79,11 @@ namespace UnityEngine
 
     public class AudioListener : Behaviour
     {
-        public static float volume { get; set; } = 1f;
         public static bool pause { get; set; }
     }
 
     public static class AudioSettings
     {
         public static double dspTime { get { return Time.unscaledTime; } }
-        public static int outputSampleRate { get { return 44100; } }
     }
 }

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Camera (real screen/viewport/world conversions from its transform, projection and the Screen size; renders nothing), Graphics and Gizmos.
-using System;
 using System.Linq;
 
 namespace UnityEngine
@@ -14,25 +13,18 @@ namespace UnityEngine
         public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
         public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
-        public int eventMask { get; set; } = -1;
         public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public RenderTexture targetTexture { get; set; }
-        public bool allowHDR { get; set; }
-        public bool allowMSAA { get; set; }
-        public bool useOcclusionCulling { get; set; } = true;
 
         public float aspect
         {
             get { return m_Aspect ?? (pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f); }
             set { m_Aspect = value; }
         }
-        public void ResetAspect() { m_Aspect = null; }
 
         int TargetWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
         int TargetHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
@@ -45,8 +37,6 @@ namespace UnityEngine
             get { return Object.FindObjectsOfType<Camera>().Where(c => c.gameObject.CompareTag("MainCamera")).OrderBy(c => c.depth).FirstOrDefault(); }
         }
         public static Camera current { get; internal set; }
-        public static Camera[] allCameras { get { return Object.FindObjectsOfType<Camera>(); } }
-        public static int allCamerasCount { get { return allCameras.Length; } }
 
         // Clears the target texture to the background colour; nothing is drawn.
         public void Render()
@@ -85,36 +75,18 @@ namespace UnityEngine
         }
         public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
         public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
-
-        public Ray ViewportPointToRay(Vector3 position)
-        {
-            if (orthographic)
-                return new Ray(ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane)), transform.rotation * Vector3.forward);
-            Vector3 far = ViewportToWorldPoint(new Vector3(position.x, position.y, 1f));
-            return new Ray(transform.position, (far - transform.position).normalized);
-        }
-        public Ray ScreenPointToRay(Vector3 position) { return ViewportPointToRay(ScreenToViewportPoint(position)); }
     }
 
     public static class Graphics
     {
         // Copies the source's pixels into the destination (scaled, nearest); materials have no effect.
         public static void Blit(Texture source, RenderTexture dest) { if (dest != null) dest.CopyFrom(source); }
-        public static void Blit(Texture source, RenderTexture dest, Material mat) { Blit(source, dest); }
-        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass) { Blit(source, dest); }
-        public static void Blit(Texture source, Material mat) { }
         public static void BlitMultiTap(Texture source, RenderTexture dest, Material mat, params Vector2[] offsets) { Blit(source, dest); }
     }
 
     public static class Gizmos
     {
         public static Color color { get; set; } = Color.white;
-        public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
         public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawCube(Vector3 center, Vector3 size) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
-        public static void DrawLine(Vector3 from, Vector3 to) { }
-        public static void DrawIcon(Vector3 center, string name) { }
     }
 }

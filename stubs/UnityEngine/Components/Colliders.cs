@@ -9,8 +9,6 @@ namespace UnityEngine
     {
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
-        public bool usedByEffector { get; set; }
-        public float density { get; set; } = 1f;
 
         // World-space axis-aligned box around the shape, at the transform's depth.
         public Bounds bounds
@@ -23,8 +21,6 @@ namespace UnityEngine
                 return new Bounds(new Vector3((min.x + max.x) * 0.5f, (min.y + max.y) * 0.5f, z), new Vector3(max.x - min.x, max.y - min.y, 0f));
             }
         }
-
-        public bool OverlapPoint(Vector2 point) { return Contains(point); }
 
         // ---- shape, used by Physics2D ----
         // The outline in world space (null for a circle).
@@ -44,8 +40,6 @@ namespace UnityEngine
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size { get; set; } = Vector2.one;
-        public float edgeRadius { get; set; }
-        public bool autoTiling { get; set; }
         internal override Vector2[] WorldPolygon()
         {
             Vector2 o = offset, h = size * 0.5f;
@@ -73,7 +67,6 @@ namespace UnityEngine
 
         public Vector2[] points { get { return GetPath(0); } set { SetPath(0, value); } }
         public int pathCount { get { return m_Paths.Count; } set { while (m_Paths.Count < value) m_Paths.Add(new Vector2[0]); if (value >= 0 && m_Paths.Count > value) m_Paths.RemoveRange(value, m_Paths.Count - value); } }
-        public int GetTotalPointCount() { return m_Paths.Sum(p => p.Length); }
         public Vector2[] GetPath(int index) { return index < m_Paths.Count ? (Vector2[])m_Paths[index].Clone() : new Vector2[0]; }
         public void SetPath(int index, Vector2[] points)
         {
@@ -97,7 +90,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 

@@ -11,10 +11,6 @@ namespace UnityEngine
         bool m_Enabled = true;
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public bool isVisible { get { return m_Enabled && gameObject != null && gameObject.activeInHierarchy; } }
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public int sortingLayerID { get; set; }
 
         public Material sharedMaterial
         {
@@ -73,8 +69,6 @@ namespace UnityEngine
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
         public SpriteDrawMode drawMode { get; set; }
         Vector2? m_Size;
         public Vector2 size
@@ -121,7 +115,6 @@ namespace UnityEngine
         public Vector2[] uv { get { return (Vector2[])m_Uv.Clone(); } set { m_Uv = value == null ? new Vector2[0] : (Vector2[])value.Clone(); } }
         public Color[] colors { get { return (Color[])m_Colors.Clone(); } set { m_Colors = value == null ? new Color[0] : (Color[])value.Clone(); } }
         public int[] triangles { get { return (int[])m_Triangles.Clone(); } set { m_Triangles = value == null ? new int[0] : (int[])value.Clone(); } }
-        public Vector3[] normals { get { return (Vector3[])m_Normals.Clone(); } set { m_Normals = value == null ? new Vector3[0] : (Vector3[])value.Clone(); } }
         public int vertexCount { get { return m_Vertices.Length; } }
         public Bounds bounds { get { return m_Bounds; } set { m_Bounds = value; } }
 
@@ -133,8 +126,6 @@ namespace UnityEngine
             foreach (Vector3 v in m_Vertices) { min = Vector3.Min(min, v); max = Vector3.Max(max, v); }
             m_Bounds = new Bounds((min + max) * 0.5f, max - min);
         }
-        public void RecalculateNormals() { m_Normals = Enumerable.Repeat(Vector3.back, m_Vertices.Length).ToArray(); }
-        public void MarkDynamic() { }
 
         internal Mesh Copy()
         {
@@ -147,11 +138,8 @@ namespace UnityEngine
     public class Shader : Object
     {
         static readonly Dictionary<string, Shader> s_Shaders = new Dictionary<string, Shader>();
-        static readonly Dictionary<string, int> s_Ids = new Dictionary<string, int>();
-        static readonly List<string> s_Names = new List<string>();
 
         public bool isSupported { get { return true; } }
-        public int renderQueue { get; set; } = 2000;
 
         // Every shader the game names exists in the stand-in (the game ships its own shaders).
         public static Shader Find(string name)
@@ -164,16 +152,6 @@ namespace UnityEngine
                 return s;
             }
         }
-        public static int PropertyToID(string name)
-        {
-            lock (s_Ids)
-            {
-                int id;
-                if (!s_Ids.TryGetValue(name ?? "", out id)) { id = s_Names.Count + 1; s_Ids[name ?? ""] = id; s_Names.Add(name ?? ""); }
-                return id;
-            }
-        }
-        internal static string IdToName(int id) { lock (s_Ids) return id > 0 && id <= s_Names.Count ? s_Names[id - 1] : ""; }
     }
 
     public class Material : Object
@@ -203,48 +181,22 @@ namespace UnityEngine
         }
 
         public Shader shader { get { return m_Shader; } set { m_Shader = value; } }
-        public int renderQueue { get { return m_RenderQueue >= 0 ? m_RenderQueue : (m_Shader != null ? m_Shader.renderQueue : 2000); } set { m_RenderQueue = value; } }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-        public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-        public string[] shaderKeywords { get { return m_Keywords.ToArray(); } set { m_Keywords.Clear(); if (value != null) m_Keywords.UnionWith(value); } }
 
         // The stand-in's shaders hold every property asked of them.
         public bool HasProperty(string name) { return !string.IsNullOrEmpty(name); }
-        public bool HasProperty(int id) { return HasProperty(Shader.IdToName(id)); }
 
         public void SetFloat(string name, float value) { m_Floats[name] = value; }
-        public void SetFloat(int id, float value) { SetFloat(Shader.IdToName(id), value); }
         public float GetFloat(string name) { float v; return m_Floats.TryGetValue(name, out v) ? v : 0f; }
-        public float GetFloat(int id) { return GetFloat(Shader.IdToName(id)); }
-        public void SetInt(string name, int value) { SetFloat(name, value); }
-        public void SetInt(int id, int value) { SetFloat(id, value); }
-        public int GetInt(string name) { return (int)GetFloat(name); }
-        public int GetInt(int id) { return (int)GetFloat(id); }
         public void SetColor(string name, Color value) { m_Colors[name] = value; }
-        public void SetColor(int id, Color value) { SetColor(Shader.IdToName(id), value); }
         public Color GetColor(string name) { Color c; return m_Colors.TryGetValue(name, out c) ? c : Color.white; }
-        public Color GetColor(int id) { return GetColor(Shader.IdToName(id)); }
         public void SetVector(string name, Vector4 value) { m_Vectors[name] = value; }
-        public void SetVector(int id, Vector4 value) { SetVector(Shader.IdToName(id), value); }
-        public Vector4 GetVector(string name) { Vector4 v; return m_Vectors.TryGetValue(name, out v) ? v : Vector4.zero; }
-        public Vector4 GetVector(int id) { return GetVector(Shader.IdToName(id)); }
         public void SetMatrix(string name, Matrix4x4 value) { m_Matrices[name] = value; }
-        public void SetMatrix(int id, Matrix4x4 value) { SetMatrix(Shader.IdToName(id), value); }
-        public Matrix4x4 GetMatrix(string name) { Matrix4x4 m; return m_Matrices.TryGetValue(name, out m) ? m : Matrix4x4.identity; }
-        public Matrix4x4 GetMatrix(int id) { return GetMatrix(Shader.IdToName(id)); }
         public void SetTexture(string name, Texture value) { m_Textures[name] = value; }
-        public void SetTexture(int id, Texture value) { SetTexture(Shader.IdToName(id), value); }
         public Texture GetTexture(string name) { Texture t; return m_Textures.TryGetValue(name, out t) ? t : null; }
-        public Texture GetTexture(int id) { return GetTexture(Shader.IdToName(id)); }
         public void SetTextureOffset(string name, Vector2 value) { m_Offsets[name] = value; }
         public Vector2 GetTextureOffset(string name) { Vector2 v; return m_Offsets.TryGetValue(name, out v) ? v : Vector2.zero; }
-        public void SetTextureScale(string name, Vector2 value) { m_Scales[name] = value; }
-        public Vector2 GetTextureScale(string name) { Vector2 v; return m_Scales.TryGetValue(name, out v) ? v : Vector2.one; }
-        public void EnableKeyword(string keyword) { m_Keywords.Add(keyword); }
-        public void DisableKeyword(string keyword) { m_Keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return m_Keywords.Contains(keyword); }
 
         public void CopyPropertiesFromMaterial(Material source)
         {
@@ -260,8 +212,6 @@ namespace UnityEngine
     }
 
     public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
-    public enum TextAlignment { Left = 0, Center = 1, Right = 2 }
-    public enum FontStyle { Normal = 0, Bold = 1, Italic = 2, BoldAndItalic = 3 }
 
     public class Font : Object
     {
@@ -277,11 +227,7 @@ namespace UnityEngine
         public int fontSize { get; set; }
         public float characterSize { get; set; } = 1f;
         public float lineSpacing { get; set; } = 1f;
-        public float offsetZ { get; set; }
         public TextAnchor anchor { get; set; } = TextAnchor.UpperLeft;
-        public TextAlignment alignment { get; set; }
-        public FontStyle fontStyle { get; set; }
-        public bool richText { get; set; } = true;
         public Font font { get; set; }
 
         // A rough text block: each glyph half as wide as a line is high; a line is characterSize * fontSize / 10 units.
@@ -303,16 +249,9 @@ namespace UnityEngine
         Vector3[] m_Positions = new Vector3[0];
         public int positionCount { get { return m_Positions.Length; } set { Array.Resize(ref m_Positions, Math.Max(0, value)); } }
         public bool useWorldSpace { get; set; } = true;
-        public bool loop { get; set; }
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
-        public float widthMultiplier { get; set; } = 1f;
-        public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
         public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
-        public Vector3 GetPosition(int index) { return m_Positions[index]; }
-        public void SetPositions(Vector3[] positions) { positionCount = positions.Length; Array.Copy(positions, m_Positions, positions.Length); }
-        public int GetPositions(Vector3[] positions) { int n = Math.Min(positions.Length, m_Positions.Length); Array.Copy(m_Positions, positions, n); return n; }
         internal override Bounds WorldBounds()
         {
             if (m_Positions.Length == 0) return base.WorldBounds();

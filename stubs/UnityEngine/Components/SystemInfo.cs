@@ -27,16 +27,11 @@ namespace UnityEngine
                 }
             }
         }
-        public static string deviceName { get { return Environment.MachineName; } }
         public static string deviceModel { get { return "PC (" + RuntimeInformation.OSArchitecture + ")"; } }
         public static string operatingSystem { get { return RuntimeInformation.OSDescription; } }
         public static string processorType { get { return RuntimeInformation.ProcessArchitecture.ToString(); } }
         public static int processorCount { get { return Environment.ProcessorCount; } }
         public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
-        public static int graphicsMemorySize { get { return 0; } }
-        public static string graphicsDeviceName { get { return "Null Device"; } }
         public static bool supportsImageEffects { get { return true; } }
-        public static bool supportsRenderTextures { get { return true; } }
-        public static int maxTextureSize { get { return 8192; } }
     }
 }

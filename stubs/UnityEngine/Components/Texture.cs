@@ -8,19 +8,12 @@ namespace UnityEngine
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, DXT1 = 10, DXT5 = 12, RGBA4444 = 13, BGRA32 = 14, RHalf = 15, RGHalf = 16, RGBAHalf = 17, RFloat = 18, RGFloat = 19, RGBAFloat = 20, ETC_RGB4 = 34, ETC2_RGBA8 = 47, ASTC_4x4 = 48 }
     public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Shadowmap = 3, RGB565 = 4, ARGB4444 = 5, ARGB1555 = 6, Default = 7, ARGBFloat = 11, RFloat = 14, R8 = 16 }
     public enum RenderTextureReadWrite { Default = 0, Linear = 1, sRGB = 2 }
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
 
     public class Texture : Object
     {
         protected int m_Width, m_Height;
         public virtual int width { get { return m_Width; } set { m_Width = value; } }
         public virtual int height { get { return m_Height; } set { m_Height = value; } }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; } = 1;
-        public float mipMapBias { get; set; }
-        public Vector2 texelSize { get { return new Vector2(m_Width > 0 ? 1f / m_Width : 0f, m_Height > 0 ? 1f / m_Height : 0f); } }
 
         // Pixels, row 0 at the bottom as Unity keeps them; null where nothing was ever drawn.
         internal Color[] m_Pixels;
@@ -53,7 +46,6 @@ namespace UnityEngine
 
         public TextureFormat format { get; private set; }
         public int mipmapCount { get; private set; }
-        public bool isReadable { get { return true; } }
 
         public Color GetPixel(int x, int y)
         {
@@ -64,28 +56,13 @@ namespace UnityEngine
         public Color GetPixelBilinear(float u, float v) { return GetPixel((int)(u * m_Width), (int)(v * m_Height)); }
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < m_Width && y < m_Height) Pixels[y * m_Width + x] = color; }
         public Color[] GetPixels() { return (Color[])Pixels.Clone(); }
-        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-        {
-            Color[] r = new Color[blockWidth * blockHeight];
-            for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) r[j * blockWidth + i] = GetPixel(x + i, y + j);
-            return r;
-        }
         public void SetPixels(Color[] colors)
         {
             if (colors == null || colors.Length < m_Width * m_Height) throw new ArgumentException("SetPixels: array size does not match the texture");
             Array.Copy(colors, Pixels, m_Width * m_Height);
         }
-        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-        {
-            for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) SetPixel(x + i, y + j, colors[j * blockWidth + i]);
-        }
-        public Color32[] GetPixels32() { Color[] p = Pixels; Color32[] r = new Color32[p.Length]; for (int i = 0; i < p.Length; i++) r[i] = p[i]; return r; }
-        public void SetPixels32(Color32[] colors) { Color[] p = Pixels; for (int i = 0; i < p.Length && i < colors.Length; i++) p[i] = colors[i]; }
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-        public bool Resize(int width, int height) { m_Width = width; m_Height = height; m_Pixels = null; return true; }
-        public bool Reinitialize(int width, int height) { return Resize(width, height); }
 
         // Copies from the active RenderTexture (or the blank screen) into this texture at (destX, destY).
         public void ReadPixels(Rect source, int destX, int destY) { ReadPixels(source, destX, destY, true); }
@@ -110,9 +87,6 @@ namespace UnityEngine
             m_Width = w; m_Height = h; m_Pixels = pixels; format = alpha ? TextureFormat.RGBA32 : TextureFormat.RGB24;
             return true;
         }
-
-        public static Texture2D whiteTexture { get { Texture2D t = new Texture2D(4, 4); for (int i = 0; i < 16; i++) t.Pixels[i] = Color.white; return t; } }
-        public static Texture2D blackTexture { get { Texture2D t = new Texture2D(4, 4); for (int i = 0; i < 16; i++) t.Pixels[i] = Color.black; return t; } }
     }
 
     public class RenderTexture : Texture
@@ -131,14 +105,9 @@ namespace UnityEngine
         public static RenderTexture active { get { return s_Active; } set { s_Active = value; } }
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
-        public int antiAliasing { get; set; } = 1;
-        public bool useMipMap { get; set; }
-        public bool IsCreated() { return m_Created; }
         public bool Create() { m_Created = true; return true; }
         public void Release() { m_Created = false; m_Pixels = null; }
         public void DiscardContents() { m_Pixels = null; }
-
-        public static RenderTexture GetTemporary(int width, int height) { return GetTemporary(width, height, 0); }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default); }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format)
         {
@@ -149,16 +118,11 @@ namespace UnityEngine
         public static void ReleaseTemporary(RenderTexture temp) { if (temp != null) temp.Release(); }
     }
 
-    public enum SpriteMeshType { FullRect = 0, Tight = 1 }
-
     public sealed class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Rect textureRect { get { return rect; } }
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
-        public Vector4 border { get; private set; }
         // Local bounds: the rect in units, moved so the pivot sits at the origin.
         public Bounds bounds
         {
@@ -168,18 +132,6 @@ namespace UnityEngine
                 Vector2 center = (rect.size * 0.5f - pivot) / pixelsPerUnit;
                 return new Bounds(new Vector3(center.x, center.y, 0f), new Vector3(size.x, size.y, 0f));
             }
-        }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) { return Create(texture, rect, pivot, pixelsPerUnit, 0, SpriteMeshType.Tight, Vector4.zero); }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border)
-        {
-            // pivot is given normalised (0..1) and kept in pixels, as Unity reports it.
-            return new Sprite
-            {
-                texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit <= 0 ? 100f : pixelsPerUnit, border = border,
-                pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), name = texture != null ? texture.name : "",
-            };
         }
     }
 

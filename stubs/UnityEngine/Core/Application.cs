@@ -11,7 +11,6 @@ namespace UnityEngine
         Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew,
         Icelandic = 19, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18
     }
-    public enum ApplicationInstallMode { Unknown, Store, DeveloperBuild, Adhoc, Enterprise, Editor }
 
     public static class Application
     {
@@ -19,17 +18,9 @@ namespace UnityEngine
 
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static bool isFocused { get; internal set; } = true;
-        public static bool runInBackground { get; set; }
         public static string version { get; set; } = "1.0.0";
         public static string identifier { get; set; } = "com.company.product";
-        public static string productName { get; set; } = "Program";
-        public static string companyName { get; set; } = "Company";
-        public static string unityVersion { get { return "2019.4.0f1"; } }
-        public static string buildGUID { get { return "00000000000000000000000000000000"; } }
-        public static ApplicationInstallMode installMode { get { return ApplicationInstallMode.Store; } }
         public static int targetFrameRate { get; set; } = -1;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
@@ -51,18 +42,10 @@ namespace UnityEngine
             }
             set { s_PersistentDataPath = value; }
         }
-        public static string temporaryCachePath
-        {
-            get { string p = Path.Combine(Path.GetTempPath(), "UnityStandIn", "cache"); Directory.CreateDirectory(p); return p; }
-        }
-        public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
-        public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
 
         public static event LogCallback logMessageReceived;
         public static event LogCallback logMessageReceivedThreaded;
         public static event Action quitting;
-        public static event Action<bool> focusChanged;
-        public static event Action lowMemory;
 
         public static void Quit() { Quit(0); }
         public static void Quit(int exitCode)
@@ -75,7 +58,6 @@ namespace UnityEngine
             lastOpenedUrl = url;
             Debug.Log("Application.OpenURL: " + url);
         }
-        public static bool CanStreamedLevelBeLoaded(string levelName) { return true; }
 
         static bool s_InLog;
         internal static void RaiseLog(string condition, string stack, LogType type)
@@ -89,11 +71,6 @@ namespace UnityEngine
         internal static void RaiseQuitting()
         {
             try { quitting?.Invoke(); } catch (Exception e) { PlayerLoop.Report(e); }
-        }
-        internal static void RaiseFocus(bool focus)
-        {
-            isFocused = focus;
-            try { focusChanged?.Invoke(focus); } catch (Exception e) { PlayerLoop.Report(e); }
         }
         internal static void Reset()
         {

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Input: touches, mouse and keys set by the host or a test; down/up frames computed by the loop.
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -49,25 +48,14 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> s_KeysWanted = new HashSet<KeyCode>(), s_KeysNow = new HashSet<KeyCode>(), s_KeysBefore = new HashSet<KeyCode>();
 
         public static bool multiTouchEnabled { get; set; } = true;
-        public static bool touchSupported { get { return true; } }
         public static bool simulateMouseWithTouches { get; set; } = true;
-        public static bool mousePresent { get { return false; } }
         public static int touchCount { get { return s_Touches.Count; } }
-        public static Touch[] touches { get { return s_Touches.ToArray(); } }
         public static Touch GetTouch(int index) { return s_Touches[index]; }
         public static Vector3 mousePosition { get { return s_MousePosition; } }
-        public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
         public static bool GetMouseButton(int button) { return button >= 0 && button < 3 && s_MouseNow[button]; }
         public static bool GetMouseButtonDown(int button) { return button >= 0 && button < 3 && s_MouseNow[button] && !s_MouseBefore[button]; }
         public static bool GetMouseButtonUp(int button) { return button >= 0 && button < 3 && !s_MouseNow[button] && s_MouseBefore[button]; }
-        public static bool GetKey(KeyCode key) { return s_KeysNow.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_KeysNow.Contains(key) && !s_KeysBefore.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return !s_KeysNow.Contains(key) && s_KeysBefore.Contains(key); }
-        public static bool anyKey { get { return s_KeysNow.Count > 0 || s_MouseNow.Any(b => b); } }
-        public static bool anyKeyDown { get { return s_KeysNow.Except(s_KeysBefore).Any() || Enumerable.Range(0, 3).Any(GetMouseButtonDown); } }
-        public static float GetAxis(string axisName) { return 0f; }
-        public static bool GetButton(string buttonName) { return false; }
-        public static bool GetButtonDown(string buttonName) { return false; }
 
         // ---- stand-in only: the host or a test sets the input ----
         // The touches of the coming frame. After that frame Began/Moved turn Stationary and Ended/Canceled go away,
@@ -92,10 +80,6 @@ namespace UnityEngine
             s_MousePosition = position;
             s_MouseFromTouch = false;
             if (button >= 0 && button < 3) s_MouseWanted[button] = down;
-        }
-        public static void SetKey(KeyCode key, bool down)
-        {
-            if (down) s_KeysWanted.Add(key); else s_KeysWanted.Remove(key);
         }
 
         internal static void NextFrame()

@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.MonoBehaviour: lifecycle messages, Invoke and coroutines.
-using System;
+// Stand-in for UnityEngine.MonoBehaviour: lifecycle messages and coroutines.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -12,8 +11,6 @@ namespace UnityEngine
         internal bool m_EnableSent;
         internal bool m_Started;
         internal bool m_Starting;
-
-        public bool useGUILayout { get; set; } = true;
 
         internal override void OnBecameLive()
         {
@@ -50,7 +47,6 @@ namespace UnityEngine
         internal override void OnDestroyed()
         {
             Coroutines.StopAll(this);
-            PlayerLoop.CancelInvokes(this, null);
             if (m_Awoken) Messages.Call(this, "OnDestroy");
             s_Awake.Remove(this);
         }
@@ -65,14 +61,6 @@ namespace UnityEngine
             if (r is IEnumerator e && !m_Destroyed) StartCoroutine(e);
         }
 
-        // ---- Invoke ----
-        public void Invoke(string methodName, float time) { PlayerLoop.AddInvoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { PlayerLoop.AddInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { PlayerLoop.CancelInvokes(this, null); }
-        public void CancelInvoke(string methodName) { PlayerLoop.CancelInvokes(this, methodName); }
-        public bool IsInvoking() { return PlayerLoop.IsInvoking(this, null); }
-        public bool IsInvoking(string methodName) { return PlayerLoop.IsInvoking(this, methodName); }
-
         // ---- coroutines ----
         public Coroutine StartCoroutine(IEnumerator routine) { return Coroutines.Start(this, routine, null); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
@@ -83,11 +71,7 @@ namespace UnityEngine
             Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
             return null;
         }
-        public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, routine); }
         public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, routine); }
-        public void StopCoroutine(string methodName) { Coroutines.Stop(this, methodName); }
         public void StopAllCoroutines() { Coroutines.StopAll(this); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }

@@ -9,9 +9,6 @@ namespace UnityEngine
 {
     public static class PlayerLoop
     {
-        sealed class InvokeEntry { public MonoBehaviour Target; public string Method; public double Due; public float Repeat; }
-
-        static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         static readonly List<KeyValuePair<Object, double>> s_DestroyQueue = new List<KeyValuePair<Object, double>>();
         static float s_FixedAccumulator;
         static bool s_InStep;
@@ -56,7 +53,6 @@ namespace UnityEngine
                 foreach (MonoBehaviour mb in MonoBehaviour.s_Awake.ToArray())
                     if (IsRunning(mb) && !mb.m_Started) mb.RunStart();
                 CallAll("Update", true);
-                RunInvokes();
                 Coroutines.Resume(Coroutine.Wait.Frame);
                 foreach (GameObject go in GameObject.s_All.ToArray())
                 {
@@ -80,17 +76,6 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour mb in MonoBehaviour.s_Awake.ToArray())
                 if (IsRunning(mb) && (!startedOnly || mb.m_Started) && Messages.Has(mb, message)) Messages.Call(mb, message);
-        }
-
-        public static void SendApplicationPause(bool paused)
-        {
-            SendToAll("OnApplicationPause", paused);
-            if (paused) PlayerPrefs.Save();
-        }
-        public static void SendApplicationFocus(bool focused)
-        {
-            Application.RaiseFocus(focused);
-            SendToAll("OnApplicationFocus", focused);
         }
         public static void SendApplicationQuit()
         {
@@ -126,7 +111,6 @@ namespace UnityEngine
             MonoBehaviour.s_Awake.Clear();
             ScriptableObject.s_Live.Clear();
             Coroutines.s_Running.Clear();
-            s_Invokes.Clear();
             s_DestroyQueue.Clear();
             s_FixedAccumulator = 0f;
             Exceptions.Clear();
@@ -160,32 +144,6 @@ namespace UnityEngine
                 if (entry.Value > Time.timeAsDouble + 1e-6) continue;
                 s_DestroyQueue.Remove(entry);
                 if (!entry.Key.m_Destroyed) entry.Key.DestroyNow();
-            }
-        }
-
-        internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat)
-        {
-            if (repeat == 0f) { Debug.LogError("InvokeRepeating: repeat rate must be above 0"); return; }
-            s_Invokes.Add(new InvokeEntry { Target = target, Method = method, Due = Time.timeAsDouble + Math.Max(0f, time), Repeat = repeat });
-        }
-        internal static void CancelInvokes(MonoBehaviour target, string method)
-        {
-            s_Invokes.RemoveAll(e => e.Target == (object)target && (method == null || e.Method == method));
-        }
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return s_Invokes.Any(e => e.Target == (object)target && (method == null || e.Method == method));
-        }
-        static void RunInvokes()
-        {
-            foreach (InvokeEntry e in s_Invokes.OrderBy(e => e.Due).ToArray())
-            {
-                if (e.Due > Time.timeAsDouble + 1e-6 || !s_Invokes.Contains(e)) continue;
-                if (e.Target.m_Destroyed) { s_Invokes.Remove(e); continue; }
-                if (e.Repeat > 0f) e.Due += e.Repeat; else s_Invokes.Remove(e);
-                if (!e.Target.m_GameObject.m_Live) continue;
-                if (!Messages.Has(e.Target, e.Method)) { Debug.LogError("Trying to Invoke method: " + e.Target.GetType().Name + "." + e.Method + " couldn't be called."); continue; }
-                Messages.Call(e.Target, e.Method);
             }
         }
     }

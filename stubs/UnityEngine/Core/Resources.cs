@@ -7,12 +7,6 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-    public class ResourceRequest : AsyncOperation
-    {
-        internal Object m_Asset;
-        public Object asset { get { return m_Asset; } }
-    }
-
     public static class Resources
     {
         static readonly string[] TextExtensions = { ".xml", ".json", ".txt", ".bytes", ".csv", ".html", ".htm", ".yaml", ".yml", ".fnt", ".md" };
@@ -33,31 +27,6 @@ namespace UnityEngine
             Object asset = LoadFile(FindFiles(path), path, type) ?? Placeholder(path, type);
             if (asset != null) s_Cache[key] = asset;
             return asset;
-        }
-
-        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-        public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
-        public static Object[] LoadAll(string path, Type systemTypeInstance)
-        {
-            string dir = FindDirectory((path ?? "").Replace('\\', '/').Trim('/'));
-            List<Object> list = new List<Object>();
-            if (dir == null) return list.ToArray();
-            foreach (string file in Directory.GetFiles(dir, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))
-            {
-                string rel = Path.ChangeExtension(Path.GetRelativePath(Root, file), null).Replace('\\', '/');
-                Object o = LoadFile(new[] { file }, rel, systemTypeInstance);
-                if (o != null && systemTypeInstance.IsInstanceOfType(o)) list.Add(o);
-            }
-            return list.ToArray();
-        }
-
-        public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
-        public static ResourceRequest LoadAsync(string path, Type type)
-        {
-            ResourceRequest r = new ResourceRequest { m_Asset = Load(path, type) };
-            r.Complete();
-            return r;
         }
 
         public static void UnloadAsset(Object assetToUnload)

@@ -23,12 +23,8 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData data) { m_Data = data; }
 
         public string name { get { return m_Data?.Name; } set { if (m_Data != null) m_Data.Name = value; } }
-        public string path { get { return m_Data == null ? "" : "Assets/Scenes/" + m_Data.Name + ".unity"; } }
         public int buildIndex { get { return m_Data?.BuildIndex ?? -1; } }
-        public bool isLoaded { get { return m_Data != null && m_Data.IsLoaded; } }
-        public bool isDirty { get { return false; } }
         public int handle { get { return m_Data?.Handle ?? 0; } }
-        public int rootCount { get { return Roots().Count(); } }
         public bool IsValid() { return m_Data != null; }
 
         IEnumerable<GameObject> Roots()
@@ -37,7 +33,6 @@ namespace UnityEngine.SceneManagement
             return GameObject.s_All.Where(g => d != null && !g.m_Destroyed && g.m_Transform.m_Parent == null && g.m_Scene == d);
         }
         public GameObject[] GetRootGameObjects() { return Roots().ToArray(); }
-        public void GetRootGameObjects(List<GameObject> rootGameObjects) { rootGameObjects.Clear(); rootGameObjects.AddRange(Roots()); }
 
         public static bool operator ==(Scene a, Scene b) { return a.m_Data == b.m_Data; }
         public static bool operator !=(Scene a, Scene b) { return a.m_Data != b.m_Data; }
@@ -71,23 +66,12 @@ namespace UnityEngine.SceneManagement
             ActiveSceneData = new SceneData { Name = s_BuildScenes.Count > 0 ? s_BuildScenes[0] : DefaultSceneName, BuildIndex = 0, IsLoaded = true };
             s_Loaded.Add(ActiveSceneData);
         }
-
-        // Stand-in only: the scene names of the build settings, in build-index order (index 0 is the first scene).
-        public static void SetBuildScenes(params string[] names)
-        {
-            s_BuildScenes.Clear();
-            s_BuildScenes.AddRange(names);
-        }
-        public static int sceneCountInBuildSettings { get { return s_BuildScenes.Count; } }
         static int BuildIndexOf(string name)
         {
             int i = s_BuildScenes.IndexOf(name);
             if (i < 0) { s_BuildScenes.Add(name); i = s_BuildScenes.Count - 1; }
             return i;
         }
-
-        public static int sceneCount { get { return s_Loaded.Count; } }
-        public static int loadedSceneCount { get { return s_Loaded.Count(s => s.IsLoaded); } }
         public static Scene GetActiveScene() { return new Scene(ActiveSceneData); }
         public static bool SetActiveScene(Scene scene)
         {
@@ -97,38 +81,12 @@ namespace UnityEngine.SceneManagement
             if (old != scene) Raise(() => activeSceneChanged?.Invoke(old, scene));
             return true;
         }
-        public static Scene GetSceneAt(int index) { return new Scene(s_Loaded[index]); }
         public static Scene GetSceneByName(string name) { return new Scene(s_Loaded.FirstOrDefault(s => s.Name == name)); }
-        public static Scene GetSceneByBuildIndex(int buildIndex) { return new Scene(s_Loaded.FirstOrDefault(s => s.BuildIndex == buildIndex)); }
-        public static Scene CreateScene(string sceneName)
-        {
-            SceneData d = new SceneData { Name = sceneName, BuildIndex = -1, IsLoaded = true };
-            s_Loaded.Add(d);
-            return new Scene(d);
-        }
         public static void MoveGameObjectToScene(GameObject go, Scene scene)
         {
             if (go != null && scene.m_Data != null && go.transform.parent == null) go.MoveToScene(scene.m_Data);
         }
-
-        // Loads happen at the start of the next frame, as in Unity.
-        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { Queue(sceneName, mode, new AsyncOperation()); }
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { LoadScene(NameOf(sceneBuildIndex), mode); }
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
-        {
-            AsyncOperation op = new AsyncOperation();
-            Queue(sceneName, mode, op);
-            return op;
-        }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { return LoadSceneAsync(NameOf(sceneBuildIndex), mode); }
-
-        static string NameOf(int index)
-        {
-            if (index < 0 || index >= s_BuildScenes.Count) { Debug.LogError("Scene with build index " + index + " couldn't be loaded: not in the build settings"); return null; }
-            return s_BuildScenes[index];
-        }
 
         static void Queue(string sceneName, LoadSceneMode mode, AsyncOperation op)
         {
@@ -179,9 +137,6 @@ namespace UnityEngine.SceneManagement
             if (pickActive && ActiveSceneData == d && s_Loaded.Count > 0) SetActiveScene(new Scene(s_Loaded[0]));
             Raise(() => sceneUnloaded?.Invoke(new Scene(d)));
         }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) { return UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex)); }
         public static AsyncOperation UnloadSceneAsync(Scene scene) { return UnloadSceneAsync(scene, UnloadSceneOptions.None); }
         public static AsyncOperation UnloadSceneAsync(Scene scene, UnloadSceneOptions options)
         {

@@ -11,18 +11,6 @@ namespace UnityEngine
 
         public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
         public static ScriptableObject CreateInstance(Type type) { return Create(type, null); }
-        public static ScriptableObject CreateInstance(string className)
-        {
-            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-                foreach (Type t in SafeTypes(asm))
-                    if ((t.Name == className || t.FullName == className) && typeof(ScriptableObject).IsAssignableFrom(t)) return Create(t, null);
-            Debug.LogError("Instance of " + className + " couldn't be created because there is no script with that name.");
-            return null;
-        }
-        static Type[] SafeTypes(System.Reflection.Assembly asm)
-        {
-            try { return asm.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return Array.FindAll(e.Types, t => t != null); }
-        }
 
         // Creates the asset, lets fill set its data (as a loaded asset file would), then sends Awake and OnEnable.
         internal static ScriptableObject Create(Type type, Action<ScriptableObject> fill)
@@ -50,7 +38,5 @@ namespace UnityEngine
             s_Live.Remove(this);
             m_Destroyed = true;
         }
-
-        public void SetDirty() { }
     }
 }

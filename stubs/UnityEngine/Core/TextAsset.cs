@@ -24,8 +24,6 @@ namespace UnityEngine
                 return m_Text;
             }
         }
-        public byte[] bytes { get { return m_Bytes; } }
-        public long dataSize { get { return m_Bytes.Length; } }
         public override string ToString() { return text; }
     }
 }

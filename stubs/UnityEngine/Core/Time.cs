@@ -6,23 +6,17 @@ namespace UnityEngine
         const float DefaultDelta = 1f / 30f;
         public static float deltaTime { get; private set; } = DefaultDelta;
         public static float unscaledDeltaTime { get; private set; } = DefaultDelta;
-        public static float smoothDeltaTime { get { return deltaTime; } }
         static double s_Time, s_UnscaledTime;
         public static float time { get { return (float)s_Time; } }
         public static float unscaledTime { get { return (float)s_UnscaledTime; } }
         public static float realtimeSinceStartup { get { return (float)s_UnscaledTime; } }
-        public static double realtimeSinceStartupAsDouble { get { return s_UnscaledTime; } }
-        public static double unscaledTimeAsDouble { get { return s_UnscaledTime; } }
         public static double timeAsDouble { get { return s_Time; } }
-        public static float timeSinceLevelLoad { get { return (float)(s_Time - s_LevelLoadTime); } }
         public static float fixedTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime { get { return fixedDeltaTime; } }
         public static float maximumDeltaTime { get; set; } = 1f / 3f;
         public static int frameCount { get; private set; }
         public static bool inFixedTimeStep { get; internal set; }
         static float s_TimeScale = 1f;
-        public static float timeScale { get { return s_TimeScale; } set { s_TimeScale = value < 0f ? 0f : value; } }
         static double s_LevelLoadTime;
 
         internal static void Advance(float dt)

@@ -26,52 +26,6 @@ namespace UnityEngine
 			}
 		}
 		public int length => m_Keys.Count;
-		public Keyframe this[int index] => m_Keys[index];
-
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			float tangent = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-		}
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
-			new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-		public static AnimationCurve Constant(float timeStart, float timeEnd, float value) =>
-			new AnimationCurve(new Keyframe(timeStart, value, 0f, 0f), new Keyframe(timeEnd, value, 0f, 0f));
-
-		// Adds a key with tangents along the slope of its neighbours; -1 when a key already has that time.
-		public int AddKey(float time, float value)
-		{
-			int index = AddKey(new Keyframe(time, value));
-			if (index >= 0) SmoothTangents(index, 0f);
-			return index;
-		}
-		public int AddKey(Keyframe key)
-		{
-			int index = 0;
-			while (index < m_Keys.Count && m_Keys[index].time < key.time) index++;
-			if (index < m_Keys.Count && m_Keys[index].time == key.time) return -1;
-			m_Keys.Insert(index, key);
-			return index;
-		}
-		public int MoveKey(int index, Keyframe key)
-		{
-			m_Keys.RemoveAt(index);
-			int newIndex = AddKey(key);
-			return newIndex;
-		}
-		public void RemoveKey(int index) { m_Keys.RemoveAt(index); }
-
-		// Gives key index one tangent (in = out) from the slope between its neighbours, scaled by (1 - weight).
-		public void SmoothTangents(int index, float weight)
-		{
-			Keyframe k = m_Keys[index];
-			Keyframe prev = index > 0 ? m_Keys[index - 1] : k;
-			Keyframe next = index < m_Keys.Count - 1 ? m_Keys[index + 1] : k;
-			float dt = next.time - prev.time;
-			float slope = dt > 0f ? (next.value - prev.value) / dt : 0f;
-			k.inTangent = k.outTangent = slope * (1f - weight);
-			m_Keys[index] = k;
-		}
 
 		public float Evaluate(float time)
 		{

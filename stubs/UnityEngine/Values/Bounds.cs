@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Bounds: axis-aligned 3D box (center, extents) with min/max, Contains, Intersects, Encapsulate, Expand.
+// Stand-in for UnityEngine.Bounds: axis-aligned 3D box (center, extents) with min/max, Contains, Encapsulate.
 using System;
 
 namespace UnityEngine
@@ -28,8 +28,6 @@ namespace UnityEngine
 			Encapsulate(bounds.m_Center - bounds.m_Extents);
 			Encapsulate(bounds.m_Center + bounds.m_Extents);
 		}
-		public void Expand(float amount) { amount *= 0.5f; m_Extents += new Vector3(amount, amount, amount); }
-		public void Expand(Vector3 amount) { m_Extents += amount * 0.5f; }
 
 		// Faces count as inside.
 		public bool Contains(Vector3 point)
@@ -37,17 +35,6 @@ namespace UnityEngine
 			Vector3 lo = min, hi = max;
 			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
 		}
-		public bool Intersects(Bounds b)
-		{
-			Vector3 lo = min, hi = max, blo = b.min, bhi = b.max;
-			return lo.x <= bhi.x && hi.x >= blo.x && lo.y <= bhi.y && hi.y >= blo.y && lo.z <= bhi.z && hi.z >= blo.z;
-		}
-		public Vector3 ClosestPoint(Vector3 point)
-		{
-			Vector3 lo = min, hi = max;
-			return new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z));
-		}
-		public float SqrDistance(Vector3 point) => (ClosestPoint(point) - point).sqrMagnitude;
 
 		public static bool operator ==(Bounds a, Bounds b) => a.m_Center == b.m_Center && a.m_Extents == b.m_Extents;
 		public static bool operator !=(Bounds a, Bounds b) => !(a == b);

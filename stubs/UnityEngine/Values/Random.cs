@@ -9,7 +9,6 @@ namespace UnityEngine
 		static int s_Seed;
 
 		public static void InitState(int seed) { s_Seed = seed; s_Rng = new System.Random(seed); }
-		public static int seed { get => s_Seed; set => InitState(value); }
 
 		// 0..1, both ends inclusive.
 		public static float value => s_Rng.Next(0, 16777217) / 16777216f;

@@ -63,22 +63,6 @@ namespace ChartboostSDK
 			};
 		}
 
-		// Requests: the network never fills, so each one reports NoAdFound at once.
-		public static void cacheInterstitial(CBLocation location)
-		{
-			didFailToLoadInterstitial?.Invoke(location, CBImpressionError.NoAdFound);
-		}
-
-		public static bool hasInterstitial(CBLocation location)
-		{
-			return false;
-		}
-
-		public static void showInterstitial(CBLocation location)
-		{
-			didFailToLoadInterstitial?.Invoke(location, CBImpressionError.NoAdFound);
-		}
-
 		// Raised by the game's own on-screen interstitial (CBGUIInterstitial) as the real SDK raises them for its own.
 		public static void didDisplayGUIInterstitialEvent(string location)
 		{

@@ -68,13 +68,9 @@ public class iTween : MonoBehaviour
 
 	public static void MoveTo(GameObject target, Hashtable args) { Launch(target, args, Kind.Move, "move", "to"); }
 
-	public static void MoveTo(GameObject target, Vector3 position, float time) { MoveTo(target, Hash("position", position, "time", time)); }
-
 	public static void MoveBy(GameObject target, Hashtable args) { Launch(target, args, Kind.MoveBy, "move", "by"); }
 
 	public static void ScaleTo(GameObject target, Hashtable args) { Launch(target, args, Kind.Scale, "scale", "to"); }
-
-	public static void ScaleTo(GameObject target, Vector3 scale, float time) { ScaleTo(target, Hash("scale", scale, "time", time)); }
 
 	public static void PunchScale(GameObject target, Hashtable args) { Launch(target, args, Kind.PunchScale, "punch", "scale"); }
 
@@ -101,8 +97,6 @@ public class iTween : MonoBehaviour
 	public static void Pause() { Each(t => true, t => t.isPaused = true); }
 
 	public static void Pause(GameObject target) { Each(t => t.gameObject == target, t => t.isPaused = true); }
-
-	public static void Resume() { Each(t => true, t => t.isPaused = false); }
 
 	public static void Resume(GameObject target) { Each(t => t.gameObject == target, t => t.isPaused = false); }
 
