@@ -229,50 +229,79 @@ public class FtuxTests : KitchenScene
         Assert.True(SaveManager.Instance.Load(InGameProgressionFtuxContext.SAVE_KEY_PROGRESSION_FTUX_COMPLETED, false));
     }
 
-    // ---- the soft-serve machine (KitchenScene's appliance) with its tutorial on the machine's root, as the truck prefab of its first level holds it ----
+    // ---- a treat's machine (KitchenScene's appliance) with its tutorial on the machine's root, as the truck prefab of its first level holds it ----
 
-    SoftIceCreamFtuxContext m_MachineFtux;
+    ApplianceFtuxContext m_MachineFtux;
 
-    void AddSoftMachine(GameObject truck)
+    /// <summary>The machine, its container dispenser's progression and its tutorial: container, one ingredient state per ingredient type, dispensing, to the prep area.</summary>
+    void AddMachine(GameObject truck, string treat, System.Type context, string[] ingredientTypes)
     {
         AddCoreItems(truck);
-        BuildAppliance(truck, "SOFT", false);
+        BuildAppliance(truck, treat, false);
         GameObject machineRoot = m_Appliance.transform.parent.gameObject;
-        TreatTypeProgression treat = machineRoot.AddComponent<TreatTypeProgression>();
-        Set(treat, "m_TreatType", "SOFT");
-        Set(treat, "m_DispenserType", "SOFT");
-        Set(treat, "m_TreatDispenser", machineRoot.transform.Find("WAFFLE_CUP_Dispenser").GetComponent<Dispenser>());
-        m_MachineFtux = machineRoot.AddComponent<SoftIceCreamFtuxContext>();
-        Set(m_MachineFtux, "m_TreatType", "SOFT");
+        TreatTypeProgression progression = machineRoot.AddComponent<TreatTypeProgression>();
+        Set(progression, "m_TreatType", treat);
+        Set(progression, "m_DispenserType", treat);
+        Set(progression, "m_TreatDispenser", machineRoot.GetComponentInChildren<TreatContainer>(true).transform.parent.GetComponent<Dispenser>());
+        // its ingredients are truck items (what customers' requests are built from), the flavours the truck has already
+        foreach (Dispenser ingredient in machineRoot.GetComponentsInChildren<Dispenser>(true))
+            if (!(ingredient.ItemToDispense is TreatContainer) && !System.Array.Exists(truck.GetComponentsInChildren<FoodItemProgression>(true), p => p.FoodItemId == ingredient.ItemToDispense.FoodItemId))
+                ingredient.gameObject.AddComponent<FoodItemProgression>();
+        m_MachineFtux = (ApplianceFtuxContext)machineRoot.AddComponent(context);
+        Set(m_MachineFtux, "m_TreatType", treat);
         FtuxState<WaitForNewRequestState>(machineRoot, "WAIT_FOR_NEW_REQUEST_OF_TYPE_STATE", "TREAT_CONTAINER_FTUX_STATE");
         FtuxState<ApplianceTreatContainerFtuxState>(machineRoot, "TREAT_CONTAINER_FTUX_STATE", "APPLIANCE_INGREDIENT_STATE");
-        Set(FtuxState<ApplianceIngredientFtuxState>(machineRoot, "APPLIANCE_INGREDIENT_STATE", "APPLIANCE_DISPENSING_FTUX_STATE"), "m_IngredientType", "FLAVOUR");
+        for (int i = 0; i < ingredientTypes.Length; i++)
+        {
+            string next = i + 1 < ingredientTypes.Length ? INGREDIENT_STATES[i + 1] : "APPLIANCE_DISPENSING_FTUX_STATE";
+            ApplianceIngredientFtuxState state = treat == "SNOW_CONE" ? FtuxState<SnowConeApplianceIngredientFtuxState>(machineRoot, INGREDIENT_STATES[i], next)
+                : treat == "FRO_YO" ? FtuxState<FrozenYogurtIngredientFtuxState>(machineRoot, INGREDIENT_STATES[i], next)
+                : FtuxState<ApplianceIngredientFtuxState>(machineRoot, INGREDIENT_STATES[i], next);
+            Set(state, "m_IngredientType", ingredientTypes[i]);
+        }
         FtuxState<StartDispensingFtuxState>(machineRoot, "APPLIANCE_DISPENSING_FTUX_STATE", "APPLIANCE_TO_PREP_AREA_FTUX_STATE");
         FtuxState<ApplianceToPrepAreaFtuxState>(machineRoot, "APPLIANCE_TO_PREP_AREA_FTUX_STATE", "FTUX_COMPLETED_STATE");
         FtuxState<FtuxCompleteState>(machineRoot, "FTUX_COMPLETED_STATE", null);
     }
 
-    /// <summary>Boots with the core and progression tutorials done and the soft-serve machine earned (its crate opened and shown).</summary>
-    void BootWithSoftMachine()
+    static readonly string[] INGREDIENT_STATES = { "APPLIANCE_INGREDIENT_STATE", "APPLIANCE_INGREDIENT_2_STATE" };
+
+    void AddSoftMachine(GameObject truck)
+    {
+        AddMachine(truck, "SOFT", typeof(SoftIceCreamFtuxContext), new[] { "FLAVOUR" });
+    }
+
+    /// <summary>Boots with the core and progression tutorials done and the machine in the truck (the soft-serve machine is this character's crate reward: opened and shown).</summary>
+    void BootWithMachine(string treat, System.Type context, params string[] ingredientTypes)
     {
         Boot();
         SaveManager.Instance.Save(InGameCoreFtuxContext.SAVE_KEY_CORE_FTUX_COMPLETED, true);
         SaveManager.Instance.Save(InGameProgressionFtuxContext.SAVE_KEY_PROGRESSION_FTUX_COMPLETED, true);
         SupplyDropRewardInfo crate = AchievementManager.Instance.GetSupplyDropRewardsForCharacter(eCharacterId.STRAWBERRY).Find(r => r.RewardContent.Contains("Soft"));
-        crate.Achievement.IsCompleted = true;
-        crate.HasBeenRevealed = true;
-        m_AddToTruck = AddSoftMachine;
+        crate.Achievement.IsCompleted = crate.HasBeenRevealed = treat == "SOFT";
+        m_AddToTruck = truck => AddMachine(truck, treat, context, ingredientTypes);
     }
 
-    [Fact]
-    public void ApplianceTutorial_WalksThroughContainerIngredientsDispensingAndPrepArea_AndIsSaved()
+    void BootWithSoftMachine()
     {
-        BootWithSoftMachine();
-        EnterLevel(Level("SOFT", 1, "VANILLA_ICE_CREAM", "STRAWBERRY_ICE_CREAM"));
+        BootWithMachine("SOFT", typeof(SoftIceCreamFtuxContext), "FLAVOUR");
+    }
+
+    [Theory]
+    [InlineData("SOFT", typeof(SoftIceCreamFtuxContext), "SoftIceCreamFtuxIsCompleted", new[] { "FLAVOUR" }, new[] { "VANILLA_ICE_CREAM", "STRAWBERRY_ICE_CREAM" })]
+    [InlineData("MILKSHAKE", typeof(MilkshakeFtuxContext), "MilkshakeFtuxIsCompleted", new[] { "MILK", "FLAVOUR" }, new[] { "MILK", "ORANGE_DREAMSICLE_ICE_CREAM" })]
+    [InlineData("SMOOTHIE", typeof(SmoothieFtuxContext), "SmoothieFtuxIsCompleted", new[] { "FRUIT_SLICE" }, new[] { "MANGO_SLICES", "KIWI_SLICES" })]
+    [InlineData("SNOW_CONE", typeof(SnowConeFtuxContext), "SnowFtuxIsCompleted", new[] { "CRUSHED_ICE" }, new[] { "CRUSHED_ICE" })]
+    [InlineData("FRO_YO", typeof(FrozenYogurtFtuxContext), "FrozenYogurtFtuxIsCompleted", new[] { "YOGURT", "FRUIT_SLICE" }, new[] { "YOGURT_MANGO_SLICES" })]
+    [InlineData("BANANA_SPLIT", typeof(BananaSplitFtuxContext), "BananaSplitFtuxIsCompleted", new[] { "SPLIT_BANANA" }, new[] { "SPLIT_BANANA" })]
+    public void ApplianceTutorial_WalksThroughContainerIngredientsDispensingAndPrepArea_AndIsSaved(string treat, System.Type context, string saveKey, string[] ingredientTypes, string[] treatItems)
+    {
+        BootWithMachine(treat, context, ingredientTypes);
+        EnterLevel(Level(treat, 1, treatItems));
         Seconds(3);
         Assert.NotNull(OccupiedSlot());
 
-        // Container: the hand goes from the cups to the machine; the prep station does not take it
+        // Container: the hand goes from the containers to the machine; the prep station does not take it
         Assert.Equal("TREAT_CONTAINER_FTUX_STATE", StateOf(m_MachineFtux));
         Assert.Equal((CONTAINERS.x, MACHINE.x), (HandPath().from.x, HandPath().to.x));
         Drag(CONTAINERS, PREP);
@@ -281,32 +310,34 @@ public class FtuxTests : KitchenScene
         Assert.NotNull(m_Appliance.TreatSlot.Item);
         Frames(2);
 
-        // Ingredients: both flavours into the machine
-        Assert.Equal("APPLIANCE_INGREDIENT_STATE", StateOf(m_MachineFtux));
-        Assert.Contains(HandPath().from.x, new[] { INGREDIENT_1.x, VANILLA.x, STRAWBERRY.x });
-        Drag(INGREDIENT_1, MACHINE);
-        Drag(INGREDIENT_2, MACHINE);
-        Frames(2);
+        // Ingredients: each into the machine, in its type's state (the snow cone's ice in three loads)
+        for (int i = 0; i < m_IngredientDrags.Count; i++)
+        {
+            Assert.Equal(INGREDIENT_STATES[ingredientTypes.Length == m_IngredientDrags.Count ? i : 0], StateOf(m_MachineFtux));
+            Assert.Contains(HandPath().from.x, new[] { INGREDIENT_1.x, VANILLA.x, STRAWBERRY.x });
+            Drag(m_IngredientDrags[i], MACHINE);
+            Seconds(2.5f); // a milk pour ends
+        }
 
-        // Dispensing: a tapping hand on the machine's handle, done when the machine has made the treat
+        // Dispensing: a tapping hand on the machine's button, done when the machine has made the treat
         Assert.Equal("APPLIANCE_DISPENSING_FTUX_STATE", StateOf(m_MachineFtux));
         TapHint tap = Get<TapHint>(SingletonComponent<HintManager>.Instance, "m_HandTapHint");
         Assert.True(tap.IsPlaying);
-        Assert.Equal(MACHINE_BUTTON, tap.transform.position);
+        Assert.InRange(Vector3.Distance(MACHINE_BUTTON, tap.transform.position), 0f, 1f); // a handle wiggles while it hints
         Tap(MACHINE_BUTTON);
         Assert.Equal("APPLIANCE_DISPENSING_FTUX_STATE", StateOf(m_MachineFtux));
         Seconds(6);
 
         // To the prep area: the hand goes from the machine to the prep station
         Assert.Equal("APPLIANCE_TO_PREP_AREA_FTUX_STATE", StateOf(m_MachineFtux));
-        TreatContainer treat = m_Appliance.TreatSlot.Item as TreatContainer;
-        Assert.Equal(2, treat.FoodItems.Count);
+        TreatContainer container = m_Appliance.TreatSlot.Item as TreatContainer;
+        Assert.Equal(treatItems, container.FoodItems.ConvertAll(id => (string)id));
         Assert.Equal((MACHINE.x, PREP.x), (HandPath().from.x, HandPath().to.x));
         Drag(MACHINE, PREP);
-        Assert.Same(treat, m_Prep.TreatSlot.Item);
+        Assert.Same(container, m_Prep.TreatSlot.Item);
         Frames(3);
         Assert.Null(m_MachineFtux.CurrentState);
-        Assert.True(SaveManager.Instance.Load(SoftIceCreamFtuxContext.SAVE_KEY_SOFT_ICECREAM_FTUX_COMPLETED, false));
+        Assert.True(SaveManager.Instance.Load(saveKey, false));
     }
 
     static readonly Vector3 RIGHT_SHIFT = new Vector3(600, 120, 0);
