@@ -172,6 +172,79 @@ public class ServicesTests : World
         Assert.Equal(new[] { "FTUX_SOFT_ICECREAM_02" }, ended);
     }
 
+    // A collection asset as the game's data holds it under VoiceoverCollections/, made of single voiceover assets.
+    static T PlaceCollection<T>(string key, params AudioClip[] clips) where T : VoiceoverResourceCollection
+    {
+        T collection = ScriptableObject.CreateInstance<T>();
+        collection.name = key;
+        List<VoiceoverResource> voiceovers = new List<VoiceoverResource>();
+        foreach (AudioClip clip in clips)
+        {
+            Voiceover vo = ScriptableObject.CreateInstance<Voiceover>();
+            vo.name = clip.name;
+            Set(vo, "m_AudioClip", clip);
+            voiceovers.Add(vo);
+        }
+        Set(collection, "m_Voiceovers", voiceovers);
+        Resources.Place(string.Format(VoiceoverEventHandler.PATH_VOICEOVER_COLLECTION, key), collection);
+        return collection;
+    }
+
+    // The clips the narrator plays, in order, over the given time.
+    static List<AudioClip> Heard(AudioSource narrator, float seconds)
+    {
+        List<AudioClip> heard = new List<AudioClip>();
+        for (float t = 0f; t < seconds; t += 1f / 30f)
+        {
+            Frames(1);
+            if (narrator.isPlaying && (heard.Count == 0 || heard[heard.Count - 1] != narrator.clip)) heard.Add(narrator.clip);
+        }
+        return heard;
+    }
+
+    [Fact]
+    public void Voiceovers_SequencePlaysInOrder_RandomPlaysOneClip_CollectionDisabledAsAWhole()
+    {
+        AudioSource narrator = AudioManager.Instance.NarratorAudioSource;
+        AudioClip[] steps = { Clip("serve_1", 1f), Clip("serve_2", 1f), Clip("serve_3", 1f) };
+        AudioClip[] cheers = { Clip("great_1", 1f), Clip("great_2", 1f), Clip("great_3", 1f) };
+        PlaceCollection<VoiceoverSequence>("FTUX_READY_TO_SERVE", steps);
+        PlaceCollection<RandomVoiceover>("PAYOFF_GREAT_JOB", cheers).DisableDuration = 5f;
+        Host<InGameVoiceOverEventHandler>();
+        Host<InGamePayOffVoiceOverEventHandler>();
+        List<string> ended = new List<string>();
+        Action<VoiceoverResource> onEnd = r => ended.Add(narrator.clip.name);
+
+        // A sequence: its clips one after the other on the narrator. The manager calls the end callback with the
+        // sequence as each clip ends, the last one after the last clip, then starts the sequence over.
+        GameEvents.Fire(GameEvent.OnInGameGiveToCustomerFTUX, this, onEnd);
+        Assert.Equal(steps, Heard(narrator, 4f));
+        Assert.Equal(new[] { "serve_1", "serve_2", "serve_3" }, ended);
+        Assert.False(VoiceoverManager.Instance.IsPlaying);
+
+        // Played again it starts from its first clip; Stop ends it there (one end callback) and nothing follows.
+        GameEvents.Fire(GameEvent.OnInGameGiveToCustomerFTUX, this, onEnd);
+        Assert.Equal(new[] { steps[0] }, Heard(narrator, 0.5f));
+        VoiceoverManager.Instance.Stop();
+        Assert.Empty(Heard(narrator, 3f));
+        Assert.Equal(4, ended.Count);
+
+        // A random voiceover plays one of its clips; played again within the collection's disable period it is
+        // ignored as a whole, after the period it plays again.
+        GameEvents.Fire(GameEvent.OnInGamePayOff, this, 2);
+        List<AudioClip> heard = Heard(narrator, 0.5f);
+        Assert.Single(heard);
+        Assert.Contains(heard[0], cheers);
+        Seconds(1f);
+        GameEvents.Fire(GameEvent.OnInGamePayOff, this, 2);
+        Assert.Empty(Heard(narrator, 2f));
+        Seconds(3f);
+        GameEvents.Fire(GameEvent.OnInGamePayOff, this, 2);
+        heard = Heard(narrator, 0.5f);
+        Assert.Single(heard);
+        Assert.Contains(heard[0], cheers);
+    }
+
     // ---- 3. settings ----
 
     [Fact]

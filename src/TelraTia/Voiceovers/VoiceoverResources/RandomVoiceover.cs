@@ -3,8 +3,7 @@ using UnityEngine;
 namespace TelraTia.Voiceovers.VoiceoverResources
 {
 	/// <summary>
-	/// A collection that plays one of its voiceovers, picked at random, each time it is played
-	/// (never the same one twice in a row when it holds more than one).
+	/// A collection that plays one of its voiceovers, picked at random, each time it is played.
 	/// </summary>
 	[CreateAssetMenu(fileName = "RandomVoiceover", menuName = "ScriptableObjects/Voiceovers/RandomVoiceover", order = 1)]
 	public class RandomVoiceover : VoiceoverResourceCollection
@@ -31,8 +30,7 @@ namespace TelraTia.Voiceovers.VoiceoverResources
 		}
 
 		/// <summary>
-		/// A voiceover of the collection picked at random, other than <see cref="VoiceoverResourceCollection.Current"/>
-		/// when there is a choice.
+		/// A voiceover of the collection picked at random.
 		/// </summary>
 		public override VoiceoverResource Next
 		{
@@ -44,14 +42,7 @@ namespace TelraTia.Voiceovers.VoiceoverResources
 					return null;
 				}
 
-				int currentIndex = IndexOf(m_Current);
-				int index = Random.Range(0, count);
-				if (count > 1 && index == currentIndex)
-				{
-					index = (index + Random.Range(1, count)) % count;
-				}
-
-				return m_Voiceovers[index];
+				return m_Voiceovers[Random.Range(0, count)];
 			}
 		}
 	}
