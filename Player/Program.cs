@@ -9,29 +9,22 @@ static class Player
 {
     const int DEFAULT_FRAMES = 300;
 
-    static int Main(string[] args)
+    static void Main(string[] args)
     {
         int frames = args.Length > 0 ? int.Parse(args[0]) : DEFAULT_FRAMES;
-        Assembly game = typeof(TypeSafeEnum).Assembly;
+        Assembly game = typeof(AppLauncher).Assembly;
 
         RunHooks(game, RuntimeInitializeLoadType.SubsystemRegistration);
         RunHooks(game, RuntimeInitializeLoadType.AfterAssembliesLoaded);
         RunHooks(game, RuntimeInitializeLoadType.BeforeSplashScreen);
         RunHooks(game, RuntimeInitializeLoadType.BeforeSceneLoad);
-        Type launcher = game.GetType("AppLauncher");
-        if (launcher == null)
-        {
-            Console.Error.WriteLine("AppLauncher is not in the build yet.");
-            return 1;
-        }
-        new GameObject("AppLauncher").AddComponent(launcher);
+        new GameObject("AppLauncher").AddComponent<AppLauncher>();
         RunHooks(game, RuntimeInitializeLoadType.AfterSceneLoad);
 
         for (int i = 0; i < frames && !PlayerLoop.QuitRequested; i++)
             PlayerLoop.Step();
         PlayerLoop.SendApplicationQuit();
         Console.WriteLine("Ran " + Time.frameCount + " frames; " + PlayerLoop.Exceptions.Count + " script exceptions.");
-        return 0;
     }
 
     static void RunHooks(Assembly game, RuntimeInitializeLoadType when)
