@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Resources: data files from the Resources folder beside the build; missing art is a blank placeholder.
+// Stand-in for UnityEngine.Resources: data files and JSON prefabs from the Resources folder beside the build; missing art is a blank placeholder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -92,21 +92,12 @@ namespace UnityEngine
             return null;
         }
 
-        // A blank asset of the asked type: an empty prefab (GameObject, with the component when one is asked),
-        // a fresh ScriptableObject, or a blank engine asset (texture, sprite, clip, material ...). Data files stay null.
+        // Missing art (textures, sprites, audio clips, materials, meshes, fonts, animation clips) is a blank asset of the
+        // asked type; a missing prefab, component or data asset is null, as in Unity.
+        static readonly Type[] ArtTypes = { typeof(Texture), typeof(Sprite), typeof(AudioClip), typeof(Material), typeof(Mesh), typeof(Font), typeof(AnimationClip) };
         static Object Placeholder(string path, Type type)
         {
-            string name = Path.GetFileName(path);
-            if (type == typeof(Object) || type == typeof(GameObject)) return new GameObject(name, true);
-            if (typeof(Component).IsAssignableFrom(type))
-            {
-                if (type.IsAbstract || typeof(Transform).IsAssignableFrom(type)) return null;
-                GameObject go = new GameObject(name, true);
-                return go.AddComponent(type);
-            }
-            if (typeof(ScriptableObject).IsAssignableFrom(type))
-                return type.IsAbstract ? null : ScriptableObject.Create(type, so => so.name = name);
-            if (type == typeof(TextAsset)) return null;
+            if (!ArtTypes.Any(a => a.IsAssignableFrom(type))) return null;
             Type concrete = type;
             if (concrete.IsAbstract)
                 concrete = typeof(Resources).Assembly.GetTypes().Where(t => type.IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null)
@@ -115,7 +106,7 @@ namespace UnityEngine
             Object o;
             try { o = (Object)Activator.CreateInstance(concrete, true); }
             catch (MissingMethodException) { o = (Object)RuntimeHelpers.GetUninitializedObject(concrete); o.AssignNewId(); }
-            o.name = name;
+            o.name = Path.GetFileName(path);
             return o;
         }
         static int Depth(Type t) { int d = 0; for (; t != null; t = t.BaseType) d++; return d; }
