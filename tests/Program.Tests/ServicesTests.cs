@@ -33,7 +33,6 @@ public class ServicesTests : World
     {
         Restart();
         LaunchSettings();
-        UserPreferences.Load();
         AchievementManager.m_UseEncryptionSaving = false;
         AchievementManager.Instance.Initialize();
     }

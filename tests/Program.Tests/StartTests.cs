@@ -33,6 +33,28 @@ public class StartTests : World
     }
 
     [Fact]
+    public void SoundSettings_TurnedOffThenOn_AreAppliedAtTheNextStart()
+    {
+        Start();
+        UserPreferences.MusicEnabled = false;
+        UserPreferences.SoundEffectsEnabled = false;
+        UserPreferences.VoiceoversEnabled = false;
+        Restart();
+
+        Start();
+        Assert.True(AudioManager.Instance.IsMusicMuted && AudioManager.Instance.IsSFXMuted);
+        Assert.False(SingletonComponent<TelraTia.Voiceovers.VoiceoverManager>.Instance.IsEnabled);
+
+        UserPreferences.MusicEnabled = true;
+        UserPreferences.VoiceoversEnabled = true;
+        Restart();
+
+        Start();
+        Assert.False(AudioManager.Instance.IsMusicMuted || AudioManager.Instance.IsSFXMuted);
+        Assert.True(SingletonComponent<TelraTia.Voiceovers.VoiceoverManager>.Instance.IsEnabled);
+    }
+
+    [Fact]
     public void ResetFromTheSettings_ClearsProgress_AndGoesToTheIntro()
     {
         Start();

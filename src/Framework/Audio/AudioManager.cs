@@ -19,6 +19,7 @@ public class AudioManager : MonoBehaviour
 	/// </summary>
 	private const string SFX_PATH = "Audio/SFX/{0}";
 	private const string MUSIC_PATH = "Audio/Music/{0}";
+	private const string SETTINGS_CONFIGURATION_PATH = "DynamicConfigs/Settings";
 
 	private const string MAIN_MENU_MUSIC = "MAIN_MENU";
 
@@ -207,26 +208,14 @@ public class AudioManager : MonoBehaviour
 	#region Public Methods
 
 	/// <summary>
-	/// Prepares the audio channels and applies the saved audio preferences (music, sound effects, voiceovers).
+	/// Prepares the audio channels, loads the settings asset (which hands its preference keys to UserPreferences)
+	/// and applies the saved audio preferences (music, sound effects, voiceovers).
 	/// </summary>
 	public void Initialize()
 	{
 		CreateAudioSources();
-
-		if (!string.IsNullOrEmpty(UserPreferences.MusicEnabledKey))
-		{
-			MuteMusic(!UserPreferences.MusicEnabled);
-		}
-
-		if (!string.IsNullOrEmpty(UserPreferences.SoundEffectsEnabledKey))
-		{
-			MuteSFX(!UserPreferences.SoundEffectsEnabled);
-		}
-
-		if (!string.IsNullOrEmpty(UserPreferences.VoiceoversEnabledKey))
-		{
-			EnableVO(UserPreferences.VoiceoversEnabled);
-		}
+		Resources.Load<SettingsConfiguration>(SETTINGS_CONFIGURATION_PATH);
+		UserPreferences.Load();
 	}
 
 	#region Music
