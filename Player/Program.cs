@@ -22,7 +22,11 @@ static class Player
         RunHooks(game, RuntimeInitializeLoadType.AfterSceneLoad);
 
         for (int i = 0; i < frames && !PlayerLoop.QuitRequested; i++)
+        {
+            // The device's back key: Escape pressed on the console, when there is one.
+            Input.SetKey(KeyCode.Escape, !Console.IsInputRedirected && Console.KeyAvailable && Console.ReadKey(true).Key == ConsoleKey.Escape);
             PlayerLoop.Step();
+        }
         PlayerLoop.SendApplicationQuit();
         Console.WriteLine("Ran " + Time.frameCount + " frames; " + PlayerLoop.Exceptions.Count + " script exceptions.");
     }

@@ -182,6 +182,22 @@ public class GraphicsTests : World
         Assert.Equal(new[] { "Custom000" }, ended);
         Assert.Equal("Idle", prop.CurrentAnimation);               // back to the idle when nothing is queued
 
+        // Queued behind the idle, a clip plays at once; queued behind another clip, it waits for that clip's end
+        PelviMex berry = Animated("Berry", true, "Idle", "Dive", "Loop");
+        Frames(1);
+        ended.Clear();
+        Action<string> onEnd = n => ended.Add(n);
+        berry.Play("Dive", new Hashtable { { PelviMex.eAnimationParameters.QUEUE, true }, { PelviMex.eAnimationParameters.CLIP_ENDED_CALLBACK, onEnd } });
+        Frames(1);
+        Assert.Equal("Dive", berry.CurrentAnimation);
+        berry.Play("Loop", new Hashtable { { PelviMex.eAnimationParameters.QUEUE, true }, { PelviMex.eAnimationParameters.CLIP_ENDED_CALLBACK, onEnd } });
+        Frames(2);
+        Assert.Equal("Dive", berry.CurrentAnimation);
+        Seconds(1.1f);
+        Assert.Equal("Loop", berry.CurrentAnimation);
+        Seconds(1.1f);
+        Assert.Equal(new[] { "Dive", "Loop" }, ended);
+
         // A missing clip name plays nothing
         prop.Play("NoSuchClip");
         Assert.False(prop.IsPlaying());

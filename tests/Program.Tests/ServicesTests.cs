@@ -247,26 +247,6 @@ public class ServicesTests : World
     // ---- 3. settings ----
 
     [Fact]
-    public void Settings_AudioTogglesAreSavedAndAppliedAfterRestart()
-    {
-        LaunchSettings();
-        Assert.False(AudioManager.Instance.IsMusicMuted);
-        Assert.True(VoiceoverManager.Instance.IsEnabled);
-
-        UserPreferences.MusicEnabled = false;
-        UserPreferences.VoiceoversEnabled = false;
-        Assert.False(VoiceoverManager.Instance.IsEnabled);
-
-        Relaunch();
-        Assert.True(AudioManager.Instance.IsMusicMuted && AudioManager.Instance.IsSFXMuted);
-        Assert.False(AudioManager.Instance.IsVOEnabled);
-        Assert.True(AudioManager.Instance.NarratorAudioSource.mute);
-
-        UserPreferences.MusicEnabled = true;
-        Assert.False(AudioManager.Instance.IsMusicMuted || AudioManager.Instance.IsSFXMuted);
-    }
-
-    [Fact]
     public void Settings_ConfigurationsLoadDefaultsThenJsonOverrides_LocalizedTextResolves()
     {
         SettingsConfiguration defaults = LaunchSettings();
@@ -294,6 +274,24 @@ public class ServicesTests : World
         AgeGateButtonEffect configured = HostEffect("PRIVACY_POLICY", settings);
         Assert.False(configured.UseAgeGate);
         Assert.Equal("GO_TO_PRIVACY", configured.AgeGateFlowAction);
+    }
+
+    [Fact]
+    public void Settings_AgeGatedButton_OpensTheAgeGateWhenTapped()
+    {
+        OnLoad("Settings", root =>
+        {
+            GameObject privacy = Child(root, "PrivacyPolicy");
+            privacy.AddComponent<BoxCollider2D>();
+            privacy.AddComponent<TelraTia.BelnoTra.BUIButton>();
+            Set(privacy.AddComponent<AgeGateButtonEffect>(), "m_ConfigID", "PRIVACY_POLICY");
+        });
+        Launch();
+        LaunchAt("SETTINGS");
+
+        Tap(GameObject.Find("PrivacyPolicy").transform);
+        Frames(5);
+        Assert.Equal("AGE_GATE_POPUP", FlowManager.Instance.CurrentViewNode.Key);
     }
 
     static AgeGateButtonEffect HostEffect(string configId, SettingsConfiguration settings)

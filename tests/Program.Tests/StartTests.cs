@@ -42,7 +42,7 @@ public class StartTests : World
         Restart();
 
         Start();
-        Assert.True(AudioManager.Instance.IsMusicMuted && AudioManager.Instance.IsSFXMuted);
+        Assert.True(AudioManager.Instance.IsMusicMuted && AudioManager.Instance.IsSFXMuted && AudioManager.Instance.NarratorAudioSource.mute);
         Assert.False(SingletonComponent<TelraTia.Voiceovers.VoiceoverManager>.Instance.IsEnabled);
 
         UserPreferences.MusicEnabled = true;

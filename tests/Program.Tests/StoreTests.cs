@@ -124,6 +124,8 @@ public class StoreTests : World, IDisposable
 		foreach (string pack in paid)
 			Assert.Equal(InAppStore.Instance.StoreProducts[pack].DisplayPrice, PriceShown(pack));
 		Assert.Null(PriceShown("FREE_PACK"));
+		Assert.Contains("1.99", PriceShown("StrawberryTruck"));     // the data server's product document
+		Assert.Contains("7.99", PriceShown("UnlockAll"));
 
 		// The heading's outline is rendered and laid under it; a pack not on sale hides its discount and the discount's outline
 		DiscountTextOutline heading = Get<List<DiscountTextOutline>>(FlowManager.Instance.CurrentView, "m_TextOutlines")[0];

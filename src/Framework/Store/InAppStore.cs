@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using Billing;
+using TelraTia.JsonUtilities;
 using UnityEngine;
 
 /// <summary>
@@ -12,6 +13,11 @@ using UnityEngine;
 /// </summary>
 public class InAppStore : SingletonComponent<InAppStore>
 {
+	/// <summary>
+	/// Key of the data server's product document.
+	/// </summary>
+	private const string PRODUCTS_KEY = "InAppStore";
+
 	#region Delegates
 
 	public delegate void PurchaseSuccess( string productName );
@@ -128,6 +134,10 @@ public class InAppStore : SingletonComponent<InAppStore>
 	{
 		m_LicenseKey = licenseKey;
 
+		// The data server's product document: one entry per catalogue pack (id, title, price ...)
+		JSONFile productsFile = DataServerClient.Instance.CachedJSONFileForKey( PRODUCTS_KEY );
+		Hashtable products = productsFile != null ? productsFile.GetObjectValue( PRODUCTS_KEY ) as Hashtable : null;
+
 		foreach ( PackDefinition.Pack pack in PackDefinition.Instance.Packs )
 		{
 			if ( pack.IsFree || m_StoreProducts.ContainsKey( pack.Name ) )
@@ -135,10 +145,14 @@ public class InAppStore : SingletonComponent<InAppStore>
 				continue;
 			}
 
-			UnlockableInAppStoreProduct product = new UnlockableInAppStoreProduct( pack.Name );
-			product.ProductId = pack.Name;
-			product.InternalName = pack.Name;
-			product.ProductNamesToUnlock = new List<string>( pack.Unlocks );
+			Hashtable productTable = products != null ? products[ pack.Name ] as Hashtable : null;
+			UnlockableInAppStoreProduct product = UnlockableInAppStoreProduct.FromHashtable( pack.Name, productTable ?? new Hashtable() );
+			if ( productTable == null )
+			{
+				product.ProductId = pack.Name;
+				product.InternalName = pack.Name;
+				product.ProductNamesToUnlock = new List<string>( pack.Unlocks );
+			}
 			m_StoreProducts.Add( pack.Name, product );
 		}
 

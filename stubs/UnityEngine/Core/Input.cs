@@ -82,6 +82,12 @@ namespace UnityEngine
             if (button >= 0 && button < 3) s_MouseWanted[button] = down;
         }
 
+        // A key held down from the coming frame on, or let go (down/up frames follow from the change).
+        public static void SetKey(KeyCode key, bool down)
+        {
+            if (down) s_KeysWanted.Add(key); else s_KeysWanted.Remove(key);
+        }
+
         internal static void NextFrame()
         {
             if (!s_TouchesFresh)

@@ -672,6 +672,7 @@ public class MainMenuManager : Observer
 		// Hide MoreApps
 		m_Marketing.HideMoreApps();
 
+		SaveManager.Instance.Save(CONFIRMATION_BUTTON_LOCATION_KEY, (string)m_CharacterSubMapSceneToLoad);
 		FlowManager.Instance.TriggerAction(PLAY_BUTTON_ACTION + (string)m_CharacterSubMapSceneToLoad);
 
 		// Stop all VOs

@@ -40,6 +40,7 @@ public class HighlightElementState : InGameFtuxState {
   }
 
   protected void StartHintSequence(Vector3 position) {
+    if (!m_IsPlayingSequence) TryPlayingSequence();
     if (m_Hint != null) {
       m_Hint.transform.position = position + m_HintOffset;
       m_Hint.transform.localEulerAngles = m_HintRotation;

@@ -406,7 +406,7 @@ namespace TelraTia.CyteTec
 
 				bool requiresImmediatePlay = false;
 				requiresImmediatePlay |= !IsPlaying();
-				requiresImmediatePlay |= m_PlayAutomatically && !IsPlayingDefaultAnimation();
+				requiresImmediatePlay |= m_PlayAutomatically && IsPlayingDefaultAnimation();
 
 				if (requiresImmediatePlay)
 				{
