@@ -290,7 +290,8 @@ public class MainMenuTests : World
     [Fact]
     public void TapAreaWhosePackIsNotBought_OpensTheStoreForIt()
     {
-        // A catalogue where the lemon area is sold (its truck is not in the free pack).
+        // The shipped catalogue gives every area's truck in the free pack, so no area is ever sold: this rule needs
+        // a catalogue where the lemon area is sold (its truck is not in the free pack).
         Resources.Place(PackDefinition.CATALOGUE_PATH, new TextAsset(
             "{ \"Packs\": [ { \"Name\": \"FREE_PACK\", \"IsFree\": true, \"Items\": [\"StrawberryTruck\"], \"Unlocks\": [] }," +
             " { \"Name\": \"LemonTruck\", \"IsFree\": false, \"Items\": [\"LemonTruck\"], \"Unlocks\": [] } ] }"));
@@ -345,11 +346,10 @@ public class MainMenuTests : World
         Assert.Equal(map.BalloonStart.position, map.Balloon.transform.position);
         Seconds(6f);
 
-        // The monument's dialogue plays once the monument is revealed; the payoff resumes after it.
-        Assert.Equal(new[] { "FTUX_STATE", "ZOOM_IN_STATE", "WAIT_FOR_TRANSITION_STATE", "MONUMENT_REVEAL_STATE", "DIALOGUE_STATE" }, map.StatesRun);
+        // The monument is revealed; the game ships no monument dialogue, so the payoff goes on past the dialogue state.
+        Assert.Equal(new[] { "FTUX_STATE", "ZOOM_IN_STATE", "WAIT_FOR_TRANSITION_STATE", "MONUMENT_REVEAL_STATE", "DIALOGUE_STATE" }, map.StatesRun.GetRange(0, 5));
         Assert.Equal(Vector3.zero, level3.localPosition);
         Assert.Equal(Vector3.one, level3.localScale);
-        FinishCutscene(eCharacterId.STRAWBERRY, "Monument1");
         Seconds(15f);
 
         Assert.Equal(Array.FindAll(StateChain, id => id != "AREA_COMPLETE_STATE"), map.StatesRun);
@@ -363,7 +363,7 @@ public class MainMenuTests : World
         Assert.Equal(new Vector3(0f, 0f, camera.transform.position.z), camera.transform.position);
         Relaunch();
         Assert.True(AchievementManager.Instance.GetMonumentByIndex(eCharacterId.STRAWBERRY, 0).Achievement.IsCompleted);
-        Assert.True(AchievementManager.Instance.HasPlayedDialogue(eCharacterId.STRAWBERRY, "Monument1"));
+        Assert.False(AchievementManager.Instance.HasPlayedDialogue(eCharacterId.STRAWBERRY, "Monument1"));
     }
 
     [Fact]

@@ -173,10 +173,6 @@ public class PropsAndAdsTests : World, IDisposable
                 PlaneEvolutionProp plane = go.AddComponent<PlaneEvolutionProp>();
                 Set(plane, "m_PlaneStartAnchor", Child(go, "PlaneStart", -300f, 400f).transform);
                 Set(plane, "m_PlaneEndAnchor", Child(go, "PlaneEnd", 300f, 400f).transform);
-                // The plane animation prefab the Resources folder holds
-                GameObject prefab = new GameObject("PlaneAnimation");
-                Animated(prefab, "Fly");
-                Resources.Place("Animations/Flyover/PlaneAnimation/Prefab/PlaneAnimation", prefab.GetComponent<PelviMex>());
                 Func<PelviMex> flying = () => go.GetComponentInChildren<PelviMex>();
                 return Track(evolution, plane, new Probe
                 {
@@ -531,10 +527,6 @@ public class PropsAndAdsTests : World, IDisposable
         StartStore();
         CBWrapper.Initialize(false);
         SingletonComponent<BudgeTelemetryWrapper>.PrewarmInstance();
-        GameObject moreApps = new GameObject("MoreAppsAnchor");
-        MeshRenderer moreAppsAsset = Visual(moreApps, 100f);
-        Resources.Place("Prefabs/MoreApps/MainMenu_MoreAppsAnchor", moreApps);
-        moreApps.SetActive(false);
         MoreAppsManager.Instance.Initialize("Prefabs/MoreApps/MainMenu_MoreAppsAnchor");
         LaunchAt("SPLASH");
         FlowManager.Instance.TriggerAction("GO_TO_MAIN_MENU");
@@ -565,7 +557,7 @@ public class PropsAndAdsTests : World, IDisposable
         MoreAppsManager.Instance.Button.transform.position = new Vector3(-300f, 0f, 0f);
         Frames(2);
         Assert.True(MoreAppsManager.Instance.IsButtonShown);
-        Assert.Equal(-300f + 50f + 10f + 20f, info.transform.position.x, 2);
+        Assert.Equal(-300f + 60f + 10f + 20f, info.transform.position.x, 2);   // the button's asset is 120 wide
         MoreAppsManager.Instance.Button.transform.position = new Vector3(-800f, 0f, 0f);
         Frames(2);
         Assert.Equal(-500f, info.transform.position.x, 2);

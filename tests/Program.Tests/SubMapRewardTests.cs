@@ -132,21 +132,25 @@ public class SubMapRewardTests : SubMapScene
         Assert.NotNull(m_Scene.Levels[0].LevelIcon.Reward);
     }
 
-    [Fact]
-    public void Chest_WithoutEnoughStarsIsDismissed_WithThemItOpens_AndStaysOpened()
+    [Theory]
+    [InlineData("STRAWBERRY")]
+    [InlineData("CHERRY")]
+    public void Chest_WithoutEnoughStarsIsDismissed_WithThemItOpens_AndStaysOpened(string character)
     {
+        m_Character = (eCharacterId)character;
         Launch();
         // Levels 1-3 done with one star each: the chest of level 3 waits on its node, costing 4 stars
         SaveProgress(3, 1);
-        AchievementManager.Instance.SetPreviousLevelState(STRAWBERRY, MapNode.eLevelType.GARAGE, 0, LevelIcon.eLevelState.TO_DO);
-        SaveManager.Instance.SetPreGarageContentComplete(STRAWBERRY, true);
-        SaveManager.Instance.SetLastPlayedLevel(STRAWBERRY, new MapNode.LevelInfo(MapNode.eLevelType.NORMAL, 2));
+        AchievementManager.Instance.SetPreviousLevelState(m_Character, MapNode.eLevelType.GARAGE, 0, LevelIcon.eLevelState.TO_DO);
+        SaveManager.Instance.SetPreGarageContentComplete(m_Character, true);
+        SaveManager.Instance.SetLastPlayedLevel(m_Character, new MapNode.LevelInfo(MapNode.eLevelType.NORMAL, 2));
         SaveManager.Instance.Save();
         OpenSubMap();
         RunStates();
         LevelIcon icon = m_Scene.Chests[0].LevelIcon;
         SupplyDropRewardContext chest = icon.Reward;
         Assert.IsType<ChestRewardContext>(chest);
+        Assert.Equal(m_Character + "_CHEST_1", chest.SupplyDropInfo.Achievement.Name);   // flown in by the plane
         Assert.Equal(4, ((ChestRewardInfo)chest.SupplyDropInfo).StarCost);
 
         Tap(icon.transform.position);
@@ -160,7 +164,7 @@ public class SubMapRewardTests : SubMapScene
         Assert.Same(chest, icon.Reward);
 
         // Level 1 replayed for three stars: now the chest breaks open, reveals its items and stays opened on its node
-        AchievementManager.Instance.CompleteLevel(STRAWBERRY, 0, 3);
+        AchievementManager.Instance.CompleteLevel(m_Character, 0, 3);
         Tap(icon.transform.position);
         RunUntil(chest, "BREAKOPEN_STATE");
         for (int i = 0; i < 3; i++) TapUI(chest.transform.Find("UIAnchor/BreakOpenButton").position);

@@ -13,6 +13,9 @@ public abstract class SubMapScene : World, IDisposable
 {
     protected static readonly eCharacterId STRAWBERRY = eCharacterId.STRAWBERRY;
 
+    /// <summary>The character whose sub map the test opens (STRAWBERRY unless the test picks another).</summary>
+    protected eCharacterId m_Character = STRAWBERRY;
+
     // ---------------------------------------------------------------- scene builder
 
     /// <summary>What the SubMap scene holds, as its scene file would.</summary>
@@ -230,19 +233,20 @@ public abstract class SubMapScene : World, IDisposable
     // ---------------------------------------------------------------- helpers
 
     /// <summary>Saves the progress of a player who has played the first levels (3 stars each unless told) and seen them on the map.</summary>
-    protected static void SaveProgress(int levelsCompleted, int stars = 3)
+    protected void SaveProgress(int levelsCompleted, int stars = 3)
     {
-        SaveManager.Instance.SetSubMapIntroSeen(STRAWBERRY, true);
-        SaveManager.Instance.SetSubMapPurchaseRefreshSeen(STRAWBERRY, true);
-        SaveManager.Instance.SetLastPlayedTruck(STRAWBERRY, SubMapTruck.eTruckType.BASE);
+        eCharacterId c = m_Character;
+        SaveManager.Instance.SetSubMapIntroSeen(c, true);
+        SaveManager.Instance.SetSubMapPurchaseRefreshSeen(c, true);
+        SaveManager.Instance.SetLastPlayedTruck(c, SubMapTruck.eTruckType.BASE);
         for (int i = 0; i < levelsCompleted; i++)
         {
-            AchievementManager.Instance.CompleteLevel(STRAWBERRY, i, stars);
-            AchievementManager.Instance.SetPreviousLevelState(STRAWBERRY, MapNode.eLevelType.NORMAL, i, LevelIcon.eLevelState.COMPLETE);
+            AchievementManager.Instance.CompleteLevel(c, i, stars);
+            AchievementManager.Instance.SetPreviousLevelState(c, MapNode.eLevelType.NORMAL, i, LevelIcon.eLevelState.COMPLETE);
         }
-        AchievementManager.Instance.SetPreviousLevelState(STRAWBERRY, MapNode.eLevelType.NORMAL, levelsCompleted, LevelIcon.eLevelState.TO_DO);
-        AchievementManager.Instance.UpdatePreviousNumberOfStars(STRAWBERRY);
-        SaveManager.Instance.SetLastPlayedLevel(STRAWBERRY, new MapNode.LevelInfo(MapNode.eLevelType.NORMAL, levelsCompleted - 1));
+        AchievementManager.Instance.SetPreviousLevelState(c, MapNode.eLevelType.NORMAL, levelsCompleted, LevelIcon.eLevelState.TO_DO);
+        AchievementManager.Instance.UpdatePreviousNumberOfStars(c);
+        SaveManager.Instance.SetLastPlayedLevel(c, new MapNode.LevelInfo(MapNode.eLevelType.NORMAL, levelsCompleted - 1));
         SaveManager.Instance.Save();
     }
 
@@ -270,7 +274,7 @@ public abstract class SubMapScene : World, IDisposable
 
     protected void OpenSubMap()
     {
-        Assert.True(FlowManager.Instance.TriggerAction("GO_TO_SUB_MAP_STRAWBERRY"));
+        Assert.True(FlowManager.Instance.TriggerAction("GO_TO_SUB_MAP_" + m_Character));
         for (int i = 0; i < 600 && (FlowManager.Instance.IsBusy || m_Scene == null); i++) Frames(1);
         Assert.NotNull(m_Scene);
     }
