@@ -309,14 +309,6 @@ public class MainMenuTests : World
         Assert.Equal("MAIN_MENU", FlowManager.Instance.LastActiveViewKey);
     }
 
-    /// <summary>Stands in for the dialogue cutscene view (not in the sources): it records the dialogue as played and closes.</summary>
-    static void FinishCutscene(eCharacterId character, string dialogueId)
-    {
-        Assert.Equal("DIALOGUE_CUTSCENE", FlowManager.Instance.CurrentViewNode.Key);
-        AchievementManager.Instance.SaveDialogueCutscene(character, dialogueId);
-        Assert.True(FlowManager.Instance.TriggerAction("CLOSE"));
-    }
-
     /// <summary>Drops the achievements in memory and reads them back from the save, as at the next launch.</summary>
     static void Relaunch()
     {
@@ -367,7 +359,7 @@ public class MainMenuTests : World
     }
 
     [Fact]
-    public void AllAreasAndAllStars_FireTheirDialogueOnce()
+    public void AllAreasAndAllStars_RunTheirPayoff_WithoutADialogueTheGameDoesNotHold()
     {
         Launch();
         foreach (eCharacterId character in eCharacterId.STRAWBERRY.Values) Complete(character, AchievementManager.Instance.GetNumberOfLevels(character), 3);
@@ -376,23 +368,13 @@ public class MainMenuTests : World
         OnLoad("DialogueCutscene", false, scene => cutscenes++);
         Map map = OpenMap();
 
-        Assert.Equal("ALL_AREAS_COMPLETE_STATE", map.StatesRun[map.StatesRun.Count - 1]);
-        FinishCutscene(eCharacterId.STRAWBERRY, "AllAreasComplete");
-        Seconds(2f);
-        Assert.Equal("ALL_STARS_COLLECTED_STATE", map.StatesRun[map.StatesRun.Count - 1]);
-        FinishCutscene(eCharacterId.STRAWBERRY, "AllStarsCollected");
         Seconds(20f);                                                                // fireworks, then sparkles
+        Assert.Equal(1, map.StatesRun.FindAll(s => s == "ALL_AREAS_COMPLETE_STATE").Count);
+        Assert.Equal(1, map.StatesRun.FindAll(s => s == "ALL_STARS_COLLECTED_STATE").Count);
         Assert.Equal("END_STATE", map.StatesRun[map.StatesRun.Count - 1]);
-        Assert.Equal(2, cutscenes);
+        Assert.Equal(0, cutscenes);
         Assert.True(SaveManager.Instance.Load(MainMenuManager.ALL_AREAS_COMPLETED_KEY, false));
         Assert.True(SaveManager.Instance.Load(MainMenuManager.ALL_STARS_COLLECTED, false));
-
-        // Back on the map later: neither plays again.
-        Assert.True(FlowManager.Instance.TriggerAction("GO_TO_SUB_MAP_STRAWBERRY"));
-        Seconds(2f);
-        map = OpenMap();
-        Assert.Equal("END_STATE", map.StatesRun[map.StatesRun.Count - 1]);
-        Assert.Equal(2, cutscenes);
     }
 
     /// <summary>The map's ambient props, as the scene holds them (the tests host them beside the map).</summary>

@@ -46,6 +46,12 @@ public abstract class SubMapScene : World, IDisposable
             SceneManager.MoveGameObjectToScene(inGame, scene);
             inGame.AddComponent<InGameProbe>();
         }
+        if (scene.name == "DialogueCutscene")
+        {
+            GameObject cutscene = new GameObject("DialogueCutscene");
+            SceneManager.MoveGameObjectToScene(cutscene, scene);
+            cutscene.AddComponent<DialogueCutsceneView>();
+        }
         if (scene.name != "SubMap") return;
         Scene s = m_Scene = new Scene();
         GameObject root = new GameObject("SubMap");

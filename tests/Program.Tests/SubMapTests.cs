@@ -22,24 +22,32 @@ public class SubMapTests : SubMapScene
 
     // ---------------------------------------------------------------- jobs
 
-    [Fact]
-    public void OpeningTheSubMapRunsTheIntroThenRevealsNewStarsAndPathsOnce()
+    [Theory]
+    [InlineData("STRAWBERRY")]
+    [InlineData("CHERRY")]
+    public void OpeningTheSubMapRunsTheIntroThenRevealsNewStarsAndPathsOnce(string character)
     {
+        m_Character = (eCharacterId)character;
         Launch();
 
-        // First visit: the intro scroll reveals the first level and opens the character's dialogue
+        // First visit: the intro scroll reveals the first level and plays the character's Level1 dialogue, which closes by itself
+        int cutscenes = 0;
+        OnLoad("DialogueCutscene", false, scene => cutscenes++);
         OpenSubMap();
         RunStates();
-        Assert.True(SaveManager.Instance.GetSubMapIntroSeen(STRAWBERRY));
+        Assert.True(SaveManager.Instance.GetSubMapIntroSeen(m_Character));
         Assert.Equal(LevelIcon.eLevelState.TO_DO, m_Scene.Levels[0].LevelIcon.LevelState);
         Assert.Equal(LevelIcon.eLevelState.LOCKED, m_Scene.Levels[1].LevelIcon.LevelState);
-        Assert.Equal("DIALOGUE_CUTSCENE", FlowManager.Instance.CurrentViewNode.Key);
-        Assert.True(FlowManager.Instance.TriggerAction("CLOSE"));
         Seconds(3);
+        Assert.Equal(1, cutscenes);
+        Assert.True(AchievementManager.Instance.HasPlayedDialogue(m_Character, "Level1"));
+        Assert.Equal("SUB_MAP", FlowManager.Instance.CurrentViewNode.Key);
         AssertNear(m_Scene.Levels[0].transform.position.x, m_Scene.Manager.Truck.transform.position.x, "truck drives to the first level after the dialogue");
+        Assert.Same(m_Scene.Levels[0].LevelIcon.ConfirmationButtonAnchor, m_Scene.Confirm.CurrentAnchor);
+        Assert.Equal(ConfirmationButton.eState.SHOWN, m_Scene.Confirm.State);
 
         // Back from level 1 with two stars: the stars and the road to level 2 are revealed, and that is saved
-        AchievementManager.Instance.CompleteLevel(STRAWBERRY, 0, 2);
+        AchievementManager.Instance.CompleteLevel(m_Character, 0, 2);
         m_Scene = null;
         OpenSubMap();
         Assert.Equal(LevelIcon.eLevelState.LOCKED, m_Scene.Levels[1].LevelIcon.LevelState);
@@ -48,8 +56,8 @@ public class SubMapTests : SubMapScene
         Assert.Equal(LevelIcon.eLevelState.COMPLETE, m_Scene.Levels[0].LevelIcon.LevelState);
         Assert.Equal(LevelIcon.eLevelState.TO_DO, m_Scene.Levels[1].LevelIcon.LevelState);
         Assert.NotEqual(MapNode.eRevealState.LOCKED, m_Scene.Levels[1].RevealState);
-        Assert.Equal(2, AchievementManager.Instance.GetPreviousNumberOfStars(STRAWBERRY, 0));
-        Assert.Equal(LevelIcon.eLevelState.TO_DO, AchievementManager.Instance.GetPreviousLevelState(STRAWBERRY, MapNode.eLevelType.NORMAL, 1));
+        Assert.Equal(2, AchievementManager.Instance.GetPreviousNumberOfStars(m_Character, 0));
+        Assert.Equal(LevelIcon.eLevelState.TO_DO, AchievementManager.Instance.GetPreviousLevelState(m_Character, MapNode.eLevelType.NORMAL, 1));
 
         // Next visit: everything is in place at once, nothing is revealed again; truck and camera wait at the last level played
         m_Scene = null;
@@ -60,6 +68,7 @@ public class SubMapTests : SubMapScene
         AssertNear(m_Scene.Levels[0].transform.position.x, CameraManager.Instance.MainCamera.transform.position.x, "camera on the last level played");
         Frames(12);
         Assert.False(m_Scene.Context.IsRunning, "still in " + m_Scene.Context.CurrentState);
+        Assert.Equal(1, cutscenes);
     }
 
     [Fact]

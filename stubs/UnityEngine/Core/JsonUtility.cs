@@ -115,7 +115,8 @@ namespace UnityEngine
 
         static object ReadValue(JsonElement e, Type type, object existing)
         {
-            if (typeof(Object).IsAssignableFrom(type)) return existing;
+            // A data asset shipped as JSON names another asset that it refers to by its Resources path (stand-in only).
+            if (typeof(Object).IsAssignableFrom(type)) return e.ValueKind == JsonValueKind.String ? Resources.Load(e.GetString(), type) : existing;
             if (type == typeof(string)) return e.ValueKind == JsonValueKind.String ? e.GetString() : e.ValueKind == JsonValueKind.Null ? "" : e.GetRawText();
             if (type == typeof(bool)) return e.ValueKind == JsonValueKind.True || (e.ValueKind == JsonValueKind.Number && e.GetDouble() != 0);
             if (type.IsEnum)
