@@ -28,20 +28,6 @@ public class FtuxTests : KitchenScene
         foreach (string key in new[] { "FTUX_ICECREAM_01_REQUEST", "FTUX_HEARTS_01", "FTUX_HEARTS_02" })
             PlaceVO(key, AudioClip.Create(key, 44100, 1, 44100, false));
 
-        // The pulse tap hint the Resources folder holds: a particle pulse played on demand
-        GameObject pulse = new GameObject("PulseTapHint");
-        GameObject particles = Child(pulse, "Pulse");
-        particles.SetActive(false);
-        ParticleSystem.MainModule pulseMain = particles.AddComponent<ParticleSystem>().main;
-        pulseMain.playOnAwake = false;
-        particles.SetActive(true);
-        Resources.Place("Prefabs/Hints/PulseTapHint", pulse.AddComponent<PulseTapHint>());
-
-        // and the reminder bubble, holding the reminded item in its anchor
-        ReminderBubble reminder = new GameObject("ReminderBubble").AddComponent<ReminderBubble>();
-        Set(reminder, "m_ItemAnchor", Child(reminder.gameObject, "ItemAnchor").AddComponent<BoxCollider2D>());
-        Resources.Place("Prefabs/Hints/ReminderBubble", reminder);
-
         Boot("STRAWBERRY", 0);
         m_AddToTruck = AddCoreItems;
     }

@@ -153,28 +153,15 @@ public class KitchenExtrasTests : KitchenScene
         Assert.True(m_View.transform.Find("Truck/Awning/Upgraded").gameObject.activeSelf);
     }
 
-    [Fact]
-    public void BackgroundCustomers_WanderBehindTheTruck_FlipAsTheyTurn_LeaveByTheExitBackToThePool()
+    [Theory]
+    [InlineData("STRAWBERRY")]
+    [InlineData("LEMON")]
+    [InlineData("ORANGE")]
+    public void BackgroundCustomers_WanderBehindTheTruck_FlipAsTheyTurn_LeaveByTheExitBackToThePool(string character)
     {
-        Boot("STRAWBERRY", 0);
-        AchievementManager.Instance.CompleteLevel(eCharacterId.STRAWBERRY, 0, 3); // enough stars for one background customer
-        m_AddToTruck = truck =>
-        {
-            GameObject prefab = Child(truck.transform.parent.Find("Templates").gameObject, "BackgroundCustomerController");
-            BackgroundCustomerController controller = prefab.AddComponent<BackgroundCustomerController>();
-            BoxCollider2D square = At(Child(prefab, "Square"), new Vector3(0, 150, 0)).AddComponent<BoxCollider2D>();
-            square.size = new Vector2(300, 120);
-            BackgroundWander wander = Child(prefab, "Wander").AddComponent<BackgroundWander>();
-            Set(wander, "m_BoundsCollider", square);
-            Set(wander, "m_CustomerAnchor", Child(wander.gameObject, "CustomerAnchor").transform);
-            Set(wander, "m_ExitIsOnLeft", true);
-            Set(wander, "m_ChanceToWait", 0.3f);
-            Set(wander, "m_WaitTimeMinMax", Range(0.5f, 1f));
-            Set(controller, "m_Wanders", new List<BackgroundWander> { wander });
-            Set(controller, "m_MinMaxSpawnTime", Range(1f, 1f));
-            Resources.Place("Gameplay/Customer/BackgroundController/STRAWBERRY/BackgroundCustomerController", controller);
-        };
-        EnterLevel("STRAWBERRY", 0, OneCustomerLevel(false, 0, 30f));
+        Boot(character, 0);
+        AchievementManager.Instance.CompleteLevel((eCharacterId)character, 0, 3); // enough stars for one background customer
+        EnterLevel(character, 0, OneCustomerLevel(false, 0, 30f));
         BackgroundCustomerController background = Get<BackgroundCustomerController>(m_Customers, "m_BackgroundController");
         BackgroundWander wanderer = Get<List<BackgroundWander>>(background, "m_Wanders")[0];
         Transform anchor = Get<Transform>(wanderer, "m_CustomerAnchor");
@@ -224,21 +211,14 @@ public class KitchenExtrasTests : KitchenScene
         CustomerCharacter character = null;
         m_AddToTruck = truck =>
         {
-            // The special customer's template holds no puppet: its loader brings the fruit's
+            // The special customer's template holds no puppet: its loader brings the fruit's from the game's Resources
             GameObject templates = truck.transform.parent.Find("Templates").gameObject;
             character = Child(templates, "CustomerCharacter").AddComponent<CustomerCharacter>();
             Set(character, "m_CharacterOffset", new Vector3(0, -20, 0));
             ResourceAssetLoader.Loader loader = character.gameObject.AddComponent<ResourceAssetLoader.Loader>();
             Set(character, "m_Loader", loader);
             foreach (string puppet in PUPPETS.Values)
-            {
-                GameObject prefab = Child(templates, puppet);
-                Animated(prefab, "IDLE_HAPPY", "IDLE_NEUTRAL", "IDLE_SAD", "WALKING_CONE", "WALKING_HAPPY", "WALKING_SAD", "PAYOFF", "REACTION_NO");
-                Child(prefab, "ROOT");
-                Child(prefab, "Anchor_IceCream_child");
-                Resources.Place("Gameplay/Customer/Puppets/" + puppet, prefab);
                 loader.m_AssetPathList.Add(new ResourceAssetLoader.sAssetKeyValuePair { key = puppet, AssetPath = "Gameplay/Customer/Puppets/" + puppet });
-            }
         };
         EnterLevel("STRAWBERRY", 5, OneCustomerLevel(true, 0, 0.5f));
         Set(m_Customers, "m_BaseCustomerCharacter", character);
@@ -314,13 +294,5 @@ public class KitchenExtrasTests : KitchenScene
         main.loop = false;
         main.duration = 1f;
         return particles;
-    }
-
-    static MinMaxFloat Range(float min, float max)
-    {
-        object range = new MinMaxFloat();
-        Set(range, "m_Min", min);
-        Set(range, "m_Max", max);
-        return (MinMaxFloat)range;
     }
 }

@@ -41,24 +41,6 @@ public abstract class KitchenScene : World, System.IDisposable
 
     protected void Boot(string character, int levelIndex)
     {
-        // Art the Resources folder holds: the special customer's overlay
-        GameObject overlay = new GameObject("SpecialCustomerOverlay");
-        SpecialEventOverlay.sFadeInfo fade = new SpecialEventOverlay.sFadeInfo { Renderer = overlay.AddComponent<SpriteRenderer>(), Alpha = 0.5f };
-        SpecialEventOverlay overlayPrefab = overlay.AddComponent<SpecialEventOverlay>();
-        Set(overlayPrefab, "m_FadeInfos", new List<SpecialEventOverlay.sFadeInfo> { fade });
-        Resources.Place("Prefabs/GameScene/Common/SpecialCustomerOverlay", overlayPrefab);
-        // the hand-hint animation
-        GameObject hand = new GameObject("HandHintsAnimation");
-        hand.SetActive(false);
-        hand.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController();
-        hand.AddComponent<PelviMex>();
-        Resources.Place(HandHint.HINT_PREFAB_PATH, hand);
-        // and the character's customer props (none)
-        CustomerPropDefinition props = ScriptableObject.CreateInstance<CustomerPropDefinition>();
-        Set(props, "m_Frequencies", new PropCategoryPropFrequencyFrequencyCalculatorDictionary());
-        Set(props, "m_AllProps", new PropCategoryPropFrequencyListStringDictionary());
-        Resources.Place("Gameplay/ScriptableObjects/CustomerProps/" + TelraTia.Extensions.EnumExtensions.EnumToAssetName(character) + "PropDefinition", props);
-
         new GameObject("AppLauncher").AddComponent<AppLauncher>();
         Frames(3);
         CameraManager.Instance.MainCamera.orthographicSize = 384f;

@@ -108,6 +108,34 @@ public class KitchenTests : KitchenScene
         Assert.Null(m_Prep.TreatSlot.Item);
     }
 
+    [Fact]
+    public void Idle_ReminderBubbleShowsTheMissingFlavourOverTheConeOnThePrepStation()
+    {
+        StartLevel("STRAWBERRY", 0, OneCustomerLevel(false, 0, 60f));
+        Seconds(2.5f);
+        Assert.NotNull(OccupiedSlot());
+        Drag(CONES, PREP);
+        TreatContainer cone = m_Prep.TreatSlot.Item as TreatContainer;
+        List<ReminderBubble> bubbles = Get<List<ReminderBubble>>(HintManager.Instance, "m_ActiveReminderBubbles");
+        Seconds(4.5f);
+        Assert.Empty(bubbles);
+
+        // 5 s after the drop with nothing done: the bubble grows over the cone's scoop, holding the vanilla the customer asks for
+        Seconds(1f);
+        ReminderBubble bubble = Assert.Single(bubbles);
+        Assert.Same(cone.transform.Find("ScoopAnchor"), bubble.TargetSlot.ReminderAnchor);
+        FoodItem shown = bubble.GetComponentInChildren<FoodItem>();
+        Assert.Equal(eFoodItemId.VANILLA_ICE_CREAM, shown.FoodItemId);
+        Assert.Equal("ItemAnchor", shown.transform.parent.name);
+        Seconds(0.5f);
+        Assert.Equal(Vector3.one, bubble.transform.localScale);
+
+        // It shrinks away after its idle time, its item gone
+        Seconds(3f);
+        Assert.Empty(bubbles);
+        Assert.Null(bubble.GetComponentInChildren<FoodItem>());
+    }
+
     static readonly string BONUS_CHANCE_KEY = TelraTia.Extensions.EnumExtensions.EnumToAssetName("STRAWBERRY") + "BonusRound_CurrentProbability";
 
     [Fact]
