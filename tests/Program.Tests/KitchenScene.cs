@@ -45,7 +45,6 @@ public abstract class KitchenScene : World, System.IDisposable
         Frames(3);
         CameraManager.Instance.MainCamera.orthographicSize = 384f;
         CameraManager.Instance.GUICamera.orthographicSize = 384f;
-        CameraManager.Instance.GUICamera.gameObject.AddComponent<CameraScreenshot>();
         Set(CircleTransitionManager.Instance, "m_Overlay", new GameObject("Overlay"));
         // The level's opening dialogue has been seen (the cutscene is another view's job)
         AchievementManager.Instance.SaveDialogueCutscene((eCharacterId)character, "Level" + (levelIndex + 1));
