@@ -505,6 +505,7 @@ public class MainMenuTests : World
             StarMenuPopup popup = root.AddComponent<StarMenuPopup>();
             Set(popup, "m_Panel", Child<UIPanel>(root, "Panel"));
             Set(popup, "m_OutlineText", Child<TextMesh>(root, "Title"));
+            Set(popup, "m_BlurryBackground", Child<MeshRenderer>(root, "Blur"));
             CharacterChestList list = Child<CharacterChestList>(root, "Chests");
             var infos = new List<CharacterChestInfo>();
             foreach (string character in new[] { "STRAWBERRY", "LEMON" })
