@@ -22,11 +22,12 @@ public class FtuxTests : KitchenScene
 
     static readonly Vector3 STRAWBERRY = new Vector3(-50, -150, 0), TOPPING = new Vector3(50, -250, 0), SAUCE = new Vector3(150, -250, 0);
 
-    void Boot()
+    void Boot(bool voiceovers = true)
     {
-        // The highlight voice-overs the game's data holds, a second each
-        foreach (string key in new[] { "FTUX_ICECREAM_01_REQUEST", "FTUX_HEARTS_01", "FTUX_HEARTS_02" })
-            PlaceVO(key, AudioClip.Create(key, 44100, 1, 44100, false));
+        // The highlight voice-overs the game's data holds, a second each (recorded audio: none ships)
+        if (voiceovers)
+            foreach (string key in new[] { "FTUX_ICECREAM_01_REQUEST", "FTUX_HEARTS_01", "FTUX_HEARTS_02" })
+                PlaceVO(key, AudioClip.Create(key, 44100, 1, 44100, false));
 
         Boot("STRAWBERRY", 0);
         m_AddToTruck = AddCoreItems;
@@ -179,10 +180,12 @@ public class FtuxTests : KitchenScene
         Assert.Null(m_Core.CurrentState);
     }
 
-    [Fact]
-    public void ProgressionTutorial_AfterCoreTutorial_HighlightsHeartsThenStarMeter_AndIsSaved()
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]     // no voiceover asset: each highlight's voiceover ends at once
+    public void ProgressionTutorial_AfterCoreTutorial_HighlightsHeartsThenStarMeter_AndIsSaved(bool voiceovers)
     {
-        Boot();
+        Boot(voiceovers);
         SaveManager.Instance.Save(InGameCoreFtuxContext.SAVE_KEY_CORE_FTUX_COMPLETED, true);
         EnterLevel(Level("REGULAR", 1, "VANILLA_ICE_CREAM"));
         Seconds(3);
