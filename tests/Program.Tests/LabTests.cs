@@ -36,23 +36,11 @@ public class LabTests : World
             CameraManager.Instance.GUICamera.orthographicSize = 384f;
             Set(CircleTransitionManager.Instance, "m_Overlay", new GameObject("Overlay"));
         }
-        Resources.Place("Prefabs/CreativityLab/CreativityLabItemBuilder", ItemBuilder());
         SceneManager.sceneLoaded += FillScene;
         Assert.True(FlowManager.Instance.TriggerAction("GO_TO_CREATIVITY_LAB", parameters ?? new Dictionary<string, object>()));
         Frames(5);
         SceneManager.sceneLoaded -= FillScene;
         Seconds(3);
-    }
-
-    /// <summary>The counter's items: three flavours, a topping and a sauce.</summary>
-    static CreativityLabItemBuilder ItemBuilder()
-    {
-        CreativityLabItemBuilder builder = ScriptableObject.CreateInstance<CreativityLabItemBuilder>();
-        foreach (string id in new[] { "VANILLA_ICE_CREAM", "STRAWBERRY_ICE_CREAM", "CHOCOLATE_ICE_CREAM" })
-            builder.Flavours.Add(new FlavourItemInfo { FoodItemId = id });
-        builder.Toppings.Add(new ToppingItemInfo { FoodItemId = "CHERRIES" });
-        builder.Sauces.Add(new SauceItemInfo { FoodItemId = "CHOCOLATE_SAUCE" });
-        return builder;
     }
 
     void FillScene(Scene scene, LoadSceneMode mode)
@@ -79,8 +67,6 @@ public class LabTests : World
             Child(m_Counter.gameObject, "Attach_Topping0" + i, -100 + i * 80, -130);
             if (i < 4) Child(m_Counter.gameObject, "Attach_Sauce0" + i, -100 + i * 80, -200);
         }
-        // The left shelf's cone dispenser (art the Resources folder holds)
-        Resources.Place("Prefabs/GameScene/Strawberry/Custom/Item_ShelfLeft", ShelfTemplate(templates));
         GameObject prep = Child(m_Counter.gameObject, "PrepStation", 0, 100);
         prep.AddComponent<BoxCollider2D>().size = new Vector2(80, 80);
         prep.AddComponent<DropZone>();
@@ -131,30 +117,6 @@ public class LabTests : World
 
         SceneManager.MoveGameObjectToScene(root, scene);
         root.SetActive(true);
-    }
-
-    /// <summary>The left shelf: a cone dispenser whose cone takes two scoops.</summary>
-    static GameObject ShelfTemplate(GameObject templates)
-    {
-        GameObject shelf = Child(templates, "Item_ShelfLeft");
-        GameObject cones = Child(shelf, "ConeDispenser");
-        GameObject cone = Child(cones, "Cone");
-        cone.AddComponent<BoxCollider2D>().size = new Vector2(60, 60);
-        cone.AddComponent<DropZone>();
-        TreatContainer container = cone.AddComponent<TreatContainer>();
-        Set(container, "m_TreatType", "REGULAR");
-        Set(container, "m_NumFlavoursAllowed", 2);
-        Set(container, "m_FoodItemId", "REGULAR_CONE");
-        FoodItem.sTreatSpecificSlot slots = new FoodItem.sTreatSpecificSlot(eTreatType.REGULAR);
-        slots.m_FoodItemSlots.Add(new FoodItemSlot(Child(cone, "ScoopAnchor").transform, eFoodItemType.FLAVOUR));
-        Set(container, "m_ChildSlots", new List<FoodItem.sTreatSpecificSlot> { slots });
-        Set(container, "m_DefaultDragEndAction", DraggableItem.eDragEndAction.MOVE_BACK);
-        Quad(Child(cone, "Visual"), 60, 120);
-        Set(container, "m_DraggedVisual", Child(cone, "Dragged"));
-        Set(container, "m_IsEdible", true);
-        Set(container, "m_MiddleScale", new Vector3(128, 256, 1));
-        Set(cones.AddComponent<Dispenser>(), "m_ItemToDispense", container);
-        return shelf;
     }
 
     CreativityLabScroller Scroller(GameObject root)
@@ -334,28 +296,31 @@ public class LabTests : World
         return dispenser == null ? null : (string)dispenser.ItemToDispense.FoodItemId;
     }
 
-    /// <summary>Appliance, one flavour, one topping and one sauce, then the counter is done.</summary>
-    void BuildCounter()
+    /// <summary>The character's truck, two flavours, a topping and (but for the frozen yogurt truck) a sauce, then the counter is done.</summary>
+    void BuildCounter(string truck = "StrawberryTruck")
     {
-        TapTile("StrawberryTruck");
+        TapTile(truck);
         TapNext();
         TapTile("VanillaIceCream");
+        TapTile("StrawberryIceCream");
         TapNext();
         TapTile("Cherries");
         TapNext();
-        TapTile("ChocolateSauce");
-        TapNext();
+        if (m_Context.SelectedAppliance != eTreatType.FRO_YO)
+        {
+            TapTile("ChocolateSauce");
+            TapNext();
+        }
         Assert.Null(StateId);
     }
 
-    /// <summary>A vanilla cone made at the prep station and dropped on the plate.</summary>
-    void PlateVanillaCone(PlateScrollDataItem plate)
+    /// <summary>A cone from the left shelf at the prep station, each given counter item dragged onto it in turn.</summary>
+    TreatContainer MakeCone(params string[] anchors)
     {
         Vector3 prep = m_Counter.Find("PrepStation").position;
         Drag(m_Counter.Find("Attach_Item_ShelfLeft").position, prep);
-        Drag(m_Counter.Find("Attach_Flavour01").position, prep);
-        Assert.Single(m_Counter.Find("PrepStation").GetComponent<PrepStation>().TreatSlot.Item.GetComponent<TreatContainer>().FoodItems);
-        Drag(prep, plate.TreatAnchor.position);
+        foreach (string anchor in anchors) Drag(m_Counter.Find(anchor).position, prep);
+        return m_Counter.Find("PrepStation").GetComponent<PrepStation>().TreatSlot.Item.GetComponent<TreatContainer>();
     }
 
     string StateId { get { return m_Context.CurrentState == null ? null : m_Context.CurrentState.StateId; } }
@@ -461,13 +426,23 @@ public class LabTests : World
         Assert.Equal("CREATIVITY_LAB", FlowManager.Instance.CurrentViewNode.Key);
     }
 
-    [Fact]
-    public void PlatingATreat_SavesItsImagesToTheGallery_AndTheConveyorBringsItToTheCenter()
+    [Theory]
+    [InlineData("StrawberryTruck", "CHOCOLATE_SAUCE")]
+    [InlineData("RaspberryTruck", null)]
+    public void PlatingATreat_OfTwoScoopsATopping_AndASauce_SavesItsImagesToTheGallery_AndTheConveyorBringsItToTheCenter(string truck, string sauce)
     {
         OpenLab();
-        BuildCounter();
+        BuildCounter(truck);
         PlateScrollDataItem plate = m_Plates[1];
-        PlateVanillaCone(plate);
+        TreatContainer treat = sauce == null ? MakeCone("Attach_Flavour01", "Attach_Flavour02", "Attach_Topping01")
+            : MakeCone("Attach_Flavour01", "Attach_Flavour02", "Attach_Topping01", "Attach_Sauce01");
+        // the scoops' slots, made from the flavour builder's anchors, took the second scoop, the topping and the sauce (the frozen yogurt counter has none)
+        List<string> expected = new List<string> { "VANILLA_ICE_CREAM", "STRAWBERRY_ICE_CREAM", "CHERRIES" };
+        if (sauce != null) expected.Add(sauce);
+        Assert.Equal(expected, treat.FoodItems.ConvertAll(id => (string)id));
+        FoodItem topping = System.Array.Find(treat.GetComponentsInChildren<FoodItem>(), f => f.FoodItemId == eFoodItemId.CHERRIES);
+        Assert.Equal("REGULAR_TOPPING_Anchor", topping.ParentSlot.Anchor.name);
+        Drag(m_Counter.Find("PrepStation").position, plate.TreatAnchor.position);
         Assert.True(plate.IsSlotFilled, "the plate took the treat");
         Assert.True(plate.MiddleRenderer.gameObject.activeSelf, "the plate shows the treat's capture");
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Gallery", "Thumbnail_1.png")));

@@ -1,6 +1,6 @@
 // Stand-in for Unity's prefab assets: a prefab shipped under Resources as a plain JSON ".prefab" file
 // { "name", "tag", "layer", "active", "position", "components": [ { "type", "fields": { member: value } } ], "children": [ ... ] }.
-// A string value "#path" in an object-typed member refers to the object at that path inside the prefab ("#" is the root);
+// A string value "#path" in an object-typed member (a serializable class's or list's too) refers to the object at that path inside the prefab ("#" is the root);
 // an object value in an asset-typed member (e.g. a controller with its clips) is an asset held inline with those members.
 using System;
 using System.Collections.Generic;
@@ -108,8 +108,34 @@ namespace UnityEngine
             }
             if (type.IsEnum) return Enum.Parse(type, value.GetString());
             if (type.IsPrimitive || type == typeof(string)) return JsonSerializer.Deserialize(value.GetRawText(), type);
-            if (value.ValueKind == JsonValueKind.Array) return JsonUtility.ReadValue(value.GetRawText(), type);
-            return JsonUtility.FromJson(value.GetRawText(), type);
+            if (value.ValueKind == JsonValueKind.Array) return Link(JsonUtility.ReadValue(value.GetRawText(), type), value, root);
+            return Link(JsonUtility.FromJson(value.GetRawText(), type), value, root);
+        }
+
+        // References ("#path") inside a serializable class or list (e.g. a slot's anchor), set after JsonUtility read the rest.
+        static object Link(object target, JsonElement e, GameObject root)
+        {
+            if (target == null) return null;
+            if (e.ValueKind == JsonValueKind.Array && target is System.Collections.IList list)
+            {
+                Type item = target.GetType().IsArray ? target.GetType().GetElementType() : target.GetType().GetGenericArguments().FirstOrDefault();
+                JsonElement[] items = e.EnumerateArray().ToArray();
+                for (int i = 0; i < items.Length && i < list.Count && item != null; i++) list[i] = Member(list[i], items[i], item, root);
+            }
+            else if (e.ValueKind == JsonValueKind.Object)
+                foreach (JsonProperty p in e.EnumerateObject())
+                {
+                    FieldInfo f = null;
+                    for (Type t = target.GetType(); t != null && f == null; t = t.BaseType) f = t.GetField(p.Name, Members | BindingFlags.DeclaredOnly);
+                    if (f != null) f.SetValue(target, Member(f.GetValue(target), p.Value, f.FieldType, root));
+                }
+            return target;
+        }
+
+        static object Member(object current, JsonElement e, Type type, GameObject root)
+        {
+            if (typeof(Object).IsAssignableFrom(type)) return e.ValueKind == JsonValueKind.String && e.GetString().StartsWith("#") ? Value(e, type, root) : current;
+            return e.ValueKind == JsonValueKind.Object || e.ValueKind == JsonValueKind.Array ? Link(current, e, root) : current;
         }
     }
 }
