@@ -106,18 +106,6 @@ namespace UnityEngine
                 foreach (JsonElement item in value.EnumerateArray()) list.Add(Value(item, type.GetGenericArguments()[0], root));
                 return list;
             }
-            // A serializable class or struct holding references (e.g. a renderer in a list of fade infos): each member read as its own.
-            if (value.ValueKind == JsonValueKind.Object && !typeof(Object).IsAssignableFrom(type) && type.GetFields(Members).Any(f => typeof(Object).IsAssignableFrom(f.FieldType)))
-            {
-                object item = Activator.CreateInstance(type, true);
-                foreach (JsonProperty p in value.EnumerateObject())
-                {
-                    FieldInfo field = type.GetField(p.Name, Members);
-                    if (field == null) throw new MissingMemberException(type.Name, p.Name);
-                    field.SetValue(item, Value(p.Value, field.FieldType, root));
-                }
-                return item;
-            }
             if (type.IsEnum) return Enum.Parse(type, value.GetString());
             if (type.IsPrimitive || type == typeof(string)) return JsonSerializer.Deserialize(value.GetRawText(), type);
             if (value.ValueKind == JsonValueKind.Array) return Link(JsonUtility.ReadValue(value.GetRawText(), type), value, root);
