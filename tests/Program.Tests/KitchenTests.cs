@@ -182,10 +182,13 @@ public class KitchenTests : KitchenScene
         Assert.False(PauseManager.Instance.IsPaused);
         Assert.Same(m_View, FlowManager.Instance.CurrentView);
 
-        // Restart: the level again
+        // The device's back key opens it too; Restart: the level again
         InGameView first = m_View;
-        Tap(PAUSE);
+        Input.SetKey(KeyCode.Escape, true);
+        Frames(1);
+        Input.SetKey(KeyCode.Escape, false);
         Frames(5);
+        Assert.Equal("PAUSE_POPUP", FlowManager.Instance.CurrentViewNode.Key);
         Tap(m_PopupRestart);
         Frames(30);
         Assert.Equal("IN_GAME", FlowManager.Instance.CurrentViewNode.Key);

@@ -372,11 +372,11 @@ public class LabTests : World
     [Fact]
     public void HomeButton_ReturnsToTheSubMapItCameFrom_OrToTheWorldMap()
     {
-        OpenLab(new Dictionary<string, object> { { "CHARACTER_KEY", "STRAWBERRY" } });
+        OpenLab(new Dictionary<string, object> { { "CHARACTER_KEY", "CHERRY" } });
         Assert.Equal("CREATIVITY_LAB", FlowManager.Instance.CurrentViewNode.Key);
         TapUI(m_Home.transform.position);
         Seconds(2);
-        Assert.Equal("GO_TO_SUB_MAP_STRAWBERRY", FlowManager.Instance.LastUsedActionKey);
+        Assert.Equal("GO_TO_SUB_MAP_CHERRY", FlowManager.Instance.LastUsedActionKey);
         Assert.Equal("SUB_MAP", FlowManager.Instance.CurrentViewNode.Key);
 
         OpenLab();

@@ -40,11 +40,11 @@ public abstract class SubMapScene : World, IDisposable
     /// a chest node above L2 and L4, two trucks, the scroller with its limits, the UI, and the context with every state.</summary>
     protected void FillSubMapScene(UnityEngine.SceneManagement.Scene scene, LoadSceneMode mode)
     {
-        if (scene.name == "InGame")
+        if (scene.name == "InGame" || scene.name == "CreativityLab")
         {
-            GameObject inGame = new GameObject("InGame");
-            SceneManager.MoveGameObjectToScene(inGame, scene);
-            inGame.AddComponent<InGameProbe>();
+            GameObject next = new GameObject(scene.name);
+            SceneManager.MoveGameObjectToScene(next, scene);
+            next.AddComponent<ViewProbe>();
         }
         if (scene.name == "DialogueCutscene")
         {
@@ -144,6 +144,7 @@ public abstract class SubMapScene : World, IDisposable
         Set(s.View, "m_SubMap", s.Manager);
         Set(s.View, "m_SubMapContext", s.Context);
         Set(s.View, "m_StarCounter", stars);
+        Set(s.View, "m_LabButton", lab.transform);
         root.SetActive(true);
     }
 
@@ -229,8 +230,8 @@ public abstract class SubMapScene : World, IDisposable
         a.AddNeighbor(b, side);
     }
 
-    /// <summary>Stands for the in-game view: keeps what the flow opened it with.</summary>
-    protected class InGameProbe : View
+    /// <summary>Stands for the view the sub map leads to (in game, lab): keeps what the flow opened it with.</summary>
+    protected class ViewProbe : View
     {
         public static Dictionary<string, object> Parameters;
         public override void OnViewLoaded(Dictionary<string, object> parameters) { Parameters = parameters; base.OnViewLoaded(parameters); }
@@ -266,7 +267,7 @@ public abstract class SubMapScene : World, IDisposable
             System.IO.Directory.Delete(savePath, true);
             System.IO.Directory.CreateDirectory(savePath);
         }
-        InGameProbe.Parameters = null;
+        ViewProbe.Parameters = null;
         new GameObject("AppLauncher").AddComponent<AppLauncher>();
         SceneManager.sceneLoaded += FillSubMapScene;
         Frames(5);

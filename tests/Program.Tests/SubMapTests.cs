@@ -72,6 +72,20 @@ public class SubMapTests : SubMapScene
     }
 
     [Fact]
+    public void LabOpenedFromTheSubMap_IsToldWhichSubMapToGoHomeTo()
+    {
+        m_Character = eCharacterId.CHERRY;
+        Launch();
+        OpenSubMap();
+        RunStates();
+
+        // The lab button's action (an ActionUIButton in the scene); the lab's home goes to the sub map it is handed (LabTests)
+        Assert.True(FlowManager.Instance.TriggerAction("GO_TO_CREATIVITY_LAB", null, null, UnityEngine.SceneManagement.LoadSceneMode.Additive));
+        for (int i = 0; i < 300 && ViewProbe.Parameters == null; i++) Frames(1);
+        Assert.Equal("CHERRY", ViewProbe.Parameters[SubMapView.CHARACTER_KEY]);
+    }
+
+    [Fact]
     public void CompletingTheLevelBeforeTheGarageRevealsTheGarageThenTheRoadPastIt_AndSavesIt()
     {
         Launch();
@@ -143,8 +157,8 @@ public class SubMapTests : SubMapScene
         AssertNear(level2.transform.position.x, m_Scene.Manager.Truck.transform.position.x, "truck stays for a locked level");
 
         Tap(m_Scene.Confirm.transform.position);
-        for (int i = 0; i < 300 && InGameProbe.Parameters == null; i++) Frames(1);
-        LevelDefinition level = Assert.IsType<LevelDefinition>(InGameProbe.Parameters["LevelDefinition"]);
+        for (int i = 0; i < 300 && ViewProbe.Parameters == null; i++) Frames(1);
+        LevelDefinition level = Assert.IsType<LevelDefinition>(ViewProbe.Parameters["LevelDefinition"]);
         Assert.Equal(1, level.LevelIndex);
         Assert.Equal(STRAWBERRY, level.CharacterId);
         Assert.Equal("IN_GAME", FlowManager.Instance.CurrentViewNode.Key);
