@@ -288,6 +288,22 @@ public class MainMenuTests : World
     }
 
     [Fact]
+    public void BackFromASubMap_TheWorldMapOpensOnTheLocationLastTapped()
+    {
+        Launch();
+        Complete(eCharacterId.STRAWBERRY, 6, 3);
+        Complete(eCharacterId.LEMON, 1, 3);
+        SaveManager.Instance.Save(MainMenuManager.AREA_HAS_BEEN_REVEALED_KEY, true);
+        Map map = OpenMap();
+        Tap(map.Nodes["LEMON"].transform.position);
+        Seconds(2f);
+        Assert.Equal("GO_TO_SUB_MAP_LEMON", FlowManager.Instance.LastUsedActionKey);
+
+        map = OpenMap();
+        Assert.Equal(map.Nodes["LEMON"].transform.position, map.Manager.GetLastClickLocationPosition());
+    }
+
+    [Fact]
     public void TapAreaWhosePackIsNotBought_OpensTheStoreForIt()
     {
         // The shipped catalogue gives every area's truck in the free pack, so no area is ever sold: this rule needs
