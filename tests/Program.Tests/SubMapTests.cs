@@ -72,6 +72,22 @@ public class SubMapTests : SubMapScene
     }
 
     [Fact]
+    public void DialogueCutscene_WaitsForEachLinesVoiceover_ThenRecordsTheDialogueAndCloses()
+    {
+        Launch();
+        DialogueObject dialogue = Resources.Load<DialogueObject>("Gameplay/ScriptableObjects/DialogueObjects/CHERRY/Level1");
+        dialogue.DialogueInfos[0].Vo = PlaceVO("CHERRY_LINE_1", AudioClip.Create("CHERRY_LINE_1", 44100, 1, 44100, false));   // a second
+
+        Assert.True(FlowManager.Instance.TriggerAction("GO_TO_DIALOGUE_CUTSCENE", new Dictionary<string, object> { { "DialogueCharacter", eCharacterId.CHERRY }, { "DialogueObject", dialogue } }));
+        Seconds(0.5f);
+        Assert.Equal("DIALOGUE_CUTSCENE", FlowManager.Instance.CurrentViewNode.Key);
+        Assert.False(AchievementManager.Instance.HasPlayedDialogue(eCharacterId.CHERRY, "Level1"));
+        Seconds(1.5f);
+        Assert.True(AchievementManager.Instance.HasPlayedDialogue(eCharacterId.CHERRY, "Level1"));
+        Assert.Equal("SPLASH", FlowManager.Instance.CurrentViewNode.Key);
+    }
+
+    [Fact]
     public void LabOpenedFromTheSubMap_IsToldWhichSubMapToGoHomeTo()
     {
         m_Character = eCharacterId.CHERRY;
