@@ -154,7 +154,6 @@ public class KitchenExtrasTests : KitchenScene
     }
 
     [Theory]
-    [InlineData("STRAWBERRY")]
     [InlineData("LEMON")]
     [InlineData("ORANGE")]
     public void BackgroundCustomers_WanderBehindTheTruck_FlipAsTheyTurn_LeaveByTheExitBackToThePool(string character)

@@ -15,17 +15,16 @@ public class ServicesTests : World
 {
     // ---- helpers ----
 
-    // The launch order of AppLauncher.InitSettings/InitConfigurations, with the settings asset the game holds
-    // (its Awake loads it and hands its preference keys to UserPreferences).
+    // The launch order of AppLauncher.InitSettings/InitConfigurations; answers the settings asset the game holds
+    // (AudioManager.Initialize loads it, and its Awake hands its preference keys to UserPreferences).
     static SettingsConfiguration LaunchSettings()
     {
-        SettingsConfiguration settings = ScriptableObject.CreateInstance<SettingsConfiguration>();
         SaveManager.Instance.Load();
         AudioManager.Instance.Initialize();
         LocalizationManager.Instance.UseCustomLocale = true;
         LocalizationManager.Instance.InitWithSavedLanguage();
         ConfigurationManager.Instance.Initialize();
-        return settings;
+        return Resources.Load<SettingsConfiguration>("DynamicConfigs/Settings");
     }
 
     // An app restart (World.Restart) and the launch again.
