@@ -107,7 +107,7 @@ public class LorveZo<TKey, TValue> : ISerializationCallbackReceiver
 	{
 		get
 		{
-			return m_Values;
+			return new List<TValue>(m_Dictionary.Values);
 		}
 	}
 
@@ -115,7 +115,7 @@ public class LorveZo<TKey, TValue> : ISerializationCallbackReceiver
 	{
 		get
 		{
-			return m_Keys;
+			return new List<TKey>(m_Dictionary.Keys);
 		}
 	}
 
