@@ -83,6 +83,7 @@ namespace TelraTia.CyteTec
 
 			set
 			{
+				m_InitialSpeed = value;
 				SetSpeed(value);
 			}
 		}
@@ -245,7 +246,13 @@ namespace TelraTia.CyteTec
 			}
 
 
-			string triggerName = string.Format(RUNTIME_CLIP_NAME_FORMAT, m_RuntimeOverrideAnimationClips.Keys.Count);
+			int slotIndex = 0;
+			while (m_RuntimeOverrideTriggers.ContainsValue(string.Format(RUNTIME_CLIP_NAME_FORMAT, slotIndex)))
+			{
+				slotIndex++;
+			}
+
+			string triggerName = string.Format(RUNTIME_CLIP_NAME_FORMAT, slotIndex);
 
 			m_RuntimeOverrideAnimationClips.Add(animationClip.name, animationClip);
 			m_RuntimeOverrideTriggers.Add(animationClip.name, triggerName);
@@ -770,7 +777,7 @@ namespace TelraTia.CyteTec
 				{
 					if (parameters.ContainsKey(eAnimationParameters.SPEED))
 					{
-						Speed = (float)parameters[eAnimationParameters.SPEED];
+						SetSpeed((float)parameters[eAnimationParameters.SPEED]);
 					}
 
 					if (parameters.ContainsKey(eAnimationParameters.CLIP_ENDED_CALLBACK))
@@ -849,13 +856,13 @@ namespace TelraTia.CyteTec
 		{
 			if (m_WrapMode == WrapMode.PingPong && Speed < 0)
 			{
-				Speed = -Speed;
+				SetSpeed(-Speed);
 				InternalAnimator.Play(m_LastAnimationName, -1, 0);
 			}
 
 			if (m_LastAnimationParameters != null && m_LastAnimationParameters.ContainsKey(eAnimationParameters.SPEED))
 			{
-				Speed = (float)m_LastAnimationParameters[eAnimationParameters.SPEED];
+				SetSpeed((float)m_LastAnimationParameters[eAnimationParameters.SPEED]);
 			}
 			else
 			{
@@ -873,7 +880,7 @@ namespace TelraTia.CyteTec
 			}
 			else if (m_AnimationQueue.Count == 0 && m_WrapMode == WrapMode.PingPong && Speed > 0)
 			{
-				Speed = -Speed;
+				SetSpeed(-Speed);
 			}
 			else if (m_AnimationQueue.Count == 0 && m_WrapMode == WrapMode.Loop)
 			{
@@ -942,8 +949,6 @@ namespace TelraTia.CyteTec
 		private void SetSpeed(float speed)
 		{
 			m_Speed = speed;
-
-			m_InitialSpeed = speed;
 
 			if (InternalAnimator != null && InternalAnimator.isInitialized)
 			{
