@@ -1212,6 +1212,10 @@ public class AchievementManager
                             m_LevelStarRankings.Add(characterId, starRankings);
                         }
                     }
+                    else
+                    {
+                        LoadDefaultStarRanking(characterId);
+                    }
                 }
             }
             else
