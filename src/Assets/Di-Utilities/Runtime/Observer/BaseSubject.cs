@@ -33,9 +33,10 @@ public class BaseSubject : ISubject
     }
     public virtual void NotifyObservers(object args = null)
     {
-        for(int i = 0; m_ObserverList != null && i < m_ObserverList.Count; ++i)
+        IObserver[] observers = m_ObserverList == null ? new IObserver[0] : m_ObserverList.ToArray();
+        for(int i = 0; i < observers.Length; ++i)
         {
-            m_ObserverList[i].OnNotify(m_Subject, args);
+            observers[i].OnNotify(m_Subject, args);
         }
     }
     #endregion
