@@ -28,6 +28,7 @@ namespace TelraTia.Voiceovers
         bool m_IsEnabled = true;
         bool m_IsPaused = false;
         bool m_IsPausedOnAction = false;
+        bool m_IsInterrupting = false;
         double m_DeltaDspTime;
         double m_DspTime;
         double m_PreviousDspTime;
@@ -375,6 +376,8 @@ namespace TelraTia.Voiceovers
 
             voiceover.AudioSource = audioSource ?? m_DefaultAudioSource;
             voiceover.OnEnd = onEnd;
+            voiceover.OnPause = onPause;
+            voiceover.OnResume = onResume;
             voiceover.OnInterrupt = onInterrupt;
             voiceover.OnStart = onStart;
             voiceover.OnIgnore = onIgnore;
@@ -424,7 +427,9 @@ namespace TelraTia.Voiceovers
                 return;
             }
             OnVoiceoverInterrupted(m_CurrentVoiceover);
+            m_IsInterrupting = true;
             StopVoiceover(m_CurrentVoiceover);
+            m_IsInterrupting = false;
 
             m_CurrentVoiceover = voiceover;
             StartVoiceover(m_CurrentVoiceover);
@@ -582,6 +587,10 @@ namespace TelraTia.Voiceovers
         }
         void ProcessVoiceoverQueue()
         {
+            if(m_IsInterrupting)
+            {
+                return;
+            }
             if(m_QueuedVoiceovers.Count == 0)
             {
                 if(m_PreviousQueuedVoiceoversCount > 0)
