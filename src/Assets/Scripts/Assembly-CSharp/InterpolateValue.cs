@@ -457,7 +457,7 @@ public class InterpolateValue
         {
             num3 = m_InterpolationDuration - m_CurrentEaseTime;
         }
-        return num2 * m_CurrentEaseTime * Mathf.Sin(num * num3);
+        return num2 * num3 * Mathf.Sin(num * num3);
     }
 
     private float GetDefaultValue()
