@@ -41,7 +41,10 @@ public class Flipper : MonoBehaviour
 
     public void Flip(float rotation)
     {
-        if(rotation != transform.eulerAngles.y)
+        Vector3 targetDirection = transform.eulerAngles;
+        targetDirection.y = rotation;
+
+        if(Quaternion.Euler(targetDirection) != transform.rotation)
         {
             if(m_Renderers == null || m_Renderers.Length == 0)
             {
