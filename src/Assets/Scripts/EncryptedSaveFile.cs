@@ -123,7 +123,7 @@ public class EncryptedSaveFile
   public bool Save()
   {
     bool rSuccess = true;
-    if (string.IsNullOrEmpty(m_Filename) || m_Hashtable == null || m_Hashtable.Count == 0)
+    if (string.IsNullOrEmpty(m_Filename) || m_Hashtable == null)
       return false;
 
     CreateDirectoriesIfNecessary();
