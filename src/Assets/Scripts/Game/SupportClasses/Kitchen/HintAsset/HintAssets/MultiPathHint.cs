@@ -80,7 +80,7 @@ public class MultiPathHint : HandHint {
     else {
       m_CurrentPath = (m_CurrentPath + 1) % m_HintPaths.Length;
       m_HintPaths[m_CurrentPath].PreCalculatePoints();
-      if (m_CurrentPath == 0) {
+      if (m_CurrentPath == 0 || m_HideBetweenPaths) {
         m_HandHint.transform.position = m_HintPaths[m_CurrentPath].GetPointOnPath(0, Space.World);
         m_HandHint.SetActive(true);
       }
