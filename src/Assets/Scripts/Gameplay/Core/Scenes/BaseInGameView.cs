@@ -138,6 +138,10 @@ public class BaseInGameView : View
         {
            m_LayoutProgression.StartItemRevealSequence(StartLevel);
         }
+        else
+        {
+            StartLevel();
+        }
     }
 
     protected virtual void StartLevel()
