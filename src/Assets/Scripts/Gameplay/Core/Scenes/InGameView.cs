@@ -361,11 +361,13 @@ public class InGameView : BaseInGameView
         {
             PauseManager.Instance.Resume();
 
-            eventParams.Add("NumberOfStarsEarned", m_ProgressionMeter.GetMeterProgression());
+            int starsEarned = m_ProgressionMeter != null ? m_ProgressionMeter.GetMeterProgression() : 0;
 
-            if(m_ProgressionMeter.GetMeterProgression() > 0)
+            eventParams.Add("NumberOfStarsEarned", starsEarned);
+
+            if(starsEarned > 0)
             {
-                AchievementManager.Instance.CompleteLevel(m_CurrentLevel.CharacterId, m_CurrentLevel.LevelIndex, m_ProgressionMeter.GetMeterProgression());
+                AchievementManager.Instance.CompleteLevel(m_CurrentLevel.CharacterId, m_CurrentLevel.LevelIndex, starsEarned);
             }
         }
 
