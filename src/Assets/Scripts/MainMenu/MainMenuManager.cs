@@ -393,7 +393,7 @@ public class MainMenuManager : Observer
 	{
 		foreach (var value in m_ProgressionProps)
 		{
-			UpdateProgressionProps(reveal, value.Key, oneLevelLess, onDone);
+			UpdateProgressionProps(reveal, value.Key, oneLevelLess, onDone, monumentRewardInfo);
 		}
 	}
 
@@ -470,7 +470,7 @@ public class MainMenuManager : Observer
 			if (m_MainMenuNode[i].CharacterID == characterID)
 			{
 				m_MainMenuNode[i].ShowCharacter(true);
-				EnableButton(DEFAULT_LOCATION);
+				EnableButton(characterID);
 				OnCharacterRevealFinished();
 			}
 			else
