@@ -59,8 +59,9 @@ public class ProgressionPropGroup : MonoBehaviour
 		m_numPropsFinished = 0;
 		m_OnDone = onDone;
 
-		if (m_Props.Count == 0)
+		if (m_Props.Count == 0 || m_State == eState.REVEALED)
 		{
+			m_numPropsFinished = m_Props.Count;
 			PropDone();
 		}
 
