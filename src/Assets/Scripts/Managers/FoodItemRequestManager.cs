@@ -97,7 +97,7 @@ public class FoodItemRequestManager
 			{
 				if(foodDispenser.ItemToDispense != null)
 				{
-					m_FoodItems.Add(foodDispenser.ItemToDispense.FoodItemId, foodDispenser.ItemToDispense);
+					m_FoodItems[foodDispenser.ItemToDispense.FoodItemId] = foodDispenser.ItemToDispense;
 				}
 			}
 			
@@ -106,7 +106,7 @@ public class FoodItemRequestManager
 			{
 				if(containerDispenser.Value != null)
 				{
-					m_TreatContainers.Add(containerDispenser.Key, (containerDispenser.Value.ItemToDispense as TreatContainer));
+					m_TreatContainers[containerDispenser.Key] = (containerDispenser.Value.ItemToDispense as TreatContainer);
 				}
 			}
 		}
