@@ -313,7 +313,10 @@ namespace TelraTia.Settings.Configurations
 		{
 			Save(m_MusicEnabledKey, isEnabled);
 			AudioManager.Instance.MuteMusic(!isEnabled);
-			SetSoundEffectsEnabled(isEnabled);
+			if (m_SoundEffectsEnabledKey == m_MusicEnabledKey)
+			{
+				SetSoundEffectsEnabled(isEnabled);
+			}
 		}
 
 		/// <summary>
