@@ -93,6 +93,7 @@ public class SubMapLevelRevealState : SubMapState {
 
     if(info.Type != MapNode.eLevelType.NORMAL) {
       m_VoDone = true;
+      m_TerrianTriggerPassed = true;
       OnRevealDone();
       return;
     }
