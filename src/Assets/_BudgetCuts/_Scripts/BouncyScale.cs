@@ -77,6 +77,7 @@ public class BouncyScale : MonoBehaviour
 	{
         m_CurrentBounceIndex = 0;
         m_CurrentBounceValue = null;
+        m_OnBounceDone = OnBounceDone;
         m_ItemToScale.transform.localScale = m_StartScale;
 
 		if ( m_ItemToScale != null && m_BounceValues.Count > 0)
