@@ -89,7 +89,10 @@ public class TreatApplianceContext : ApplianceContext
 		{
 			for( int ii = 0; ii < m_IngredientSlots.Count; ++ii )
 			{
-				m_IngredientSlots[ ii ].Item.OnDragEnd();
+				if( m_IngredientSlots[ ii ].Item != null )
+				{
+					m_IngredientSlots[ ii ].Item.OnDragEnd();
+				}
 			}
 		}
 
