@@ -10,6 +10,7 @@ public class Bounce : MonoBehaviour
     [SerializeField] private bool m_PlayOnAwake = true;
 
     private Vector3 m_InitialPosition;
+    private bool m_SkipStartMessage = false;
 
     private void Awake()
     {
@@ -19,10 +20,20 @@ public class Bounce : MonoBehaviour
         {
             Start();
         }
+        else
+        {
+            m_SkipStartMessage = true;
+        }
     }
 
     public void Start()
     {
+        if (m_SkipStartMessage)
+        {
+            m_SkipStartMessage = false;
+            return;
+        }
+
         Stop();
         MoveUp();
     }
