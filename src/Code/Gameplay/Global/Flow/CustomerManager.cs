@@ -129,10 +129,11 @@ public class CustomerManager : MonoBehaviour
         if ( TieredOptimizationHelper.GetDeviceClass() != TieredOptimizationHelper.eDeviceClass.LOW_END )
         {
             m_BackgroundCustomerPool.Initialize( m_BackgroundBaseCustomer, m_BackgroundCustomerPoolAnchor, OnCustomerAddedToPool );
-            m_BackgroundController = Instantiate( Resources.Load<BackgroundCustomerController>( string.Format( BACKGROUND_CUSTOMER_CONTROLLER_FORMAT, characterId.ToString() ) ) );
-            m_BackgroundController.transform.SetParent( m_BackgroundAnchor == null ? this.transform : m_BackgroundAnchor, false );
+            BackgroundCustomerController backgroundControllerResource = Resources.Load<BackgroundCustomerController>( string.Format( BACKGROUND_CUSTOMER_CONTROLLER_FORMAT, characterId.ToString() ) );
+            m_BackgroundController = backgroundControllerResource != null ? Instantiate( backgroundControllerResource ) : null;
             if ( m_BackgroundController != null )
             {
+                m_BackgroundController.transform.SetParent( m_BackgroundAnchor == null ? this.transform : m_BackgroundAnchor, false );
                 m_BackgroundController.Inititalize( characterId, OnBackgroundCustomerTimerComplete, ReturnCustomerToBackgroundPool );
             }
         }
@@ -149,15 +150,15 @@ public class CustomerManager : MonoBehaviour
 
     public void StartSpecialEvent( CustomerRequest request, int nbSlots, eCharacterId currentCharacter )
     {
+        if ( m_SpecialEventController == null )
+        {
+            m_SpecialEventController = gameObject.AddComponent<SpecialEventController>();
+        }
         eCustomerId customerId = m_SpecialEventController.GetSpecialCustomer( currentCharacter );
         CustomerData customerData = new CustomerData( customerId, CustomerSlotController.AverageMinHearts, 0f, CustomerSlotController.AverageHeartDepletionTime, request );
         m_SlotController.OnCustomerReachedSlotDelegate += OnSpecialCustomerReachedSlot;
         m_SlotController.SetNumSlots( nbSlots );
 
-        if ( m_SpecialEventController == null )
-        {
-            m_SpecialEventController = gameObject.AddComponent<SpecialEventController>();
-        }
         m_SpecialEventController.Initialize();
 
         m_SpecialEventController.FadeInOverlay( () => m_WaveController.StartSpecialEventWave( new CustomerData[] { customerData }, nbSlots ) );
