@@ -67,13 +67,14 @@ public class WaveController
                 if( m_CurrentWave.Customers[i].Delay > 0f )
                 {
                     Timer newTimer = new Timer( m_CurrentWave.Customers[i].Delay * m_TimeBetweenCustomersFactor );
-                    newTimer.m_OnDone = OnCustomerDelayComplete;
+                    CustomerData customer = m_CurrentWave.Customers[i];
+                    newTimer.m_OnDone = () => OnCustomerDelayComplete( customer );
                     newTimer.Start();
                     m_CustomerTimers.Add( newTimer );
                 }
                 else
                 {
-                    OnCustomerDelayComplete();
+                    OnCustomerDelayComplete( m_CurrentWave.Customers[i] );
                 }
             }
         }
@@ -97,11 +98,11 @@ public class WaveController
         }
     }
 
-    private void OnCustomerDelayComplete()
+    private void OnCustomerDelayComplete( CustomerData customer )
     {
         if( m_OnCustomerTimerComplete != null )
         {
-            m_OnCustomerTimerComplete( m_CurrentWave.Customers[m_CurrentCustomerCount] );
+            m_OnCustomerTimerComplete( customer );
         }
         m_CurrentCustomerCount++;
     }
