@@ -688,6 +688,10 @@ public class AudioManager : MonoBehaviour
 		if (m_MusicSource.clip == clip && (m_MusicSource.isPlaying || m_IsJinglePlaying))
 		{
 			// Already the current track.
+			if (m_IsJinglePlaying)
+			{
+				m_ResumeMusicAfterJingle = true;
+			}
 			return;
 		}
 
