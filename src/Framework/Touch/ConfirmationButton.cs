@@ -192,6 +192,10 @@ public class ConfirmationButton : Subject, IObserver
 		m_IsInitialized = true;
 
 		m_ShownScale = transform.localScale;
+		if (m_ShownScale == Vector3.zero || !gameObject.activeSelf)
+		{
+			m_State = eState.HIDDEN;
+		}
 		if (m_ShownScale == Vector3.zero)
 		{
 			m_ShownScale = Vector3.one;
