@@ -31,6 +31,9 @@ public class SupplyDropRewardAddToTruckState : SupplyDropRewardCrossfadeState
 
     public override void OnBegin()
     {
+        m_IsCrossfadeDone = false;
+        m_IsTruckItemAddingDone = false;
+        m_ScalingRatio = 0;
         base.OnBegin();
         DisplaySubMapUI();
 
