@@ -83,7 +83,10 @@ public class MainMenuChestFlyOverState : MainMenuState
             m_CurrentIndex++;
             if (m_CurrentIndex >= m_MainMenuContext.CurrentSupplyDrop.Count)
             {
-                m_LetterBox.Hide();
+                if (m_LetterBox != null)
+                {
+                    m_LetterBox.Hide();
+                }
                 IsDone = true;
             }
             else
@@ -280,7 +283,10 @@ public class MainMenuChestFlyOverState : MainMenuState
         
         if (m_CurrentIndex >= m_MainMenuContext.CurrentSupplyDrop.Count)
         {            
-            m_LetterBox.Hide();
+            if (m_LetterBox != null)
+            {
+                m_LetterBox.Hide();
+            }
 
             if (SaveManager.Instance.Load("WorldMapHasBeenRevealed", false))
             {
