@@ -41,12 +41,14 @@ public class CustomerWave {
 
 	public ValidationInfo ValidationInfo {
 		get {
+			ValidationInfo validationInfo = new ValidationInfo();
+			validationInfo.Merge(m_ValidationInfo);
 			if (m_Customers != null) {
 				for (INT i = 0; i < m_Customers.Length; ++i) {
-					m_ValidationInfo.Merge(m_Customers[i].ValidationInfo);
+					validationInfo.Merge(m_Customers[i].ValidationInfo);
 				}
 			}
-			return m_ValidationInfo;
+			return validationInfo;
 		}
 	}
 
