@@ -50,7 +50,7 @@ public class SubMapPathFinder
 		{
 			outPath.Insert(0, m_Target.MapNode);
 			PathNode prev = m_Target;
-			while (prev != m_Start)
+			while (prev != null && prev != m_Start)
 			{
 				prev = prev.PreviousPathNode;
 				if (prev != null && prev.MapNode != null)
