@@ -17,12 +17,12 @@ public class RotatingApplianceHandle : ApplianceHandle
 
     protected override void Awake()
     {
-        base.Awake();
-
         if (m_Handle == null)
         {
             m_Handle = this.gameObject;
         }
+
+        base.Awake();
     }
 
     protected override void UpdateHandleAnimation()
@@ -35,6 +35,6 @@ public class RotatingApplianceHandle : ApplianceHandle
     protected override void OnInitialize()
     {
         base.OnInitialize();
-        m_CurrentAngle = transform.localEulerAngles;
+        m_CurrentAngle = m_Handle.transform.localEulerAngles;
     }
 }
