@@ -37,6 +37,10 @@ public class SlidingHatchController : ApplianceHatchController
                 m_CurrentOpenRatio = 1;
             }
         }
+        else if (m_CurrentOpenRatio < 0)
+        {
+            base.Close();
+        }
     }
     protected void Update()
     {
