@@ -133,9 +133,12 @@ public class CustomerPropDefinition : ScriptableObject
 
     private void RandomlySortList( List<string> listToSort )
     {
-        listToSort.Sort( delegate ( string x, string y )
+        for( int i = listToSort.Count - 1; i > 0; i-- )
         {
-            return UnityEngine.Random.Range( -1, 2 );
-        } );
+            int j = UnityEngine.Random.Range( 0, i + 1 );
+            string temp = listToSort[i];
+            listToSort[i] = listToSort[j];
+            listToSort[j] = temp;
+        }
     }
 }
