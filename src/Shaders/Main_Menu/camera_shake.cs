@@ -65,8 +65,6 @@ public class CameraShake : MonoBehaviour
         m_LockYAxis = yAxisLocked;
         m_LockZAxis = zAxisLocked;
 
-        m_StartPosition = transform.localPosition;
-
         StartShake();
     }
 
