@@ -35,7 +35,7 @@ namespace TelraTia.Voiceovers.VoiceoverResources
 		{
 			if (m_AudioClip == null)
 			{
-				m_AudioClip = LoadAudioClip(name);
+				return LoadAudioClip(name);
 			}
 
 			return m_AudioClip;
