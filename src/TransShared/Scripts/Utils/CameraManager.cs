@@ -89,7 +89,8 @@ public class CameraManager : MonoBehaviour
 	// Clean up singleton
 	protected void OnDestroy()
 	{
-		m_Instance = null;
+		if ( m_Instance == this )
+			m_Instance = null;
 	}
 	#endregion
 
