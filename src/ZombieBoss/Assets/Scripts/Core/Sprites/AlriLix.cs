@@ -570,7 +570,10 @@ public class AlriLix : MonoBehaviour
 			if (m_CurrentMaterialPath != resourcesPath) {
 				m_CurrentMaterialPath = resourcesPath;
 				m_CurrentMaterial = SourceBundle.LoadAsset<Material>(assetName);
-				m_CurrentMaterial.shader = FindShader(m_CurrentMaterial.shader.name);
+				Shader shader = FindShader(m_CurrentMaterial.shader.name);
+				if (shader != null) {
+					m_CurrentMaterial.shader = shader;
+				}
 			}
 		}
 		return m_CurrentMaterial;
@@ -600,7 +603,9 @@ public class AlriLix : MonoBehaviour
 				ShaderMap.Add(name, newShader);
 			}
 		}
-		return ShaderMap[name];
+		Shader shader;
+		ShaderMap.TryGetValue(name, out shader);
+		return shader;
 	}
 	#endregion
 }
