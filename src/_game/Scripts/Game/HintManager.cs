@@ -44,15 +44,16 @@ public class HintManager : SingletonComponent<HintManager>
 		{ 
 			if(m_IsReminderEnabled != value)
 			{
-				m_IsReminderEnabled = value;
-				if(m_IsReminderEnabled)
+				if(value)
 				{
+					m_IsReminderEnabled = value;
 					StartReminderTimer();
 				}
 				else
 				{
 					StopReminder();
 					StopReminderTimer();
+					m_IsReminderEnabled = value;
 				}
 			}
 		}
@@ -638,7 +639,7 @@ public class HintManager : SingletonComponent<HintManager>
 
 	private void PlayNextHintReminder()
 	{
-		if(m_IsReminderEnabled && !m_HasRegisteredDragEvent)
+		if(m_IsReminderEnabled && m_IsReminderTimerStarted && !m_HasRegisteredDragEvent)
 		{
 			++m_CurrentHintIndex;
 			m_ReminderHintTimer.Start();
