@@ -223,6 +223,10 @@ public class MainMenuAllStarsCollectedState : MainMenuState
 				StartCelebration();
 			}
 		}
+		else
+		{
+			StartCelebration();
+		}
 	}
 	#endregion
 }
