@@ -62,7 +62,7 @@ public class MonumentProgressionProp : ProgressionProp
 	#endregion
 
 	#region Ignored Visuals
-	private Material m_OriginalMaterial; // Cached the original material of the monument / broken down monument.
+	private Dictionary<Renderer, Material> m_OriginalMaterials = new Dictionary<Renderer, Material>(); // Cached the original material of each renderer.
 	private List<Renderer> m_Renderers; // Cached all the renderers from the monument / broken down monument.
 
 	[SerializeField, Header("Ignored Visuals")]
@@ -277,7 +277,7 @@ public class MonumentProgressionProp : ProgressionProp
 					bounds.Encapsulate(m_Renderers[i].bounds);
 				}
 
-				m_OriginalMaterial = m_Renderers[0].sharedMaterial; // Cache the original material to be used later.
+				m_OriginalMaterials = m_Renderers.ToDictionary(r => r, r => r.sharedMaterial);
 				foreach (Renderer renderer in m_Renderers)
 				{
 					// Set the properties of the mesh renderer for the monument/broken down monument to be shader for clipping rendering.
@@ -386,7 +386,9 @@ public class MonumentProgressionProp : ProgressionProp
 				{
 					Destroy(renderer.material);
 					renderer.material = null;
-					renderer.sharedMaterial = m_OriginalMaterial;
+					Material original;
+					m_OriginalMaterials.TryGetValue(renderer, out original);
+					renderer.sharedMaterial = original;
 				}
 			}
 		}
