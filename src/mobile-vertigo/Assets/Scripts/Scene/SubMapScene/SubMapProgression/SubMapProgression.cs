@@ -303,7 +303,8 @@ public class SubMapProgression : MonoBehaviour
     
     public bool ShouldRevealPostGarageNode()
     {
-        return m_ActiveGarageNode.RevealState != MapNode.eRevealState.UNKNOWN &&
+        return m_ActiveGarageNode != null && m_PostGarageNode != null &&
+                  m_ActiveGarageNode.RevealState != MapNode.eRevealState.UNKNOWN &&
                   m_PostGarageNode.RevealState == MapNode.eRevealState.LOCKED;
     }
 
