@@ -97,6 +97,7 @@ public class ConveyorBeltScrollItemController : ScrollItemController
             }
         }
 
+        item = null;
         if (dataItemIndex >= 0 && dataItemIndex < m_ScrollData.ComponentList.Count)
         {
             item = m_ScrollData.ComponentList[dataItemIndex] as PlateScrollDataItem;
