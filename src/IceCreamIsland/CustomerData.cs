@@ -44,10 +44,12 @@ public class CustomerData {
 	public CustomerRequest Request { get { return m_Request; } }
 	public ValidationInfo ValidationInfo {
 		get {
+			ValidationInfo validationInfo = new ValidationInfo();
+			validationInfo.Merge(m_ValidationInfo);
 			if (m_Request != null) {
-				m_ValidationInfo.Merge(m_Request.ValidationInfo);
+				validationInfo.Merge(m_Request.ValidationInfo);
 			}
-			return m_ValidationInfo;
+			return validationInfo;
 		}
 	}
 

@@ -67,14 +67,16 @@ public class LevelData
     {
         get
         {
+            ValidationInfo validationInfo = new ValidationInfo();
+            validationInfo.Merge( m_ValidationInfo );
             if( m_CustomerWaves != null )
             {
                 foreach( CustomerWave wave in m_CustomerWaves )
                 {
-                    m_ValidationInfo.Merge( wave.ValidationInfo );
+                    validationInfo.Merge( wave.ValidationInfo );
                 }
             }
-            return m_ValidationInfo;
+            return validationInfo;
         }
     }
     #endregion // Properties
@@ -156,14 +158,16 @@ public class SubMapData
     {
         get
         {
+            ValidationInfo validationInfo = new ValidationInfo();
+            validationInfo.Merge( m_ValidationInfo );
             if (m_Levels != null )
             {
                 foreach( LevelData level in m_Levels )
                 {
-                    m_ValidationInfo.Merge( level.ValidationInfo );
+                    validationInfo.Merge( level.ValidationInfo );
                 }
             }
-            return m_ValidationInfo;
+            return validationInfo;
         }
     }
 
