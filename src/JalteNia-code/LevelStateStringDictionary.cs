@@ -13,7 +13,12 @@ public class LevelStateStringDictionary : EditableSerializableDictionary<LevelIc
 			if (!ContainsKey(m_KeyValuePairList[i].Key))
 				Add(m_KeyValuePairList[i].Key, m_KeyValuePairList[i].Value);
 			else
-				Add((LevelIcon.eLevelState)((int)m_KeyValuePairList[i].Key+i), m_KeyValuePairList[i].Value);
+			{
+				int newKey = (int)m_KeyValuePairList[i].Key+i;
+				while (ContainsKey((LevelIcon.eLevelState)newKey))
+					newKey++;
+				Add((LevelIcon.eLevelState)newKey, m_KeyValuePairList[i].Value);
+			}
 		}
 	}
 }

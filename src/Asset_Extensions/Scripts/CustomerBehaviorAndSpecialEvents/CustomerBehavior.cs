@@ -18,7 +18,12 @@ public class PropCategoryPropFrequencyFrequencyCalculatorDictionary : EditableSe
             }
             else
             {
-                Add((CustomerPropDefinition.ePropCategory)((int)m_KeyValuePairList[i].Key + i), m_KeyValuePairList[i].Value);
+                int newKey = (int)m_KeyValuePairList[i].Key + i;
+                while (ContainsKey((CustomerPropDefinition.ePropCategory)newKey))
+                {
+                    newKey++;
+                }
+                Add((CustomerPropDefinition.ePropCategory)newKey, m_KeyValuePairList[i].Value);
             }
         }
     }
@@ -39,7 +44,12 @@ public class PropCategoryPropFrequencyListStringDictionary : EditableSerializabl
             }
             else
             {
-                Add((CustomerPropDefinition.ePropCategory)((int)m_KeyValuePairList[i].Key + i), m_KeyValuePairList[i].Value);
+                int newKey = (int)m_KeyValuePairList[i].Key + i;
+                while (ContainsKey((CustomerPropDefinition.ePropCategory)newKey))
+                {
+                    newKey++;
+                }
+                Add((CustomerPropDefinition.ePropCategory)newKey, m_KeyValuePairList[i].Value);
             }
         }
     }
@@ -60,7 +70,12 @@ public class PropFrequencyFrequencyCalculatorDictionary : EditableSerializableDi
             }
             else
             {
-                Add((CustomerPropDefinition.ePropFrequency)((int)m_KeyValuePairList[i].Key + i), m_KeyValuePairList[i].Value);
+                int newKey = (int)m_KeyValuePairList[i].Key + i;
+                while (ContainsKey((CustomerPropDefinition.ePropFrequency)newKey))
+                {
+                    newKey++;
+                }
+                Add((CustomerPropDefinition.ePropFrequency)newKey, m_KeyValuePairList[i].Value);
             }
         }
     }
@@ -91,7 +106,12 @@ public class PropFrequencyListStringDictionary : EditableSerializableDictionary<
             }
             else
             {
-                Add((CustomerPropDefinition.ePropFrequency)((int)m_KeyValuePairList[i].Key + i), m_KeyValuePairList[i].Value);
+                int newKey = (int)m_KeyValuePairList[i].Key + i;
+                while (ContainsKey((CustomerPropDefinition.ePropFrequency)newKey))
+                {
+                    newKey++;
+                }
+                Add((CustomerPropDefinition.ePropFrequency)newKey, m_KeyValuePairList[i].Value);
             }
         }
     }

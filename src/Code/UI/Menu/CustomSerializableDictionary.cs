@@ -24,7 +24,12 @@ public class CustomSerializableDictionary : MonoBehaviour
 				}
 				else
 				{
-					Add(m_KeyValuePairList[i].Key + i, m_KeyValuePairList[i].Value);
+					string newKey = m_KeyValuePairList[i].Key + i;
+					while(ContainsKey(newKey))
+					{
+						newKey += i;
+					}
+					Add(newKey, m_KeyValuePairList[i].Value);
 				}
 			}
 		}
