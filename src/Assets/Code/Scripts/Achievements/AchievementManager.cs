@@ -1260,6 +1260,10 @@ public class AchievementManager
                             m_PreviousLevelStarRankings.Add(characterId, starRankings);
                         }
                     }
+                    else
+                    {
+                        LoadDefaultPreviousStarRanking(characterId);
+                    }
                 }
             }
             else
@@ -1320,6 +1324,10 @@ public class AchievementManager
 
                             m_PreviousLevelStates.Add(characterId, previousStates);
                         }
+                    }
+                    else
+                    {
+                        LoadDefaultPreviousLevelStates(characterId);
                     }
                 }
             }
