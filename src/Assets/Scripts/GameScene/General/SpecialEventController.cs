@@ -184,7 +184,12 @@ public class SpecialEventController : MonoBehaviour
 
     private void RandomlySortList(List<eCharacterId> listToSort)
     {
-        listToSort.Sort(delegate(eCharacterId x, eCharacterId y)
-        { return Random.Range(-1, 2); });
+        for (int i = listToSort.Count - 1; i > 0; i--)
+        {
+            int j = Random.Range(0, i + 1);
+            eCharacterId temp = listToSort[i];
+            listToSort[i] = listToSort[j];
+            listToSort[j] = temp;
+        }
     }
 }
