@@ -41,6 +41,13 @@ public class CoreTests : World
         Assert.Equal(SubMapTruck.eTruckType.UPGRADED, save.GetLastPlayedTruck(eCharacterId.ORANGE));
         Assert.True(save.IsFirstLoopComplete);
 
+        // The last encrypted value, once removed, stays removed.
+        save.Remove("COINS");
+        RestartGame();
+        save = SaveManager.Instance;
+        save.AddEncryptedKey("COINS");
+        Assert.Equal(0, save.Load("COINS", 0));
+
         save.ResetGame();
         RestartGame();
         save = SaveManager.Instance;

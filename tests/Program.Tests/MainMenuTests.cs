@@ -374,11 +374,14 @@ public class MainMenuTests : World
         Assert.False(AchievementManager.Instance.HasPlayedDialogue(eCharacterId.STRAWBERRY, "Monument1"));
     }
 
-    [Fact]
-    public void AllAreasAndAllStars_RunTheirPayoff_WithoutADialogueTheGameDoesNotHold()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void AllAreasAndAllStars_RunTheirPayoff_WithoutADialogueTheGameDoesNotHold(bool allStarsDialoguePlayed)
     {
         Launch();
         foreach (eCharacterId character in eCharacterId.STRAWBERRY.Values) Complete(character, AchievementManager.Instance.GetNumberOfLevels(character), 3);
+        if (allStarsDialoguePlayed) AchievementManager.Instance.SaveDialogueCutscene(eCharacterId.STRAWBERRY, "AllStarsCollected");
         SaveManager.Instance.Save(MainMenuManager.AREA_HAS_BEEN_REVEALED_KEY, true);
         int cutscenes = 0;
         OnLoad("DialogueCutscene", false, scene => cutscenes++);

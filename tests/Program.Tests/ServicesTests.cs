@@ -142,6 +142,25 @@ public class ServicesTests : World
     }
 
     [Fact]
+    public void Voiceovers_AnInterrupterPlaysAlone_TheQueuedOneFollowsIt()
+    {
+        AudioSource narrator = AudioManager.Instance.NarratorAudioSource;
+        AudioClip coneClip = Clip("cone", 2f), bananaClip = Clip("banana", 1f), softClip = Clip("soft", 2f);
+        PlaceVO("FTUX_ICECREAM_02_ADD_CONE", coneClip);
+        PlaceVO("FTUX_BANANA_SPLIT_02", bananaClip, queueable: true);
+        PlaceVO("FTUX_SOFT_ICECREAM_02", softClip, priority: VoiceoverResource.ePriority.HIGH);
+        Host<InGameVoiceOverEventHandler>();
+        Action<VoiceoverResource> onEnd = r => { };
+
+        GameEvents.Fire(GameEvent.OnInGameGetContainerFTUX, this, eTreatType.REGULAR, onEnd);
+        Frames(3);
+        GameEvents.Fire(GameEvent.OnInGameGetContainerFTUX, this, eTreatType.BANANA_SPLIT, onEnd);
+        Frames(3);
+        GameEvents.Fire(GameEvent.OnInGameGetContainerFTUX, this, eTreatType.SOFT, onEnd);
+        Assert.Equal(new[] { softClip, bananaClip }, Heard(narrator, 4f));
+    }
+
+    [Fact]
     public void Voiceovers_LowerPriorityIgnored_DisabledVoiceoversCannotPlay()
     {
         AudioSource narrator = AudioManager.Instance.NarratorAudioSource;
