@@ -414,6 +414,15 @@ public class TouchTests : World
         Assert.Equal(3, hintable.Calls.Count);
         Seconds(1f);
         Assert.StartsWith("remind@", hintable.Calls[3]);
+
+        // Reminders turned off, as the trash tutorial does: none comes until they are turned on again, then after the idle delay.
+        hintable.Calls.Clear();
+        hints.IsReminderEnabled = false;
+        Seconds(12f);
+        Assert.DoesNotContain(hintable.Calls, c => c.StartsWith("remind@"));
+        hints.IsReminderEnabled = true;
+        Seconds(5.5f);
+        Assert.Contains(hintable.Calls, c => c.StartsWith("remind@"));
     }
 
     [Fact]
