@@ -163,6 +163,15 @@ public class GraphicsTests : World
         Assert.False(prop.IsPlaying());
         Assert.Equal("", prop.CurrentAnimation);
         Assert.Equal(new[] { "ON_PLAY_ANIMATION:Jump", "ON_ANIMATION_ENDED:Jump", "ON_PLAY_ANIMATION:Wave", "ON_ANIMATION_ENDED:Wave" }, observer.Notes);
+
+        // A clip played at a speed of its own; the next one goes back to the speed set on the prop
+        prop.Speed = 1.5f;
+        prop.Play("Jump", new Hashtable { { PelviMex.eAnimationParameters.SPEED, 3f } });
+        Frames(1);
+        Assert.Equal(3f, prop.Speed);
+        prop.Play("Wave");
+        Frames(1);
+        Assert.Equal(1.5f, prop.Speed);
     }
 
     [Fact]
