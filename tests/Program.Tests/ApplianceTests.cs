@@ -1,4 +1,4 @@
-// Issue 11, job 4: each appliance runs its cycle (container, ingredients, button, timed dispensing, treat ready), and the rules it rests on.
+// Each appliance runs its cycle (container, ingredients, button, timed dispensing, treat ready), and the rules it rests on.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;

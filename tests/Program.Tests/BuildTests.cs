@@ -1,4 +1,4 @@
-// The maker's small pieces brought into the build (issue 2): extension helpers, Subject and its observers, editable dictionaries.
+// The maker's small pieces brought into the build: extension helpers, Subject and its observers, editable dictionaries.
 using System.Collections;
 using System.Collections.Generic;
 using TelraTia.Extensions;

@@ -1,4 +1,4 @@
-// Core framework jobs (issue 3): save and load, encrypted prefs, state machines, pause, motion components, enums and singletons.
+// Core framework jobs: save and load, encrypted prefs, state machines, pause, motion components, enums and singletons.
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;

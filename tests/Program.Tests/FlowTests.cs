@@ -1,4 +1,4 @@
-// Issue 5 (views and flow): FlowManager driving the views the scenes hold, popups, message boxes, circle transition, loading screen.
+// Views and flow: FlowManager driving the views the scenes hold, popups, message boxes, circle transition, loading screen.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

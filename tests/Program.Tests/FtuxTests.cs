@@ -1,4 +1,4 @@
-// Issue 12, first-time tutorials in the kitchen: the core treat tutorial, the progression tutorial,
+// First-time tutorials in the kitchen: the core treat tutorial, the progression tutorial,
 // an appliance tutorial and the disabled-appliance tap hint.
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Graphics helpers (issue 14): atlas sprites and the atlas builder's settings, the PelviMex animator wrapper,
+// Graphics helpers: atlas sprites and the atlas builder's settings, the PelviMex animator wrapper,
 // screen fitting for 16:9 / 3:2 / 4:3 screens, the linked transforms, blur and the terrain desaturation.
 using System;
 using System.Collections;
@@ -37,7 +37,7 @@ public class GraphicsTests : World
 
     #endregion
 
-    #region Job 1: atlas sprites, builder settings, resolution
+    #region Atlas sprites, builder settings, resolution
 
     [Fact]
     public void AlriLix_SwitchesToTheRewardSprite_KeepsItsSize_AtTheScreensResolution()
@@ -107,7 +107,7 @@ public class GraphicsTests : World
 
     #endregion
 
-    #region Job 2: PelviMex
+    #region PelviMex
 
     /// <summary>An animated prop: its controller holds the named clips (each tells PelviMex where it ends) and the speed parameter.</summary>
     static PelviMex Animated(string name, bool playAutomatically, params string[] clipNames)
@@ -214,7 +214,7 @@ public class GraphicsTests : World
 
     #endregion
 
-    #region Job 3: screen fitting
+    #region Screen fitting
 
     [Theory]
     [InlineData(1920, 1080, 0f, 0f, 1f)]    // 16:9
@@ -289,7 +289,7 @@ public class GraphicsTests : World
 
     #endregion
 
-    #region Job 4: linked transforms
+    #region Linked transforms
 
     [Fact]
     public void GenerateLinkTransforms_LinksSameNamedChildren_WhichFollowTheirSourceEachFrame()
@@ -343,7 +343,7 @@ public class GraphicsTests : World
 
     #endregion
 
-    #region Job 5: blur and desaturation
+    #region Blur and desaturation
 
     [Fact]
     public void BlurEffect_BlursAndUnblursOverTime_SettingTheMaterialsRatio()

@@ -1,4 +1,4 @@
-// Issue 11, the kitchen's extras: truck decorations (locked until their chest is opened, revealed with the star burst,
+// The kitchen's extras: truck decorations (locked until their chest is opened, revealed with the star burst,
 // tapped to animate), the upgraded truck, background customers wandering behind the truck and the special customer's fruit puppet.
 using System.Collections.Generic;
 using TelraTia.CyteTec;

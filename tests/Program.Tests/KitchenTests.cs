@@ -1,4 +1,4 @@
-// Issue 11, the in-game kitchen: start a level through the flow, serve customers, hearts, end of level, pause.
+// The in-game kitchen: start a level through the flow, serve customers, hearts, end of level, pause.
 using System.Collections.Generic;
 using TelraTia.CyteTec;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Issue 13, the creativity lab: build the counter, locked tiles, plate a treat, call a customer who eats it, leave the lab.
+// The creativity lab: build the counter, locked tiles, plate a treat, call a customer who eats it, leave the lab.
 using System.Collections.Generic;
 using System.IO;
 using TruckLayoutBuilder;

@@ -1,4 +1,4 @@
-// Main menu / world map (issue 9): opening the map through the flow, picking an area, the payoff state machine,
+// Main menu / world map: opening the map through the flow, picking an area, the payoff state machine,
 // the evolution and progression props, and the star menu's chest list. The MainMenu scene is filled from sceneLoaded.
 using System;
 using System.Collections.Generic;

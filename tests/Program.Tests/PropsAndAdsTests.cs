@@ -1,5 +1,5 @@
-// World-map evolution and progression props (issue 9, job 4) and the Swrve, Chartboost, age-gate and
-// marketing views of issue 7, run through the game's own classes. The MainMenu scene is filled from sceneLoaded.
+// World-map evolution and progression props and the Swrve, Chartboost, age-gate and
+// marketing views, run through the game's own classes. The MainMenu scene is filled from sceneLoaded.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -401,7 +401,7 @@ public class PropsAndAdsTests : World, IDisposable
         Assert.False(map.Rain.gameObject.activeInHierarchy);
     }
 
-    #region Store, ads, age gate and marketing scenes (issue 7)
+    #region Store, ads, age gate and marketing scenes
 
     static readonly int OldEnough = DateTime.Now.Year - 30;
     static readonly int TooYoung = DateTime.Now.Year - 5;

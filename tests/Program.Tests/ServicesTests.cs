@@ -1,4 +1,4 @@
-// Services (issue 6): audio, voiceovers, settings and configurations, level data, achievements, through the game's own classes.
+// Services: audio, voiceovers, settings and configurations, level data, achievements, through the game's own classes.
 using System;
 using System.Collections.Generic;
 using System.Linq;

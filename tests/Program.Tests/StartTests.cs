@@ -1,4 +1,4 @@
-// Issue 8: the start (AppLauncher as the first scene holds it) and the settings' reset.
+// The start (AppLauncher as the first scene holds it) and the settings' reset.
 using TelraTia.Settings.Configurations;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Issue 7: store, ads, age gate, telemetry and marketing jobs, run through the game's own classes.
+// Store, ads, age gate, telemetry and marketing jobs, run through the game's own classes.
 using System;
 using System.Collections.Generic;
 using System.Linq;

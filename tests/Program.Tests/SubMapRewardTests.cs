@@ -1,4 +1,4 @@
-// Sub map (issue 10), jobs 4 and 5: the garage upgrade and the supply drops (crates and chests), through SubMapManager,
+// Sub map: the garage upgrade and the supply drops (crates and chests), through SubMapManager,
 // GarageLevelIcon, TruckManager, the fly-over states and the reward contexts with their states, touched through TouchManager.
 using UnityEngine;
 using Xunit;

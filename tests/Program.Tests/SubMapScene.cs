@@ -1,4 +1,4 @@
-// Shared set-up of the sub-map tests (issue 10): fills the SubMap scene from sceneLoaded as its scene file would,
+// Shared set-up of the sub-map tests: fills the SubMap scene from sceneLoaded as its scene file would,
 // launches the app, opens the sub map and runs its states; taps through the main camera and TouchManager.
 using System;
 using System.Collections.Generic;

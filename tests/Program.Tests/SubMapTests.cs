@@ -1,4 +1,4 @@
-// Sub map (issue 10): opening a character's sub map, playing a level and the camera, through SubMapView, SubMapManager,
+// Sub map: opening a character's sub map, playing a level and the camera, through SubMapView, SubMapManager,
 // SubMapContext and its states, MapNodes and the truck (scene builder: SubMapScene.cs; garage and supply drops: SubMapRewardTests.cs).
 using System;
 using System.Collections.Generic;

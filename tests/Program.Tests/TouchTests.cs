@@ -1,4 +1,4 @@
-// Touch stack (issue 4): buttons, tap, drag and drop, scrolling and hints, driven through Input + PlayerLoop frames.
+// Touch stack: buttons, tap, drag and drop, scrolling and hints, driven through Input + PlayerLoop frames.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -57,7 +57,7 @@ public class TouchTests : World
 
     #endregion
 
-    #region Job 1: UIButton
+    #region UIButton
 
     [Fact]
     public void UIButton_TapInsideFiresDownUpFired_SwapsSprite_AndNotifies()
@@ -151,7 +151,7 @@ public class TouchTests : World
 
     #endregion
 
-    #region Job 2: tap, drag and drop
+    #region Tap, drag and drop
 
     /// <summary>A kitchen station with a drop zone collider, as the scene holds it.</summary>
     static DropZone Zone(Vector3 position, float size)
@@ -271,7 +271,7 @@ public class TouchTests : World
 
     #endregion
 
-    #region Job 3: scrolling
+    #region Scrolling
 
     /// <summary>A finger dragged from one world point to another in steps, one frame each (no lift).</summary>
     static void Drag(Vector3 from, Vector3 to, int steps)
@@ -375,7 +375,7 @@ public class TouchTests : World
 
     #endregion
 
-    #region Job 4: hints
+    #region Hints
 
     /// <summary>A scene object that hints itself when HintManager asks for a reminder.</summary>
     class Hintable : IHintable
