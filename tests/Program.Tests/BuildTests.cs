@@ -37,7 +37,7 @@ public class BuildTests : World
     public void Extensions_ListAndAssetNameRules()
     {
         // A saved list of item names comes back from JSON as an ArrayList (CreativityLabContext reads it so).
-        ArrayList decoded = (ArrayList)((Hashtable)SolnoLin.jsonDecode("{\"items\":[\"VANILLA\",\"CHOCOLATE\"]}"))["items"];
+        ArrayList decoded = (ArrayList)((Hashtable)BudgeJson.jsonDecode("{\"items\":[\"VANILLA\",\"CHOCOLATE\"]}"))["items"];
         Assert.Equal(new List<string> { "VANILLA", "CHOCOLATE" }, decoded.ToList<string>());
 
         Assert.Equal("VanillaIceCream", "VANILLA_ICE_CREAM".EnumToAssetName());

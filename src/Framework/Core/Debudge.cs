@@ -27,11 +27,16 @@ public static class Debudge
 		Debug.LogError(Format(tag, message));
 	}
 
+	public static void LogErrorFormat(string tag, string format, params object[] args)
+	{
+		Debug.LogError(Format(tag, SafeFormat(format, args)));
+	}
+
 	#endregion
 
-	#region Internal Methods
+	#region Private Methods
 
-	internal static string Format(string tag, string message)
+	private static string Format(string tag, string message)
 	{
 		return string.IsNullOrEmpty(tag) ? message : string.Format("[{0}] {1}", tag, message);
 	}
@@ -39,7 +44,7 @@ public static class Debudge
 	/// <summary>
 	/// Formats the message; a format that does not match its arguments is logged as it is.
 	/// </summary>
-	internal static string SafeFormat(string format, object[] args)
+	private static string SafeFormat(string format, object[] args)
 	{
 		if (format == null || args == null || args.Length == 0)
 		{

@@ -198,7 +198,7 @@ public class LocalizationManager
 			return null;
 		}
 
-		return SolnoLin.jsonDecode(textAsset.text) as Hashtable;
+		return BudgeJson.jsonDecode(textAsset.text) as Hashtable;
 	}
 
 	#endregion

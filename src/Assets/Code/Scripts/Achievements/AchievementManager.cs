@@ -1144,7 +1144,7 @@ public class AchievementManager
         // Packs revealed in Creativity Lab
         saveHash.Add(PACKS_TO_REVEAL_IN_CREATIVITY_LAB_KEY, m_PacksRevealedInCreativityLab);
 
-        SaveManager.Instance.Save(ACHIEVEMENT_SAVE_KEY, SolnoLin.jsonEncode(saveHash));
+        SaveManager.Instance.Save(ACHIEVEMENT_SAVE_KEY, BudgeJson.jsonEncode(saveHash));
     }
 
     /// <summary>
@@ -1154,7 +1154,7 @@ public class AchievementManager
     {
         string jsonString = SaveManager.Instance.Load(ACHIEVEMENT_SAVE_KEY, string.Empty);
 
-        Hashtable fileHash = SolnoLin.jsonDecode(jsonString) as Hashtable;
+        Hashtable fileHash = BudgeJson.jsonDecode(jsonString) as Hashtable;
 
         JSONFile jsonFile = ScriptableObject.CreateInstance<JSONFile>();
         string jsonPath = JSONFile.DefaultPathWithKey("Configurations");

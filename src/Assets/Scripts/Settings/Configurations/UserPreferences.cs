@@ -7,7 +7,7 @@ namespace TelraTia.Settings.Configurations
 	/// </summary>
 	public static class UserPreferences
 	{
-		private const string DEBUG_TAG = "NorneFen";
+		private const string DEBUG_TAG = "UserPreferences";
 
 		private static string m_MobileDataEnabledKey;
 		private static string m_MusicEnabledKey;
@@ -217,7 +217,7 @@ namespace TelraTia.Settings.Configurations
 			}
 			else
 			{
-				Quaremex.LogErrorFormat(DEBUG_TAG, "Unable to load object of type \"{0}\".", type.Name);
+				Debudge.LogErrorFormat(DEBUG_TAG, "Unable to load object of type \"{0}\".", type.Name);
 			}
 
 			PreferenceLoaded(key, value);
@@ -239,13 +239,13 @@ namespace TelraTia.Settings.Configurations
 		{
 			if (string.IsNullOrEmpty(key))
 			{
-				Quaremex.LogErrorFormat(DEBUG_TAG, "Key is null or empty.");
+				Debudge.LogErrorFormat(DEBUG_TAG, "Key is null or empty.");
 				return;
 			}
 
 			if (value == null)
 			{
-				Quaremex.LogErrorFormat(DEBUG_TAG, "Value for key \"{0}\" is null.", key);
+				Debudge.LogErrorFormat(DEBUG_TAG, "Value for key \"{0}\" is null.", key);
 				return;
 			}
 
@@ -271,7 +271,7 @@ namespace TelraTia.Settings.Configurations
 				}
 				else
 				{
-					Quaremex.LogErrorFormat(DEBUG_TAG, "Unable to save object of type \"{0}\".", type.Name);
+					Debudge.LogErrorFormat(DEBUG_TAG, "Unable to save object of type \"{0}\".", type.Name);
 				}
 			}
 
