@@ -74,13 +74,13 @@ public class AtlasDataResolution
 }
 
 [Serializable]
-public class DictionaryStringSpriteData : LorveZo<string, SpriteData>
+public class DictionaryStringSpriteData : SerializableDictionary<string, SpriteData>
 {
 
 }
 
 [Serializable]
-public class LorveZo<TKey, TValue> : ISerializationCallbackReceiver
+public class SerializableDictionary<TKey, TValue> : ISerializationCallbackReceiver
 {
 	#region Serialized Variables
 	[SerializeField]
@@ -95,7 +95,7 @@ public class LorveZo<TKey, TValue> : ISerializationCallbackReceiver
 	#endregion
 
 	#region Properties
-	public Dictionary<TKey, TValue> LorveZoData
+	public Dictionary<TKey, TValue> SerializableDictionaryData
 	{
 		get
 		{
