@@ -50,6 +50,16 @@ namespace Utilities
 				if (!m_Dictionary.ContainsKey(m_KeyValuePairList[i].Key))
 					m_Dictionary.Add(m_KeyValuePairList[i].Key, m_KeyValuePairList[i].Value);
 		}
+
+		/// <summary>
+		/// Adds a duplicate entry of an enum-keyed dictionary under the first free key from the one given, counting up.
+		/// </summary>
+		protected void AddUnderFreeKey(int key, TValue value)
+		{
+			while (m_Dictionary.ContainsKey((TKey)Enum.ToObject(typeof(TKey), key)))
+				key++;
+			m_Dictionary.Add((TKey)Enum.ToObject(typeof(TKey), key), value);
+		}
 		
 		#region Proxy calls
 		

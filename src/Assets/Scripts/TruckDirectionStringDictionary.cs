@@ -11,11 +11,7 @@ public class TruckDirectionStringDictionary : Utilities.EditableSerializableDict
 			if ( !ContainsKey( m_KeyValuePairList[i].Key ) ) {
 				Add( m_KeyValuePairList[i].Key , m_KeyValuePairList[i].Value );
 			} else { // If there are duplicate keys, then add things anyway
-				int newKey = (int)m_KeyValuePairList[i].Key + i;
-				while ( ContainsKey( (SubMapTruck.eDirection)newKey ) ) {
-					newKey++;
-				}
-				Add( (SubMapTruck.eDirection)newKey, m_KeyValuePairList[i].Value );
+				AddUnderFreeKey( (int)m_KeyValuePairList[i].Key + i, m_KeyValuePairList[i].Value );
 			}
 			
 		}

@@ -21,12 +21,7 @@ public class TruckTypeTruckPairDictionary : Utilities.EditableSerializableDictio
 			}
 			else
 			{
-				SubMapTruck.eTruckType newKey = (SubMapTruck.eTruckType)((int)m_KeyValuePairList[i].Key + i);
-				while (this.ContainsKey(newKey))
-				{
-					newKey = (SubMapTruck.eTruckType)((int)newKey + 1);
-				}
-				this.Add(newKey, m_KeyValuePairList[i].Value);
+				this.AddUnderFreeKey((int)m_KeyValuePairList[i].Key + i, m_KeyValuePairList[i].Value);
 			}
 		}
 	}

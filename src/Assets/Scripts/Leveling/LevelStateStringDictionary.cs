@@ -13,12 +13,7 @@ public class LevelStateStringDictionary : EditableSerializableDictionary<LevelIc
 			if (!ContainsKey(m_KeyValuePairList[i].Key))
 				Add(m_KeyValuePairList[i].Key, m_KeyValuePairList[i].Value);
 			else
-			{
-				int newKey = (int)m_KeyValuePairList[i].Key+i;
-				while (ContainsKey((LevelIcon.eLevelState)newKey))
-					newKey++;
-				Add((LevelIcon.eLevelState)newKey, m_KeyValuePairList[i].Value);
-			}
+				AddUnderFreeKey((int)m_KeyValuePairList[i].Key+i, m_KeyValuePairList[i].Value);
 		}
 	}
 }

@@ -18,12 +18,7 @@ public class PropCategoryPropFrequencyFrequencyCalculatorDictionary : EditableSe
             }
             else
             {
-                int newKey = (int)m_KeyValuePairList[i].Key + i;
-                while (ContainsKey((CustomerPropDefinition.ePropCategory)newKey))
-                {
-                    newKey++;
-                }
-                Add((CustomerPropDefinition.ePropCategory)newKey, m_KeyValuePairList[i].Value);
+                AddUnderFreeKey((int)m_KeyValuePairList[i].Key + i, m_KeyValuePairList[i].Value);
             }
         }
     }
@@ -44,12 +39,7 @@ public class PropCategoryPropFrequencyListStringDictionary : EditableSerializabl
             }
             else
             {
-                int newKey = (int)m_KeyValuePairList[i].Key + i;
-                while (ContainsKey((CustomerPropDefinition.ePropCategory)newKey))
-                {
-                    newKey++;
-                }
-                Add((CustomerPropDefinition.ePropCategory)newKey, m_KeyValuePairList[i].Value);
+                AddUnderFreeKey((int)m_KeyValuePairList[i].Key + i, m_KeyValuePairList[i].Value);
             }
         }
     }
@@ -70,12 +60,7 @@ public class PropFrequencyFrequencyCalculatorDictionary : EditableSerializableDi
             }
             else
             {
-                int newKey = (int)m_KeyValuePairList[i].Key + i;
-                while (ContainsKey((CustomerPropDefinition.ePropFrequency)newKey))
-                {
-                    newKey++;
-                }
-                Add((CustomerPropDefinition.ePropFrequency)newKey, m_KeyValuePairList[i].Value);
+                AddUnderFreeKey((int)m_KeyValuePairList[i].Key + i, m_KeyValuePairList[i].Value);
             }
         }
     }
@@ -106,12 +91,7 @@ public class PropFrequencyListStringDictionary : EditableSerializableDictionary<
             }
             else
             {
-                int newKey = (int)m_KeyValuePairList[i].Key + i;
-                while (ContainsKey((CustomerPropDefinition.ePropFrequency)newKey))
-                {
-                    newKey++;
-                }
-                Add((CustomerPropDefinition.ePropFrequency)newKey, m_KeyValuePairList[i].Value);
+                AddUnderFreeKey((int)m_KeyValuePairList[i].Key + i, m_KeyValuePairList[i].Value);
             }
         }
     }
