@@ -443,7 +443,7 @@ public class MapBuilder : MonoBehaviour
 
         m_Cells = newCells;
 
-        for (int x = 0; x < m_GridDimensions.x; x++)
+        for (int x = 0; x < m_GridDimensions.x && rowIndex < m_GridDimensions.y; x++)
         {
             m_Cells[x][rowIndex].LinkNeighborMapNodes();
         }
@@ -520,7 +520,7 @@ public class MapBuilder : MonoBehaviour
 
         m_Cells = newCells;
 
-        for (int y = 0; y < m_GridDimensions.y; y++)
+        for (int y = 0; y < m_GridDimensions.y && columnIndex < m_GridDimensions.x; y++)
         {
             m_Cells[columnIndex][y].LinkNeighborMapNodes();
         }
@@ -738,8 +738,8 @@ public class MapBuilder : MonoBehaviour
             m_CurrentGridDimensions.y = m_GridDimensions.y;
 
             ArrayList cellDims = (ArrayList)root[CELL_SIZE_KEY];
-            m_CellSize.x = Convert.ToInt32(cellDims[0]);
-            m_CellSize.y = Convert.ToInt32(cellDims[1]);
+            m_CellSize.x = Convert.ToSingle(cellDims[0]);
+            m_CellSize.y = Convert.ToSingle(cellDims[1]);
 
             m_MapNodeTemplatePrefabPath = (string)root[TEMPLATE_PATH_KEY];
             m_LevelIconPrefabPath = (string)root[LEVEL_ICON_PATH_KEY];
@@ -968,7 +968,7 @@ public class MapBuilder : MonoBehaviour
             }
         }
 
-        float vertLimit = newGrid[0][rowIndex].transform.position.y - m_CellSize.y / 2f;
+        float vertLimit = newGrid[0][rowIndex].transform.position.y + m_CellSize.y / 2f;
         ShiftSubMapPropsVertical(vertLimit, -m_CellSize.y);
     }
 
@@ -999,7 +999,7 @@ public class MapBuilder : MonoBehaviour
             }
         }
 
-        float vertLimit = newGrid[0][rowIndex].transform.position.y + m_CellSize.y / 2f;
+        float vertLimit = newGrid[0][rowIndex].transform.position.y - m_CellSize.y / 2f;
         ShiftSubMapPropsVertical(vertLimit, -m_CellSize.y);
     }
 
