@@ -199,7 +199,7 @@ public class TouchTests : World
 
         Finger(TouchPhase.Began, new Vector3(10f, 10f, 0f));
         Finger(TouchPhase.Ended, new Vector3(10f, 10f, 0f));
-        Assert.Equal(new object[] { ApplianceButton.APPLIANCE_TAPPED_EVENT, TouchableItem.eTouchState.TOUCH_BEGIN }, observer.Notes);
+        Assert.Equal(new object[] { ApplianceButton.APPLIANCE_TAPPED_EVENT, TouchableItem.eTouchState.TOUCH_BEGIN, TouchableItem.eTouchState.TOUCH_END }, observer.Notes);
 
         // Tapped on finger up: only a lift on the item taps it.
         Set(appliance, "m_Type", TappableItem.eTapType.ON_FINGER_UP);

@@ -28,9 +28,9 @@ public class TappableItem : TouchableItem {
 			if (colliderBounds.Contains(new Vector3(touchPos.x, touchPos.y, this.transform.position.z))) {
 				OnTap(evt);
 			}
-
-			base.OnTouchEnded(evt);
 		}
+
+		base.OnTouchEnded(evt);
 	}
 
 	protected virtual void OnTap(TouchEvent evt) {
