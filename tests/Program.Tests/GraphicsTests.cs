@@ -172,6 +172,11 @@ public class GraphicsTests : World
         prop.Play("Wave");
         Frames(1);
         Assert.Equal(1.5f, prop.Speed);
+
+        // Stopped: the clip does not play on
+        prop.Stop();
+        Frames(1);
+        Assert.False(prop.IsPlaying("Wave"));
     }
 
     [Fact]

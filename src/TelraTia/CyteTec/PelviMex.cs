@@ -495,7 +495,7 @@ namespace TelraTia.CyteTec
 
 			if (InternalAnimator != null)
 			{
-				InternalAnimator.StopPlayback();
+				InternalAnimator.Rebind();
 			}
 
 			m_IsPlaying = false;
