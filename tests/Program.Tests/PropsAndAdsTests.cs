@@ -401,6 +401,27 @@ public class PropsAndAdsTests : World, IDisposable
         Assert.False(map.Rain.gameObject.activeInHierarchy);
     }
 
+    [Fact]
+    public void FixedMoveProgressionProp_MovingOnAwake_FadesInThenOutAlongItsPath()
+    {
+        Launch();
+        GameObject go = new GameObject("Boat");
+        go.SetActive(false);
+        MeshRenderer body = Visual(Child(go, "Body"));
+        FixedMoveProgressionProp boat = go.AddComponent<FixedMoveProgressionProp>();
+        Set(boat, "m_StartAnchor", new GameObject("BoatStart").transform);
+        Set(boat, "m_EndAnchor", Child(new GameObject("Sea"), "BoatEnd", 400f).transform);
+        Set(boat, "m_MoveOnAwake", true);
+        Set(boat, "m_UseFade", true);
+        go.SetActive(true);
+
+        // 400 units at 200 a second: in sight from a twentieth of the way until the last twentieth
+        Seconds(1f);
+        Assert.Equal(1f, Alpha(body), 2);
+        Seconds(1.2f);
+        Assert.Equal(0f, Alpha(body), 2);
+    }
+
     #region Store, ads, age gate and marketing scenes
 
     static readonly int OldEnough = DateTime.Now.Year - 30;

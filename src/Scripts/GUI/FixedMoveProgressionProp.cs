@@ -65,14 +65,14 @@ public class FixedMoveProgressionProp : ProgressionProp {
 
             m_MoveTimer.m_OnDone = MoveProp;
 
+            m_StartAnchor.position = new Vector3(m_StartAnchor.position.x, m_StartAnchor.position.y, transform.position.z);
+            m_EndAnchor.position = new Vector3(m_EndAnchor.position.x, m_EndAnchor.position.y, transform.position.z);
+            m_TotalMoveTime = Vector3.Distance(m_StartAnchor.position, m_EndAnchor.position) / m_Speed;
+
             if (m_MoveOnAwake)
             {
                 MoveProp();
             }
-
-            m_StartAnchor.position = new Vector3(m_StartAnchor.position.x, m_StartAnchor.position.y, transform.position.z);
-            m_EndAnchor.position = new Vector3(m_EndAnchor.position.x, m_EndAnchor.position.y, transform.position.z);
-            m_TotalMoveTime = Vector3.Distance(m_StartAnchor.position, m_EndAnchor.position) / m_Speed;
         }
 	}
 
