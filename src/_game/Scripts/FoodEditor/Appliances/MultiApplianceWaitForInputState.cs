@@ -10,6 +10,18 @@ public class MultiApplianceWaitForInputState : TreatApplianceWaitForInputState
         m_StatesWaitingForInput.Add(this);
         base.OnBegin();
     }
+
+    public override void OnEnd()
+    {
+        m_StatesWaitingForInput.Remove(this);
+        base.OnEnd();
+    }
+
+    protected override void OnDestroy()
+    {
+        m_StatesWaitingForInput.Remove(this);
+        base.OnDestroy();
+    }
     #endregion
 
     #region TreatApplianceWaitForInputState
